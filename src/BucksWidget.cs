@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// No members; it only marks the object it sits on.
+/// </summary>
+public class BucksWidget : MonoBehaviour {
+}

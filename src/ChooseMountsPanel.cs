@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no behaviour; can be attached as a marker component.
+/// </summary>
+public class ChooseMountsPanel : MonoBehaviour {
+}

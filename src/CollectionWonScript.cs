@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty placeholder for the collection-won screen.
+/// </summary>
+public class CollectionWonScript : MonoBehaviour 
+{
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public abstract class GameOverAdProvider : MonoBehaviour {
+    public abstract string GetAdTag();
+    public abstract bool RunAd();
+    public abstract AdStatus GetAdStatus();
+}

@@ -1,0 +1,20 @@
+public static class GameStateDeserializer {
+
+	/// <summary>
+	/// Picks a reader from the two leading version bytes; major 1 with minor 1 to 3 is accepted.
+	/// </summary>
+	public static IGameStateDeserializer GetDeserializer(byte[] file) {
+		if (file == null || file.Length < 2) {
+			return new GameStateDeserializerInvalid();
+		}
+
+		byte v0 = file[0];
+		byte v1 = file[1];
+
+		if (v0 == 1 && (v1 >= 1 && v1 <= 3)) {
+			return new GameStateDeserializerV1();
+		} else {
+			return new GameStateDeserializerInvalid();
+		}
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[RequireComponent(typeof(MoPubManager))]
+public class MoPubHandler : MonoBehaviour {
+}

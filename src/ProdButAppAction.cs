@@ -1,0 +1,41 @@
+using UnityEngine;
+
+////	this button doesn't actually use the StoreManager for purchases,
+////		it simply opens an external app/website with a click
+////
+
+public class ProdButAppAction : ProductButtonBehavior
+{
+
+		void Start()
+		{
+				// Cleared here, so HandleBuyClick does not send the buy through this class unless
+				// something sets the flag later.
+				overridesBuyAction = false;
+				if (productButton != null && productButton.costTextOverlay != null &&
+						productButton.product != null)
+				{
+						productButton.costTextOverlay.text = productButton.product.priceString;
+				}
+		}
+
+		public override void InitButtonBehavior ()
+		{
+		}
+
+		public override void UpdateButtonBehavior ()
+		{
+
+		}
+
+		/// <summary>
+		/// Assumes the button's product is an AppActionItem; any other type throws at the cast.
+		/// </summary>
+		public override void OverrideBuyClick ()
+		{
+
+				ProductButton prodButton = base.gameObject.GetComponent<ProductButton> ();
+				AppActionItem item = (AppActionItem)prodButton.product;
+				Application.OpenURL (item.appActionURL);
+		}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares ISessionMCallback and adds no members.
+/// </summary>
+public class SessionMHandler : MonoBehaviour, ISessionMCallback {
+
+	
+	
+}

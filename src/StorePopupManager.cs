@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class StorePopupManager : SlideUpPanelScript {
+	public static string origin = null;
+}
