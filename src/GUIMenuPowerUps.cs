@@ -281,7 +281,7 @@ public class GUIMenuPowerUps : PowerUpMenuView
 			GameHud.GetInstance.dialog.ShowYesNo("Not Enough Coins", "Would you like to get more?", "yes", "no", delegate
 			{
 				OnInAppClicked();
-			});
+			}, null);
 			return;
 		}
 		if (powerUpsPicked == 1 && num < powerUp2Cost)
@@ -290,7 +290,7 @@ public class GUIMenuPowerUps : PowerUpMenuView
 			GameHud.GetInstance.dialog.ShowYesNo("Not Enough Coins", "Would you like to get more?", "yes", "no", delegate
 			{
 				OnInAppClicked();
-			});
+			}, null);
 			return;
 		}
 		if (powerUpsPicked == 2 && num < powerUp3Cost)
@@ -298,7 +298,7 @@ public class GUIMenuPowerUps : PowerUpMenuView
 			GameHud.GetInstance.dialog.ShowYesNo("Not Enough Coins", "Would you like to get more?", "yes", "no", delegate
 			{
 				OnInAppClicked();
-			});
+			}, null);
 			return;
 		}
 		Debug.Log("PickPowerUp : " + newPowerUp);

@@ -908,6 +908,13 @@ public class GameHud : MonoBehaviour
         }
     }
 
+    public void UpdateBadgeCounts()
+    {
+        trophyBadge.SetCount(BadgeUtility.GetNewItemCount(BadgeUtility.BadgeableItem.CollectionItem));
+        storeBadge.SetCount(StoreManager.instance.HowManyBuyable());
+        achievementBadge.SetCount(BadgeUtility.GetNewItemCount(BadgeUtility.BadgeableItem.Achievement));
+    }
+
     public void EquipmentMayHaveChanged(StoreItem newItem)
     {
 

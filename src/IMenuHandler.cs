@@ -1,7 +1,7 @@
 /// <summary>
 /// Interface for menus which should be aware of activation/deactivation.
 /// Any object which wishes to be informed of such cases should implement
-/// this interface and call MenuHandlerStack.Push(itsInstance) after its
+/// this interface and set MenuManager.Instance.currentMenu = itsInstance after its
 /// been fully initialized.
 /// </summary>
 public interface IMenuHandler

@@ -2584,7 +2584,7 @@ public class PlayerController : MonoBehaviour
 				// The rival's last run time decides the ending. If the rival has no stored times,
 				// playerOneScore is used. victory plays only when the rival's time is larger than
 				// ours.
-				Player player = ((GameState.instance.GetTurn() == 0) ? Player.SECOND_PLAYER : Player.FIRST_PLAYER);
+				Player player = ((GameState.instance.GetTurn() == 0) ? Player.Two : Player.One);
 				List<float> runTimes = GameState.instance.GetRunTimes(player);
 				if (runTimes.Count > 0)
 				{

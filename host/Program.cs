@@ -1,0 +1,51 @@
+// The start: does the Unity player's part - builds the scenes, runs the frame loop, feeds typed input, prints the screen.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		var options = Options.Parse(args);
+		if (options == null) return 2;
+		options.Apply();
+		Scenes.Register();
+		Runtime.LoadSceneNow(Scenes.First, false);
+
+		var lines = new BlockingCollection<string>();
+		var reader = new Thread(() =>
+		{
+			TextReader input = options.Script != null ? new StringReader(File.ReadAllText(options.Script)) : Console.In;
+			string line;
+			while ((line = input.ReadLine()) != null) lines.Add(line);
+			lines.CompleteAdding();
+		}) { IsBackground = true };
+		reader.Start();
+
+		var commands = new Commands();
+		var clock = Stopwatch.StartNew();
+		double frameSeconds = Time.FrameLength / options.Speed;
+		long frames = 0;
+		while (!Runtime.QuitRequested)
+		{
+			if (commands.Idle)
+			{
+				if (lines.TryTake(out string line)) commands.Run(line.Trim());
+				else if (lines.IsCompleted) Application.Quit();
+				if (Runtime.QuitRequested) break;
+				if (!commands.Idle || lines.Count > 0) continue;
+			}
+			Runtime.Frame();
+			commands.FrameDone();
+			frames++;
+			double ahead = frames * frameSeconds - clock.Elapsed.TotalSeconds;
+			if (ahead > 0.001) Thread.Sleep(TimeSpan.FromSeconds(ahead));
+		}
+		Console.Out.Flush();
+		return 0;
+	}
+}

@@ -1,0 +1,4 @@
+// Namespace named by OpeningAnimation's `using BSStatsTracking;`; nothing in it is used.
+namespace BSStatsTracking
+{
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// The game's preference store. It keeps every key in PlayerPrefs under the same name, so a value
+/// written through either class is read back through the other.
+/// </summary>
+public static class KeychainPrefs
+{
+	public static bool HasKey(string key) { return PlayerPrefs.HasKey(key); }
+
+	public static int GetInt(string key) { return PlayerPrefs.GetInt(key); }
+
+	public static int GetInt(string key, int defaultValue) { return PlayerPrefs.GetInt(key, defaultValue); }
+
+	public static void SetInt(string key, int value) { PlayerPrefs.SetInt(key, value); }
+
+	public static float GetFloat(string key) { return PlayerPrefs.GetFloat(key); }
+
+	public static float GetFloat(string key, float defaultValue) { return PlayerPrefs.GetFloat(key, defaultValue); }
+
+	public static void SetFloat(string key, float value) { PlayerPrefs.SetFloat(key, value); }
+
+	public static string GetString(string key) { return PlayerPrefs.GetString(key); }
+
+	public static string GetString(string key, string defaultValue) { return PlayerPrefs.GetString(key, defaultValue); }
+
+	public static void SetString(string key, string value) { PlayerPrefs.SetString(key, value); }
+
+	public static void DeleteKey(string key) { PlayerPrefs.DeleteKey(key); }
+
+	public static void DeleteAll() { PlayerPrefs.DeleteAll(); }
+
+	public static void Save() { PlayerPrefs.Save(); }
+}

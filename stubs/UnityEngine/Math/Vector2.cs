@@ -1,0 +1,11 @@
+// Stands in for Unity's Vector2: a plain pair of floats (texture offsets).
+namespace UnityEngine
+{
+	public struct Vector2
+	{
+		public float x;
+		public float y;
+
+		public Vector2(float x, float y) { this.x = x; this.y = y; }
+	}
+}

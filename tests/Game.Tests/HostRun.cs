@@ -1,0 +1,48 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+/// Runs the start (the Host program) as a user would: typed commands in, printed lines out.
+public sealed class HostRun
+{
+	public readonly string Data;
+	public string Output { get; private set; }
+	public int ExitCode { get; private set; }
+
+	public HostRun(string data = null)
+	{
+		Data = data ?? Directory.CreateTempSubdirectory("snow-test-").FullName;
+	}
+
+	public HostRun Play(string commands, params string[] extraArgs)
+	{
+		string script = Path.Combine(Data, "commands.txt");
+		File.WriteAllText(script, commands.Replace("\r", ""));
+		string host = Path.Combine(AppContext.BaseDirectory, "Host.dll");
+		var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+		foreach (string a in new[] { host, "--data", Data, "--speed", "200", "--seed", "1", "--script", script }.Concat(extraArgs))
+		{
+			psi.ArgumentList.Add(a);
+		}
+		using (Process p = Process.Start(psi))
+		{
+			var stderr = p.StandardError.ReadToEndAsync();
+			Output = p.StandardOutput.ReadToEnd() + stderr.Result;
+			if (!p.WaitForExit(300000)) p.Kill(true);
+			ExitCode = p.ExitCode;
+		}
+		return this;
+	}
+
+	/// The value a key holds in the saved preferences, as text.
+	public string Pref(string key)
+	{
+		string file = Path.Combine(Data, "PlayerPrefs.json");
+		if (!File.Exists(file)) return null;
+		using (var doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)))
+		{
+			return doc.RootElement.TryGetProperty(key, out var v) ? v.GetProperty("v").ToString() : null;
+		}
+	}
+}
