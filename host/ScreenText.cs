@@ -1,11 +1,21 @@
-// The start's "show": what the screen holds, as text.
+// The start's "show": the open menu and every visible label, as text.
 using System.Linq;
 using UnityEngine;
 
 public static class ScreenText
 {
+	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
 	public static void Show()
 	{
-		Debug.Output("--- screen ---");
+		MenuManager menus = MenuManager.Instance;
+		Debug.Output("--- screen: menu " + (menus != null && menus.currentMenu != null ? menus.currentMenu.GetType().Name : "none"));
+		foreach (UILabel label in Object.FindObjectsOfType<UILabel>())
+		{
+			if (!string.IsNullOrEmpty(label.text)) Debug.Output(PathOf(label.transform) + ": " + label.text);
+		}
+		var buttons = Object.FindObjectsOfType<UIButtonMessage>().Where(b => b.GetComponent<Collider>() != null && b.GetComponent<Collider>().enabled);
+		Debug.Output("buttons: " + string.Join(", ", buttons.Select(b => b.name).Distinct()));
+		Debug.Output("---");
 	}
 }

@@ -36,6 +36,8 @@ namespace UnityEngine
 		public WrapMode wrapMode;
 
 		public float length { get { return clip != null ? clip.length : 0f; } }
+
+		public static implicit operator bool(AnimationState s) { return s != null; }
 	}
 
 	public class Animation : Behaviour, IEnumerable

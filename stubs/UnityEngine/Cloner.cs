@@ -83,6 +83,33 @@ namespace UnityEngine
 			return fields;
 		}
 
+		/// Unity's serializer never leaves a serialized string, array, list or plain class null.
+		internal static void SerializationDefaults(object target)
+		{
+			if (target.GetType().Assembly == typeof(Object).Assembly) return;
+			foreach (FieldInfo f in SerializedFields(target.GetType()))
+			{
+				if (f.GetValue(target) != null) continue;
+				Type t = f.FieldType;
+				if (t == typeof(string)) f.SetValue(target, "");
+				else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+				else if (SerializableClass(t) && t.GetConstructor(Type.EmptyTypes) != null)
+				{
+					object inner = Activator.CreateInstance(t);
+					SerializationDefaults(inner);
+					f.SetValue(target, inner);
+				}
+			}
+		}
+
+		/// A plain class of the game's marked [Serializable]: Unity stores it inside the component.
+		static bool SerializableClass(Type t)
+		{
+			return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) &&
+				!typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System");
+		}
+
 		internal static void CopyFields(object from, object to, Dictionary<Object, Object> map)
 		{
 			foreach (FieldInfo f in SerializedFields(from.GetType())) f.SetValue(to, CopyValue(f.GetValue(from), map));
@@ -112,7 +139,7 @@ namespace UnityEngine
 					}
 			}
 			Type type = value.GetType();
-			if (!type.IsValueType && type.IsSerializable && !(value is Delegate))
+			if (SerializableClass(type))
 			{
 				object copy = Activator.CreateInstance(type, true);
 				CopyFields(value, copy, map);

@@ -12,6 +12,7 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> m_Components = new List<Component>();
 		internal bool m_ActiveSelf = true;
+		internal long m_ShownAt = Runtime.NextStamp();
 		internal SceneData m_Scene;
 		string m_Tag = "Untagged";
 
@@ -69,6 +70,7 @@ namespace UnityEngine
 			if (m_ActiveSelf == value) return;
 			bool before = activeInHierarchy;
 			m_ActiveSelf = value;
+			if (value) m_ShownAt = Runtime.NextStamp();
 			bool after = activeInHierarchy;
 			if (before != after) Runtime.ActiveChanged(this, after);
 		}
@@ -81,6 +83,7 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			var c = (Component)Activator.CreateInstance(componentType, true);
+			Cloner.SerializationDefaults(c);
 			c.Attach(this);
 			m_Components.Add(c);
 			Runtime.ComponentAdded(c);

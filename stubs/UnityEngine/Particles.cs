@@ -30,6 +30,16 @@ namespace UnityEngine
 		}
 
 		public void Emit(int count) { }
+
+		public void Clear() { }
+
+		public struct MainModule
+		{
+			internal ParticleSystem m_System;
+			public float duration { get { return m_System.duration; } }
+		}
+
+		public MainModule main { get { return new MainModule { m_System = this }; } }
 	}
 
 	public class ParticleEmitter : Component

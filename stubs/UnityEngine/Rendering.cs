@@ -23,7 +23,14 @@ namespace UnityEngine
 
 	public class Font : Object { }
 
-	public class Shader : Object { }
+	public class Shader : Object
+	{
+		static readonly Dictionary<string, float> s_Globals = new Dictionary<string, float>();
+
+		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
+
+		public static float GetGlobalFloat(string propertyName) { return s_Globals.TryGetValue(propertyName, out float v) ? v : 0f; }
+	}
 
 	public class Material : Object
 	{

@@ -28,6 +28,17 @@ namespace UnityEngine
 		static int s_AssetScope;
 
 		public static int frameCount;
+		static long s_Stamp;
+
+		internal static long NextStamp() { return ++s_Stamp; }
+
+		/// When the object or the latest of its parents was last switched on: the panel shown last is the one in front.
+		public static long ShownAt(GameObject go)
+		{
+			long latest = 0;
+			for (Transform t = go.transform; t != null; t = t.parent) latest = Math.Max(latest, t.gameObject.m_ShownAt);
+			return latest;
+		}
 		public static bool QuitRequested;
 
 		/// The scene builders, by scene name; the host registers them.
