@@ -45,8 +45,22 @@ public static partial class GameScene
 		BuildPlayer();
 		BuildHud();
 		BuildMenus();
+		BuildStore();
+		BuildSpinner();
+		BuildAccount();
+		BuildVersus();
+		BuildSocial();
+		BuildOptions();
 		foreach (Component c in Made.ToList()) Fill(c, Singletons, KeepNull(c));
 	}
+
+	// Each job's own objects and wiring, in its own file.
+	static partial void BuildStore();
+	static partial void BuildSpinner();
+	static partial void BuildAccount();
+	static partial void BuildVersus();
+	static partial void BuildSocial();
+	static partial void BuildOptions();
 
 	/// Fields the code needs empty (it tests them for null, or fills them itself at run time).
 	static string[] KeepNull(Component c)

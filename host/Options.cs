@@ -54,5 +54,10 @@ public sealed class Options
 		Directory.CreateDirectory(Application.persistentDataPath);
 		UnityEngine.Resources.Root = FindResources();
 		if (Seed.HasValue) UnityEngine.Random.InitState(Seed.Value);
+		if (Server != null)
+		{
+			BSBaseService.ServerUrl = Server.TrimEnd('/');
+			FetchService.ConfigUrl = Server.TrimEnd('/');
+		}
 	}
 }
