@@ -56,12 +56,18 @@ public sealed class Commands
 		else UICamera.Click(target);
 	}
 
-	/// Types into the input field of that name and submits it.
+	/// Types into the input field of that name and submits it, or sets the slider of that name to a value from 0 to 1.
 	static void Type(string arg)
 	{
 		int space = arg.IndexOf(' ');
 		string name = space < 0 ? arg : arg.Substring(0, space);
 		string text = space < 0 ? "" : arg.Substring(space + 1);
+		UIFixedSpriteScrollBar slider = Find(name).Select(go => go.GetComponent<UIFixedSpriteScrollBar>()).FirstOrDefault(s => s != null);
+		if (slider != null)
+		{
+			slider.scrollValue = float.Parse(text, CultureInfo.InvariantCulture);
+			return;
+		}
 		UIInput input = Find(name).Select(go => go.GetComponent<UIInput>()).FirstOrDefault(i => i != null);
 		if (input == null)
 		{

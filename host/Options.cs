@@ -10,6 +10,7 @@ public sealed class Options
 	public string Ntp;
 	public string Platform = "Google";
 	public string Script;
+	public string Sdk;
 	public int? Seed;
 	public double Speed = 1.0;
 
@@ -26,10 +27,11 @@ public sealed class Options
 				case "--ntp": o.Ntp = value; i++; break;
 				case "--platform": o.Platform = value; i++; break;
 				case "--script": o.Script = value; i++; break;
+				case "--sdk": o.Sdk = value; i++; break;
 				case "--seed": o.Seed = int.Parse(value); i++; break;
 				case "--speed": o.Speed = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
 				default:
-					Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--ntp HOST] [--platform Google] [--seed N] [--speed K] [--script FILE]");
+					Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--ntp HOST] [--platform Google] [--seed N] [--speed K] [--script FILE] [--sdk FILE]");
 					return null;
 			}
 		}
@@ -53,6 +55,7 @@ public sealed class Options
 		Application.persistentDataPath = Path.GetFullPath(Data ?? Path.Combine(Path.GetTempPath(), "snow-surfers-data"));
 		Directory.CreateDirectory(Application.persistentDataPath);
 		UnityEngine.Resources.Root = FindResources();
+		if (Sdk != null) GameScene.LoadSdkData(Sdk);
 		if (Seed.HasValue) UnityEngine.Random.InitState(Seed.Value);
 		if (Server != null)
 		{

@@ -1,4 +1,4 @@
-// The start's "show": the open menu and every visible label, as text.
+// The start's "show": the open menu, every visible label, slider and checkbox, as text.
 using System.Linq;
 using UnityEngine;
 
@@ -14,6 +14,8 @@ public static class ScreenText
 		{
 			if (!string.IsNullOrEmpty(label.text)) Debug.Output(PathOf(label.transform) + ": " + label.text);
 		}
+		foreach (UIFixedSpriteScrollBar slider in Object.FindObjectsOfType<UIFixedSpriteScrollBar>()) Debug.Output(PathOf(slider.transform) + ": slider " + slider.scrollValue.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+		foreach (UICheckbox box in Object.FindObjectsOfType<UICheckbox>()) Debug.Output(PathOf(box.transform) + ": " + (box.isChecked ? "checked" : "unchecked"));
 		var buttons = Object.FindObjectsOfType<UIButtonMessage>().Where(b => b.GetComponent<Collider>() != null && b.GetComponent<Collider>().enabled);
 		Debug.Output("buttons: " + string.Join(", ", buttons.Select(b => b.name).Distinct()));
 		Debug.Output("---");

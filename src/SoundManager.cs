@@ -49,6 +49,7 @@ public class SoundManager : MonoBehaviour
 		s_Instance = this;
 		soundVol = KeychainPrefs.GetFloat(SOUND_PARAM, 1f) * volumeScalingFactor;
 		musicVol = KeychainPrefs.GetFloat(MUSIC_PARAM, 1f) * volumeScalingFactor;
+		UtilScript.Log("SoundManager: sound volume " + soundVol + ", music volume " + musicVol);
 		musicSource = gameObject.AddComponent<AudioSource>();
 		musicSource.loop = true;
 		for (int i = 0; i < RING_SOURCE_COUNT; i++)
@@ -67,12 +68,14 @@ public class SoundManager : MonoBehaviour
 	public void SetSoundVol(float vol)
 	{
 		soundVol = vol;
+		UtilScript.Log("SoundManager: sound volume " + vol);
 	}
 
 	public void SetMusicVol(float vol)
 	{
 		musicVol = vol;
 		musicSource.volume = vol;
+		UtilScript.Log("SoundManager: music volume " + vol);
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
-// Stand-in for the FLIP SDK's FLIPUnityBinding: launch service and server messages (placement -> app action) that the host can fill.
+// Stand-in for the FLIP SDK's FLIPUnityBinding: launch service (at start and each resume) and server messages (placement -> app action) that the host fills; answers arrive a frame later, a fetched message is shown at once.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,23 +11,65 @@ public static class FLIPUnityBinding
 	public static string ABTag;
 
 	private static string currentPlacement;
+	private static Native native;
 
-	public static void Start()
+	// The native plugin answers through the player loop: its callbacks reach the game on a later frame.
+	private class Native : MonoBehaviour
+	{
+		public readonly Queue<Action> replies = new Queue<Action>();
+
+		void Update()
+		{
+			while (replies.Count > 0)
+				replies.Dequeue()();
+		}
+
+		// A return to the app is a new launch for the SDK.
+		void OnApplicationPause(bool paused)
+		{
+			if (!paused)
+				Reply(Launch);
+		}
+	}
+
+	private static void Reply(Action reply)
+	{
+		if (native == null)
+		{
+			GameObject go = new GameObject("FLIPNative");
+			UnityEngine.Object.DontDestroyOnLoad(go);
+			native = go.AddComponent<Native>();
+		}
+		native.replies.Enqueue(reply);
+	}
+
+	private static void Launch()
 	{
 		Debug.Log("FLIP: launch registered");
 		FLIPCallbacks.RaiseLaunchServiceFinished(true);
 	}
 
+	public static void Start()
+	{
+		Reply(Launch);
+	}
+
+	// The first waiting message is fetched; the SDK shows it as soon as it arrives.
 	public static void FetchMessage()
 	{
-		string placement = null;
-		foreach (string p in Messages.Keys)
+		Reply(delegate
 		{
-			placement = p;
-			break;
-		}
-		Debug.Log("FLIP: fetched messages, " + Messages.Count + " waiting");
-		FLIPCallbacks.RaiseMessagingServiceFinished(placement != null, false, placement);
+			string placement = null;
+			foreach (string p in Messages.Keys)
+			{
+				placement = p;
+				break;
+			}
+			Debug.Log("FLIP: fetched messages, " + Messages.Count + " waiting");
+			FLIPCallbacks.RaiseMessagingServiceFinished(placement != null, false, placement);
+			if (placement != null)
+				ShowMessage(placement);
+		});
 	}
 
 	public static bool HasMessage(string placement)

@@ -1,0 +1,61 @@
+using System.IO;
+using Xunit;
+
+public class OptionsTests
+{
+	static HostRun WithSdk(string json)
+	{
+		var run = new HostRun();
+		File.WriteAllText(Path.Combine(run.Data, "sdk.json"), json);
+		return run;
+	}
+
+	static string Sdk(HostRun run) { return Path.Combine(run.Data, "sdk.json"); }
+
+	[Fact]
+	public void OptionsSlidersAndNotificationSwitchAreKeptAcrossARestart()
+	{
+		var run = new HostRun().Play("wait 1\nclick OnOptionsClicked\nwait 0.2\ntype soundSlider 0.25\ntype musicSlider 0.5\n" +
+			"click notificationCheckBox\nclick HelpButtonClicked\nwait 0.2\nshow\nclick ClosePopup\nclick OnCloseClicked\nwait 0.2\nshow\nquit\n");
+
+		Assert.Contains("SoundManager: sound volume 0.25", run.Output);
+		Assert.Contains("SoundManager: music volume 0.5", run.Output);
+		string[] screens = run.Output.Split("--- screen: ");
+		Assert.Contains("ClosePopup", screens[1]);
+		Assert.StartsWith("menu GameListMenuHandler", screens[2]);
+		Assert.Equal("0", run.Pref("LocalNotify"));
+
+		run.Play("wait 1\nclick OnOptionsClicked\nwait 0.2\nshow\nquit\n");
+
+		Assert.Contains("SoundManager: sound volume 0.25, music volume 0.5", run.Output);
+		Assert.Contains("Options/soundSlider: slider 0.25", run.Output);
+		Assert.Contains("Options/musicSlider: slider 0.5", run.Output);
+		Assert.Contains("Options/notificationCheckBox: unchecked", run.Output);
+		Assert.DoesNotContain("Exception:", run.Output);
+	}
+
+	[Fact]
+	public void OfferwallCurrencyEarnedOutsideTheAppIsCreditedAsBucksOnReturn()
+	{
+		var run = WithSdk("{\"offerwall\":40}");
+		run.Play("wait 1\nclick OnPHOfferWallClicked\nwait 0.2\npause\nresume\nwait 0.2\nshow\nquit\n", "--sdk", Sdk(run));
+
+		Assert.Contains("Offerwall: shown (flurry,tapjoy,sponsorpay,aarki)", run.Output);
+		Assert.Contains("OfferwallDialog/messageLabel: You earned 40 coins!", run.Output);
+		Assert.Contains("MainMenu/CoinCountLable: 540", run.Output);
+		Assert.DoesNotContain("Exception:", run.Output);
+	}
+
+	[Fact]
+	public void ServerMessagesGrantBucksAndSpinsOneAtEachLaunch()
+	{
+		var run = WithSdk("{\"flip\":{\"launch\":\"coins:100\",\"resume\":\"spins:3\",\"bad\":\"spins:x\"}}");
+		run.Play("wait 1\nshow\npause\nresume\nwait 0.2\npause\nresume\nwait 0.2\nquit\n", "--sdk", Sdk(run));
+
+		Assert.Contains("MainMenu/CoinCountLable: 600", run.Output);
+		Assert.Equal("3", run.Pref("Spins"));
+		// A value that is no number grants nothing, but the action still counts as done.
+		Assert.Contains("FLIP: showing message at bad with action spins:x", run.Output);
+		Assert.Equal(3, run.Output.Split("FLIP: message action succeeded").Length - 1);
+	}
+}
