@@ -22,6 +22,17 @@ public static partial class GameScene
 		options.musicCreditsPopup = Popup(options, "musicCreditsPopup");
 		options.tutorialInfographicPopup = Popup(options, "tutorialInfographicPopup");
 
+		// A more-games entry: a tap opens its store page.
+		var links = (AppStoreLinkManager)Singletons[typeof(AppStoreLinkManager)];
+		links.MoreGamesButtonPrefab = Prefab("MoreGamesButton", go =>
+		{
+			go.AddComponent<MoreGamesButton>();
+			go.AddComponent<BoxCollider>();
+			UIButtonMessage message = go.AddComponent<UIButtonMessage>();
+			message.target = links.gameObject;
+			message.functionName = "OnMoreGamesButtonClicked";
+		});
+
 		// The Android offerwall sits under the manager, which gathers its providers; Java calls it back by this name.
 		Add<MultiWallAndroid>("MultiWallAndroid", Singletons[typeof(OfferwallManager)].transform);
 		BrinerexCurrencyJava.Register();

@@ -74,7 +74,7 @@ public class AppStoreLinkManager : MonoBehaviour {
 		int n = gameListRaw.Count;  
 		while (n > 1) {  
 			n--;  
-			int k = Random.Range(0, n);
+			int k = Random.Range(0, n + 1);
 			object tmp = gameListRaw[k];  
 			gameListRaw[k] = gameListRaw[n];  
 			gameListRaw[n] = tmp;  
