@@ -10,6 +10,8 @@ public class OptionsTests
 		return run;
 	}
 
+	static string LastBanner(string output) { return output.Substring(output.LastIndexOf("BrinerexAds: banner ") + 20).Split('\n')[0]; }
+
 	static string Sdk(HostRun run) { return Path.Combine(run.Data, "sdk.json"); }
 
 	[Fact]
@@ -57,5 +59,21 @@ public class OptionsTests
 		// A value that is no number grants nothing, but the action still counts as done.
 		Assert.Contains("FLIP: showing message at bad with action spins:x", run.Output);
 		Assert.Equal(3, run.Output.Split("FLIP: message action succeeded").Length - 1);
+	}
+
+	[Fact]
+	public void BannersShowOnTheGameListAfterItsDelayHideInOptionsAndNeverWithNoAds()
+	{
+		const string script = "wait 14\nshow\nwait 2\nshow\nclick OnOptionsClicked\nwait 0.2\nshow\nclick OnCloseClicked\nwait 0.2\nshow\nquit\n";
+		string[] screens = new HostRun().Play(script).Output.Split("--- screen: ");
+
+		Assert.DoesNotContain("banner shown", screens[0]);
+		Assert.Equal("shown", LastBanner(screens[1]));
+		Assert.Equal("hidden", LastBanner(screens[2]));
+		Assert.Equal("shown", LastBanner(screens[3]));
+
+		var noAds = new HostRun();
+		File.WriteAllText(Path.Combine(noAds.Data, "PlayerPrefs.json"), "{\"NoAdsPurcashed\":{\"t\":\"i\",\"v\":1}}");
+		Assert.DoesNotContain("banner shown", noAds.Play(script).Output);
 	}
 }
