@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Registers an account. An email account registered without credentials gets a generated
-/// password, whose hash is handed back for the login that follows.
+/// Registers an account. An email account registered without credentials gets a password made
+/// by the server (and mailed to the user), whose hash is handed back for the login that follows.
 /// </summary>
 public class BSCreateUserService : BSBaseService
 {
@@ -13,10 +13,6 @@ public class BSCreateUserService : BSBaseService
     // invited: a placeholder account for a challenged opponent, made without credentials
     public void CreateUser(BSUserDetails details, BSCredentials credentials, bool invited)
     {
-        if (credentials == null && !invited)
-        {
-            credentials = BSPasswordCredentials.CreateFromRawPassword(Guid.NewGuid().ToString("N"));
-        }
         string hashedPassword = credentials is BSPasswordCredentials ? ((BSPasswordCredentials)credentials).HashedPassword : null;
 
         Dictionary<string, object> body = details.ToJson();
@@ -24,7 +20,8 @@ public class BSCreateUserService : BSBaseService
 
         Send("POST", "/users", body, credentials, reply => {
             BSUser user = ReadUser(reply);
-            return () => { if (OnCreateUserSuccess != null) OnCreateUserSuccess(user, hashedPassword); };
+            string password = hashedPassword ?? JsonString(reply, "password");
+            return () => { if (OnCreateUserSuccess != null) OnCreateUserSuccess(user, password); };
         }, error => { if (OnCreateUserFailure != null) OnCreateUserFailure(error); });
     }
 

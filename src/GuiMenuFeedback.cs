@@ -16,9 +16,8 @@ public class GuiMenuFeedback : UIPanelHelper
 
 	public void Show()
 	{
-		// With no BSUserManager instance, the form stays closed and a login prompt appears
-		// instead.
-		if (null == BSUserManager.Instance)
+		// Logged out, the form stays closed and a login prompt appears instead.
+		if (!BSUserManager.Instance.LoggedIn)
 		{
 			okPanel.Show("Wait a Sec!", "You need to Login first so we know who you are");
 		}
@@ -97,6 +96,7 @@ public class GuiMenuFeedback : UIPanelHelper
 	private void FeedbackSuccess()
 	{
 		okPanel.Show("Success!", "Feedback recieved");
+		GameHud.GetInstance.HideLoadScreen();
 		Deactivate();
 	}
 

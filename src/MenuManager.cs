@@ -561,6 +561,8 @@ public class MenuManager : MonoBehaviour, ISocialManagerObserver {
 			fbFriendsManager.UpdateFriends();
 		}
 
+		// The main menu's invite button shows the login panel without its handler; it closes too.
+		loginMenu.view.Hide();
 		IMenuHandler current = currentHandler;
 		if (current == (IMenuHandler)welcomeMenu || current == (IMenuHandler)loginMenu || current == (IMenuHandler)passwordMenu
 		    || current == (IMenuHandler)facebookLoginMenu || current == (IMenuHandler)gameListMenu) {

@@ -48,7 +48,6 @@ public class GameStore
     readonly object sync = new object();
     readonly Dictionary<string, User> users = new Dictionary<string, User>();
     readonly Dictionary<string, Game> games = new Dictionary<string, Game>();
-    readonly List<string> anonymousFeedback = new List<string>();
     DateTime lastStamp = DateTime.MinValue;
 
     // Strictly increasing, so a change is never stamped with the time a list was already answered at.
@@ -94,10 +93,17 @@ public class GameStore
         if (user != null && !user.Invited) throw new ApiError(400, "User already exists");
         if (user != null && invited) return new JsonObject { ["user"] = Self(user) };
 
-        if (!invited)
+        string mailed = null;
+        if (!invited && password == null)
         {
-            if (password == null && facebookToken == null) throw new ApiError(401, "Missing credentials");
-            if (password == null && userId == null) throw new ApiError(400, "userId required for a Facebook account");
+            if (facebookToken != null && userId == null) throw new ApiError(400, "userId required for a Facebook account");
+            if (facebookToken == null && userUniq == null) throw new ApiError(401, "Missing credentials");
+            // an email account with no password of its own: the server makes one and mails it to the user
+            if (facebookToken == null)
+            {
+                mailed = Guid.NewGuid().ToString("N").Substring(0, 8);
+                password = Md5(mailed);
+            }
         }
 
         // a new account, or a real registration taking over the placeholder an invite made
@@ -113,7 +119,13 @@ public class GameStore
         user.UserId = userId ?? user.UserId;
         user.PasswordHash = password;
         Console.WriteLine("user created: " + user.Uuid + " " + user.UserUniq + (invited ? " (invited)" : ""));
-        return new JsonObject { ["user"] = Self(user) };
+        if (mailed != null) Console.WriteLine("mail to " + (user.Email ?? user.UserUniq) + ": your password is " + mailed);
+        return new JsonObject { ["user"] = Self(user), ["password"] = mailed != null ? password : null };
+    }
+
+    static string Md5(string text)
+    {
+        return Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
     }
 
     public JsonObject Login(string uuid, string userUniq, ulong? userId, string pushToken, float? rating, string password, string facebookToken)
@@ -166,9 +178,9 @@ public class GameStore
     public JsonObject PostFeedback(string userUuid, string secret, string message)
     {
         if (string.IsNullOrWhiteSpace(message)) throw new ApiError(400, "Feedback message is empty");
-        List<string> target = userUuid != null ? Authorize(userUuid, secret).Feedback : anonymousFeedback;
-        target.Add(message);
-        Console.WriteLine("feedback from " + (userUuid ?? "anonymous") + ": " + message);
+        if (userUuid == null) throw new ApiError(403, "Login required");
+        Authorize(userUuid, secret).Feedback.Add(message);
+        Console.WriteLine("feedback from " + userUuid + ": " + message);
         return new JsonObject();
     }
 
