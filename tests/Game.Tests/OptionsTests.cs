@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -75,5 +76,51 @@ public class OptionsTests
 		var noAds = new HostRun();
 		File.WriteAllText(Path.Combine(noAds.Data, "PlayerPrefs.json"), "{\"NoAdsPurcashed\":{\"t\":\"i\",\"v\":1}}");
 		Assert.DoesNotContain("banner shown", noAds.Play(script).Output);
+	}
+}
+
+/// The game list's rate-us and more-games rows, which come with games on the server.
+public class OptionsLinksTests : IClassFixture<GameServerFixture>
+{
+	readonly GameServerFixture server;
+
+	public OptionsLinksTests(GameServerFixture server)
+	{
+		this.server = server;
+	}
+
+	/// A logged-in player with a game waiting for them (more games follow "Your Turn") and one waiting for the opponent (rate us follows "Their Turn").
+	HostRun PlayerWithGames(string name)
+	{
+		var me = server.NewUser(name + "@me", "pw");
+		var other = server.NewUser(name + "@other", "pw");
+		server.Call("POST", "/users/" + me.Uuid + "/games/matchmaking", secret: me.Secret);
+		server.Call("POST", "/users/" + me.Uuid + "/games", new { opponent = new { uuid = other.Uuid }, data = "turn" }, me.Secret);
+		var run = new HostRun();
+		GameServerFixture.CacheLogin(run.Data, me.Uuid, "pw");
+		return run;
+	}
+
+	[Fact]
+	public void RateUsAndMoreGamesOpenTheStorePagesFromSettings()
+	{
+		HostRun run = PlayerWithGames("links").Play("wait 5\nclick OnRateUsNowClicked\nclick MoreGamesButton(Clone)\nquit\n", "--server", server.Url, "--speed", "10");
+
+		Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.brinerex.SnowRacer\n", run.Output);
+		Assert.Matches("OpenURL https://play.google.com/store/apps/details\\?id=com.example.(downhill|puzzle)\n", run.Output);
+		Assert.DoesNotContain("Exception:", run.Output);
+	}
+
+	[Fact]
+	public void MoreGamesShuffleCanLeaveAGameInPlace()
+	{
+		HostRun run = PlayerWithGames("shuffle");
+		var seen = new HashSet<string>();
+		for (int seed = 1; seed <= 8 && seen.Count < 2; seed++)
+		{
+			string output = run.Play("wait 5\nclick MoreGamesButton(Clone)\nquit\n", "--server", server.Url, "--speed", "10", "--seed", seed.ToString()).Output;
+			seen.Add(output.Substring(output.IndexOf("OpenURL ")).Split('\n')[0]);
+		}
+		Assert.Equal(2, seen.Count);
 	}
 }
