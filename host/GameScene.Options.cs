@@ -55,7 +55,7 @@ public static partial class GameScene
 		return popup;
 	}
 
-	/// The `--sdk FILE` option: {"flip":{placement:action}, "yerdy":{placement:{currency:amount}}, "offerwall":amount}.
+	/// The `--sdk FILE` option: {"flip":{placement:action}, "yerdy":{placement:[{currency:amount}, ...]}, "offerwall":amount}.
 	public static void LoadSdkData(string file)
 	{
 		using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
@@ -69,9 +69,14 @@ public static partial class GameScene
 			{
 				foreach (JsonProperty m in part.EnumerateObject())
 				{
-					var rewards = new Dictionary<string, int>();
-					foreach (JsonProperty r in m.Value.EnumerateObject()) rewards[r.Name] = r.Value.GetInt32();
-					Yerdy.Messages[m.Name] = rewards;
+					var messages = new List<Dictionary<string, int>>();
+					foreach (JsonElement message in m.Value.EnumerateArray())
+					{
+						var rewards = new Dictionary<string, int>();
+						foreach (JsonProperty r in message.EnumerateObject()) rewards[r.Name] = r.Value.GetInt32();
+						messages.Add(rewards);
+					}
+					Yerdy.Messages[m.Name] = messages;
 				}
 			}
 			if (root.TryGetProperty("offerwall", out part)) BrinerexCurrencyJava.OfferEarnings = part.GetInt32();

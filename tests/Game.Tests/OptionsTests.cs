@@ -63,6 +63,18 @@ public class OptionsTests
 	}
 
 	[Fact]
+	public void YerdyPullMessagesShowOnTheGameListAtLaunchAndOnReturn()
+	{
+		var run = WithSdk("{\"yerdy\":{\"game_over\":[{\"Coin\":50},{\"Coin\":20}]}}");
+		run.Play("wait 1\nshow\npause\nresume\nwait 1\nshow\nquit\n", "--sdk", Sdk(run));
+
+		string[] screens = run.Output.Split("--- screen: ");
+		Assert.Contains("MainMenu/CoinCountLable: 550", screens[1]);
+		Assert.Contains("MainMenu/CoinCountLable: 570", screens[2]);
+		Assert.StartsWith("menu GameListMenuHandler", screens[2]);
+	}
+
+	[Fact]
 	public void BannersShowOnTheGameListAfterItsDelayHideInOptionsAndNeverWithNoAds()
 	{
 		const string script = "wait 14\nshow\nwait 2\nshow\nclick OnOptionsClicked\nwait 0.2\nshow\nclick OnCloseClicked\nwait 0.2\nshow\nquit\n";

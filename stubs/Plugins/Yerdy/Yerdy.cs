@@ -6,8 +6,8 @@ public static class Yerdy
 {
 	// Yerdy's server marks a user premium after real-money purchases; here the host or a test sets it.
 	public static bool PremiumUser;
-	// Pull messages waiting on Yerdy's server, by placement, each with the rewards (currency -> amount) it grants; empty for none.
-	public static readonly Dictionary<string, Dictionary<string, int>> Messages = new Dictionary<string, Dictionary<string, int>>();
+	// Pull messages waiting on Yerdy's server, by placement, in the order they are shown, each with the rewards (currency -> amount) it grants.
+	public static readonly Dictionary<string, List<Dictionary<string, int>>> Messages = new Dictionary<string, List<Dictionary<string, int>>>();
 
 	public static bool IsPremiumUser()
 	{
@@ -16,16 +16,17 @@ public static class Yerdy
 
 	public static bool IsMessageAvailable(string placement)
 	{
-		return Messages.ContainsKey(placement);
+		List<Dictionary<string, int>> waiting;
+		return Messages.TryGetValue(placement, out waiting) && waiting.Count > 0;
 	}
 
 	// The message is shown and the player takes it at once: its rewards are granted, then it is dismissed.
 	public static bool ShowMessage(string placement)
 	{
-		Dictionary<string, int> rewards;
-		if (!Messages.TryGetValue(placement, out rewards))
+		if (!IsMessageAvailable(placement))
 			return false;
-		Messages.Remove(placement);
+		Dictionary<string, int> rewards = Messages[placement][0];
+		Messages[placement].RemoveAt(0);
 		Debug.Log("Yerdy: message shown at " + placement);
 		if (rewards.Count > 0)
 			YerdyCallbacks.RaiseRewards(rewards);
