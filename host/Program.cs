@@ -28,8 +28,7 @@ public static class Program
 
 		var commands = new Commands();
 		var clock = Stopwatch.StartNew();
-		double frameSeconds = Time.FrameLength / options.Speed;
-		long frames = 0;
+		double due = 0;
 		while (!Runtime.QuitRequested)
 		{
 			if (commands.Idle)
@@ -39,10 +38,13 @@ public static class Program
 				if (Runtime.QuitRequested) break;
 				if (!commands.Idle || lines.Count > 0) continue;
 			}
+			// While a network request is under way game time keeps the wall clock's pace, as on a device.
+			bool waiting = Runtime.RequestsInFlight > 0;
 			Runtime.Frame();
 			commands.FrameDone();
-			frames++;
-			double ahead = frames * frameSeconds - clock.Elapsed.TotalSeconds;
+			if (waiting) due = Math.Max(due, clock.Elapsed.TotalSeconds);
+			due += waiting ? Time.FrameLength : Time.FrameLength / options.Speed;
+			double ahead = due - clock.Elapsed.TotalSeconds;
 			if (ahead > 0.001) Thread.Sleep(TimeSpan.FromSeconds(ahead));
 		}
 		Console.Out.Flush();

@@ -32,6 +32,15 @@ namespace UnityEngine
 
 		internal static long NextStamp() { return ++s_Stamp; }
 
+		static int s_Requests;
+
+		/// Network requests under way; while there are some, the host lets game time run at the wall clock's pace.
+		public static int RequestsInFlight { get { return System.Threading.Volatile.Read(ref s_Requests); } }
+
+		public static void RequestStarted() { System.Threading.Interlocked.Increment(ref s_Requests); }
+
+		public static void RequestEnded() { System.Threading.Interlocked.Decrement(ref s_Requests); }
+
 		/// When the object or the latest of its parents was last switched on: the panel shown last is the one in front.
 		public static long ShownAt(GameObject go)
 		{

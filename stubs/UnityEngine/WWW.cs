@@ -70,6 +70,7 @@ namespace UnityEngine
 
 		async Task Send(HttpRequestMessage request)
 		{
+			Runtime.RequestStarted();
 			try
 			{
 				using (HttpResponseMessage response = await s_Client.SendAsync(request).ConfigureAwait(false))
@@ -87,6 +88,10 @@ namespace UnityEngine
 			catch (Exception e)
 			{
 				m_Error = e.InnerException != null ? e.InnerException.Message : e.Message;
+			}
+			finally
+			{
+				Runtime.RequestEnded();
 			}
 		}
 

@@ -42,6 +42,7 @@ namespace HTTP
 			isDone = false;
 			exception = null;
 			response = null;
+			UnityEngine.Runtime.RequestStarted();
 			Task.Run(Run);
 		}
 
@@ -69,6 +70,7 @@ namespace HTTP
 			{
 				exception = e;
 			}
+			UnityEngine.Runtime.RequestEnded();
 			isDone = true;
 		}
 	}
