@@ -50,6 +50,8 @@ public sealed class Options
 	public void Apply()
 	{
 		GamePlatform.app_platform = Platform;
+		// The iOS builds run on an iPhone, the others on Android.
+		Application.platform = Platform.StartsWith("iOS") ? RuntimePlatform.IPhonePlayer : RuntimePlatform.Android;
 		Application.persistentDataPath = Path.GetFullPath(Data ?? Path.Combine(Path.GetTempPath(), "snow-surfers-data"));
 		Directory.CreateDirectory(Application.persistentDataPath);
 		UnityEngine.Resources.Root = FindResources();

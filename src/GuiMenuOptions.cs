@@ -79,11 +79,17 @@ public class GuiMenuOptions : UIPanelHelper {
 
     void OnDisable()
     {
+        Purchaser.purchaseRestoredEvent -= purchaseSuccessful;
+        Purchaser.restoreTransactionsFailedEvent -= restoreTransactionsFailed;
+        Purchaser.restoreTransactionsFinishedEvent -= restoreTransactionsFinished;
     }
 
     protected override void OnEnable()
     {
         base.OnEnable();
+        Purchaser.purchaseRestoredEvent += purchaseSuccessful;
+        Purchaser.restoreTransactionsFailedEvent += restoreTransactionsFailed;
+        Purchaser.restoreTransactionsFinishedEvent += restoreTransactionsFinished;
         // Sliders show a stored value only when a key exists; otherwise they keep their current
         // position.
         if(soundSlider && KeychainPrefs.HasKey(SoundManager.SOUND_PARAM))

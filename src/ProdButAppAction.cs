@@ -9,9 +9,8 @@ public class ProdButAppAction : ProductButtonBehavior
 
 		void Start()
 		{
-				// Cleared here, so HandleBuyClick does not send the buy through this class unless
-				// something sets the flag later.
-				overridesBuyAction = false;
+				// Set here, so HandleBuyClick sends the buy through this class.
+				overridesBuyAction = true;
 				if (productButton != null && productButton.costTextOverlay != null &&
 						productButton.product != null)
 				{

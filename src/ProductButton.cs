@@ -135,7 +135,7 @@ public class ProductButton : MonoBehaviour
 						behavior.UpdateButtonBehavior ();
 				}
 			
-				if (product.isOwned () || product.isDefault) {
+				if (product.isOwned () || product.isDefault || (product is UpgradeItem && ((UpgradeItem)product).IsMaxed ())) {
 						// Bundles that can be bought more than once keep their buy button after
 						// purchase.
 						if (!(product is ProductBundle && ((ProductBundle)product).canBuyMultiple)) {

@@ -75,11 +75,12 @@ public class ProductPanel : ProductPanelParent {
 
 	}
 
-	//All items that were loaded, except for the streakers, get moved to the model pool here
+	//All items that were loaded and show a 3D model get moved to the model pool here
 	private void PutModelsBackInPool() {
 		GameObject characterPool = GameObject.Find("CharacterPool");
 		if (productButtons != null) {
 			foreach (ProductButton button in productButtons) {
+				if (button.GetComponent<ProdBut3DModel>() == null || button.GetComponent<ProdBut3DModel>().GetModel() == null) continue;
 				GameObject thisButtonsModel = button.GetComponent<ProdBut3DModel>().GetModel();
 				thisButtonsModel.transform.parent = characterPool.transform;
 				UtilScript.SetLayerRecursively(thisButtonsModel, 0);

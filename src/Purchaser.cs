@@ -5,13 +5,18 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 
 /// <summary>
-/// Real-money store over Unity IAP. The catalogue is the PurchaserProducts enum; a paid or restored
-/// product is credited through its StoreItem (the asset whose productKey is the SKU id), as the
-/// store buttons and the restore code do for in-game purchases.
+/// Real-money store over Unity IAP. The catalogue is the PurchaserProducts enum; a paid product is
+/// credited through its StoreItem (the asset whose productKey is the SKU id), as the store buttons
+/// do for in-game purchases. A restore hands each product the store gives back, by its store id, to
+/// the restore events (the options panel credits it), then reports the end of the restore.
 /// </summary>
 public class Purchaser : MonoBehaviour, IStoreListener
 {
 	public static Purchaser instance;
+
+	public static event Action<string, string, int> purchaseRestoredEvent;
+	public static event Action<string> restoreTransactionsFailedEvent;
+	public static event Action restoreTransactionsFinishedEvent;
 
 	private IStoreController storeController;
 	private IExtensionProvider storeExtensionProvider;
@@ -125,6 +130,10 @@ public class Purchaser : MonoBehaviour, IStoreListener
 		if (!IsInitialized())
 		{
 			UtilScript.LogError("Purchaser: RestorePurchases failed, store not initialized");
+			if (restoreTransactionsFailedEvent != null)
+			{
+				restoreTransactionsFailedEvent("store not initialized");
+			}
 			return;
 		}
 		if (Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.OSXPlayer)
@@ -136,6 +145,14 @@ public class Purchaser : MonoBehaviour, IStoreListener
 		storeExtensionProvider.GetExtension<IAppleExtensions>().RestoreTransactions(result => {
 			restoring = false;
 			UtilScript.Log("Purchaser: restore finished, success: " + result);
+			if (result && restoreTransactionsFinishedEvent != null)
+			{
+				restoreTransactionsFinishedEvent();
+			}
+			else if (!result && restoreTransactionsFailedEvent != null)
+			{
+				restoreTransactionsFailedEvent("restore failed");
+			}
 		});
 	}
 
@@ -154,6 +171,19 @@ public class Purchaser : MonoBehaviour, IStoreListener
 	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
 	{
 		ProductDefinition definition = args.purchasedProduct.definition;
+		string payout;
+		productPayouts.TryGetValue(definition.id, out payout);
+		if (restoring)
+		{
+			UtilScript.Log("Purchaser: restored " + productTitles[definition.id] + " (" + payout + ")");
+			if (purchaseRestoredEvent != null)
+			{
+				// The store hands back the product alone, no receipt; each restored transaction is one unit.
+				purchaseRestoredEvent(definition.storeSpecificId, null, 1);
+			}
+			return PurchaseProcessingResult.Complete;
+		}
+
 		StoreItem item = StoreManager.instance.GetProduct(definition.id);
 		if (item == null)
 		{
@@ -164,10 +194,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
 			UtilScript.LogError("Purchaser: no store item for purchased product " + definition.id);
 			return PurchaseProcessingResult.Complete;
 		}
-
-		string payout;
-		productPayouts.TryGetValue(definition.id, out payout);
-		UtilScript.Log("Purchaser: " + (restoring ? "restored " : "purchased ") + productTitles[definition.id] + " (" + payout + ") as " + item.productKey);
+		UtilScript.Log("Purchaser: purchased " + productTitles[definition.id] + " (" + payout + ") as " + item.productKey);
 
 		if (item is ProductBundle)
 		{
@@ -175,14 +202,10 @@ public class Purchaser : MonoBehaviour, IStoreListener
 		}
 		else
 		{
-			StoreManager.instance.purchaseAndEquipItem(item, restoring ? InventoryManager.PurchaseType.RestoredPurchase : InventoryManager.PurchaseType.RealCash);
+			StoreManager.instance.purchaseAndEquipItem(item, InventoryManager.PurchaseType.RealCash);
 		}
-
-		if (!restoring)
-		{
-			StatsTracking.logEvent("IAP Purchase", "productName", item.productName);
-			StatsTracking.CommitLogTransaction();
-		}
+		StatsTracking.logEvent("IAP Purchase", "productName", item.productName);
+		StatsTracking.CommitLogTransaction();
 
 		if (InAppPurchaseManager.instance != null && InAppPurchaseManager.instance.inAppPanel != null)
 		{

@@ -82,6 +82,7 @@ namespace UnityEngine
 			{
 				blank = (Object)Activator.CreateInstance(type, true);
 				blank.name = path.Substring(path.LastIndexOf('/') + 1);
+				Debug.Log("Resources: blank " + type.Name + " for " + path);
 				s_Placeholders[key] = blank;
 			}
 			return blank;
