@@ -88,3 +88,46 @@ public class StoreTests
 		Assert.Null(run.Pref("NoAdsPurcashed"));
 	}
 }
+
+/// Paid billing: only a test's own code may make the store stand-in pay, so this one builds the scene in its own process.
+public class StorePaidTests
+{
+	static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++) UnityEngine.Runtime.Frame();
+	}
+
+	static void Click(string path)
+	{
+		Assert.True(UICamera.Click(UnityEngine.GameObject.Find(path)), path);
+		Frames(15);
+	}
+
+	[Fact]
+	public void PaidPurchasesAreCreditedAndARestoreBringsBackNonConsumables()
+	{
+		UnityEngine.Purchasing.StandardPurchasingModule.TestPays = true;
+		new Options { Data = System.IO.Directory.CreateTempSubdirectory("snow-test-").FullName, Platform = "iOS-Free" }.Apply();
+		Scenes.Register();
+		UnityEngine.Runtime.LoadSceneNow(Scenes.First, false);
+		Frames(60);
+
+		Click("UI Root/MainMenu/OnInAppClicked");
+		Click("UI Root/InApp/MegaCoins/Buy");
+		Click("UI Root/InApp/Specials/BeginnerBundle/Buy");
+		Click("UI Root/InApp/NoAds/Buy");
+		// 500 to start, 10,000 from the pack and 10,000 with the bundle, which also gives the Yeti.
+		Assert.Equal(20500, KeychainPrefs.GetInt("Bucks"));
+		Assert.Equal(1, KeychainPrefs.GetInt("Yeti"));
+		Assert.Equal(1, KeychainPrefs.GetInt("NoAdsPurcashed"));
+		Assert.Null(UnityEngine.GameObject.Find("UI Root/InApp/NoAds"));
+
+		// After a reinstall the no-ads flag is gone; the options panel's restore brings it back, and no coin pack again.
+		KeychainPrefs.DeleteKey("NoAdsPurcashed");
+		Click("UI Root/InApp/OnBackClicked");
+		Click("UI Root/MainMenu/OnOptionsClicked");
+		Click("UI Root/Options/OnRestoreClicked");
+		Assert.Equal(1, KeychainPrefs.GetInt("NoAdsPurcashed"));
+		Assert.Equal(20500, KeychainPrefs.GetInt("Bucks"));
+	}
+}
