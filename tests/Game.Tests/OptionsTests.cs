@@ -50,16 +50,22 @@ public class OptionsTests
 	}
 
 	[Fact]
-	public void ServerMessagesGrantBucksAndSpinsOneAtEachLaunch()
+	public void ServerMessagesDoWhatTheirActionSaysOneAtEachLaunch()
 	{
-		var run = WithSdk("{\"flip\":{\"launch\":\"coins:100\",\"resume\":\"spins:3\",\"bad\":\"spins:x\"}}");
-		run.Play("wait 1\nshow\npause\nresume\nwait 0.2\npause\nresume\nwait 0.2\nquit\n", "--sdk", Sdk(run));
+		var run = WithSdk("{\"flip\":{\"launch\":\"coins:100\",\"a\":\"spins:3\",\"b\":\"spins:x\",\"c\":\"inapp:snowracer.noads\"," +
+			"\"d\":\"bundle:BeginnerBundle\",\"e\":\"store:board\"}}");
+		string again = "pause\nresume\nwait 0.5\n";
+		run.Play("wait 1\nshow\n" + again + again + again + again + again + "show\nquit\n", "--sdk", Sdk(run));
 
 		Assert.Contains("MainMenu/CoinCountLable: 600", run.Output);
 		Assert.Equal("3", run.Pref("Spins"));
-		// A value that is no number grants nothing, but the action still counts as done.
-		Assert.Contains("FLIP: showing message at bad with action spins:x", run.Output);
-		Assert.Equal(3, run.Output.Split("FLIP: message action succeeded").Length - 1);
+		// A value that is no number grants nothing, but the action still counts as done; purchases report their own outcome.
+		Assert.Contains("FLIP: showing message at b with action spins:x\nFLIP: message action succeeded\n", run.Output);
+		Assert.Contains("IABAndroid: purchase of snowracer.noads cancelled by the user\nFLIP: message action failed\n", run.Output);
+		Assert.Contains("IABAndroid: purchase of snowracer.beginnersale cancelled by the user\nFLIP: message action failed\n", run.Output);
+		Assert.Null(run.Pref("NoAdsPurcashed"));
+		Assert.Contains("UI Root/BoardStore/Grid/BasicBoard/Name: Basic Board", run.Output.Substring(run.Output.LastIndexOf("--- screen: ")));
+		Assert.DoesNotContain("Exception:", run.Output);
 	}
 
 	[Fact]
