@@ -10,12 +10,12 @@ public static class ScreenText
 	{
 		MenuManager menus = MenuManager.Instance;
 		Debug.Output("--- screen: menu " + (menus != null && menus.currentMenu != null ? menus.currentMenu.GetType().Name : "none"));
+		foreach (UIFixedSpriteScrollBar slider in Object.FindObjectsOfType<UIFixedSpriteScrollBar>()) Debug.Output(PathOf(slider.transform) + ": slider " + slider.scrollValue.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+		foreach (UICheckbox box in Object.FindObjectsOfType<UICheckbox>()) Debug.Output(PathOf(box.transform) + ": " + (box.isChecked ? "checked" : "unchecked"));
 		foreach (UILabel label in Object.FindObjectsOfType<UILabel>())
 		{
 			if (!string.IsNullOrEmpty(label.text)) Debug.Output(PathOf(label.transform) + ": " + label.text);
 		}
-		foreach (UIFixedSpriteScrollBar slider in Object.FindObjectsOfType<UIFixedSpriteScrollBar>()) Debug.Output(PathOf(slider.transform) + ": slider " + slider.scrollValue.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
-		foreach (UICheckbox box in Object.FindObjectsOfType<UICheckbox>()) Debug.Output(PathOf(box.transform) + ": " + (box.isChecked ? "checked" : "unchecked"));
 		var buttons = Object.FindObjectsOfType<UIButtonMessage>().Where(b => b.GetComponent<Collider>() != null && b.GetComponent<Collider>().enabled);
 		Debug.Output("buttons: " + string.Join(", ", buttons.Select(b => b.name).Distinct()));
 		Debug.Output("---");
