@@ -54,6 +54,7 @@ public sealed class Options
 		Directory.CreateDirectory(Application.persistentDataPath);
 		UnityEngine.Resources.Root = FindResources();
 		if (Seed.HasValue) UnityEngine.Random.InitState(Seed.Value);
+		if (Ntp != null) FetchTime.TIME_SERVER = Ntp;
 		if (Server != null)
 		{
 			BSBaseService.ServerUrl = Server.TrimEnd('/');

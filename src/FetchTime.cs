@@ -11,7 +11,7 @@ using System.Threading;
 public class FetchTime : MonoBehaviour
 {
     const float THREAD_DEATH_TIMEOUT = 60f;
-    const string TIME_SERVER = "pool.ntp.org";
+    public static string TIME_SERVER = "pool.ntp.org";
 
     static FetchTime instance;
     System.Nullable<System.TimeSpan> ntpError = null;
@@ -47,7 +47,7 @@ public class FetchTime : MonoBehaviour
         }
     }
 
-    public void GetNetworkTime(string ntpServer = TIME_SERVER)
+    public void GetNetworkTime(string ntpServer)
     {
         StartCoroutine(GetNetworkTimeInternal(ntpServer));
     }
@@ -222,9 +222,20 @@ public class FetchTimeThread
         }
 
         socket.Send(ntpData);
-        // Receive waits at most 1.5 s for the reply.
+        // Receive waits at most 1.5 s for the reply; a refused or unanswered request fails like the
+        // lookup above.
         socket.ReceiveTimeout = 1500;
-        socket.Receive(ntpData);
+        try
+        {
+            socket.Receive(ntpData);
+        }
+        catch (System.Net.Sockets.SocketException e2)
+        {
+            socket.Close();
+            UtilScript.LogError("FetchTimeThread.Run() stop SOCKET EXCEPTION:" + e2.Message);
+            result = System.DateTime.MinValue;
+            return;
+        }
 
         // Bytes 40–47 hold the transmit timestamp: 32-bit big-endian seconds since the start of
         // 1900, then a 32-bit fraction.

@@ -258,8 +258,7 @@ public class SpinnerConsumeables : MonoBehaviour
         string language = Application.systemLanguage.ToString();
 
         Dictionary<string, object> meta = data["meta"] as Dictionary<string, object>;
-        // The explicit double cast throws if the JSON number was parsed as an integer.
-        _trialProb = (double)meta["trialProb"];
+        _trialProb = Convert.ToDouble(meta["trialProb"]);
         _freeSpinRate = Convert.ToInt32(meta["freeSpinRate"]);
         _freeSpinAwarded = Convert.ToInt32(meta["freeSpinAwarded"]);
 

@@ -146,7 +146,8 @@ public class SpinnerManager : MonoBehaviour
 
     public void StartSpin()
 	{
-		// Only the first click per spin gets through. FinishSpinRoutine resets the counter.
+		// Only the first click per spin gets through. FinishSpinRoutine resets the counter, as does
+		// StartNoSpin when there are too few Bucks.
 		spinClickCounter++;
 		if(spinClickCounter != 1)
 		{
@@ -166,6 +167,7 @@ public class SpinnerManager : MonoBehaviour
 
 		if(InventoryManager.GetConsumableCount(spinCurrency) < SpinnerConsumeables.GetInstance.SpinPrice)
 		{
+			spinClickCounter = 0;
 			MenuManager.Instance.OpenInAppPanel();
 		}
 		else
@@ -611,6 +613,7 @@ public class SpinnerManager : MonoBehaviour
 			InventoryManager.instance.AddConsumableChangeDelegate(CalculateSpinnnerConsumeables);
 		}
         NGUITools.SetActive(this.gameObject, true); 
+		reelSet.LoadReels();
 		InitSpinProduct();
 		CalculateSpinnnerConsumeables();
 		ActivateSpinnerElements();

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Xunit;
+
+public class SpinnerTests
+{
+	const string Spin = "wait 1\nclick OnSpinnerClicked\nwait 1\nclick {0}\nwait 1\nshow\nwait 11\nshow\nclick winAcceptanceButton\nwait 1\nshow\nquit\n";
+
+	/// A player past the first run with these saved values, and the prizes file as the server tuned it (the shipped one, changed).
+	static HostRun Player(Action<JsonObject> tune, params (string key, object value)[] prefs)
+	{
+		var run = new HostRun();
+		var saved = new Dictionary<string, object> { ["pRfInitGoogle"] = new { t = "i", v = 1 } };
+		foreach (var (key, value) in prefs) saved[key] = value is int ? new { t = "i", v = value } : (object)new { t = "s", v = value };
+		File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"), JsonSerializer.Serialize(saved));
+		if (tune != null)
+		{
+			string dir = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "Resources/JSON/prizes.txt"))) dir = Path.GetDirectoryName(dir);
+			JsonObject prizes = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "Resources/JSON/prizes.txt"))).AsObject();
+			tune(prizes);
+			File.WriteAllText(Path.Combine(run.Data, "prizes.txt"), prizes.ToJsonString());
+		}
+		return run;
+	}
+
+	static void Set(JsonObject prizes, string prize, string field, JsonNode value) { prizes[prize][field] = value; }
+
+	static string Spins(HostRun run) { return run.Pref("Spins"); }
+
+	[Fact]
+	public void SpinUsesAHeldSpinAndGrantsThePrize()
+	{
+		HostRun run = Player(p => { Set(p, "Nothing", "available", false); Set(p, "FreeSpin", "available", false); }, ("Spins", 1))
+			.Play(string.Format(Spin, "StartSpin"));
+
+		// While the reels turn the held spin is gone and every button is off; then the win dialog offers the prize.
+		Assert.Contains("spinsLeftLabel: 0 SPINS LEFT\nbuttons: \n", run.Output);
+		Assert.Contains("winDialog/prizeDescription: 25 Bucks", run.Output);
+		Assert.Equal("0", Spins(run));
+		Assert.Equal("25", run.Pref("Bucks"));
+		Assert.Equal("1", run.Pref("SpinPrize.Bucks"));
+		Assert.Contains("buttons: Leave, StartNoSpin, ViewAvailablePrizes", run.Output.Substring(run.Output.LastIndexOf("--- screen")));
+		Assert.DoesNotContain("Exception:", run.Output);
+	}
+
+	[Fact]
+	public void DrawSkipsBigPrizesEarlyWeighsTheRestAndGivesFreeSpinsTheTrialPool()
+	{
+		Action<JsonObject> bigJackpot = p => { Set(p, "Nothing", "weight", 0); Set(p, "Bucks", "weight", 1); Set(p, "FreeSpin", "available", false); Set(p, "Jackpot", "weight", 1000); };
+
+		// Fewer than 25 spins so far: the jackpot (value level 2) is left out whatever its weight; a weight of 0 never wins.
+		HostRun early = Player(bigJackpot, ("Spins", 1)).Play(string.Format(Spin, "StartSpin"));
+		Assert.Contains("prizeDescription: 25 Bucks", early.Output);
+
+		// From the 25th spin on it is in, and its weight carries it.
+		HostRun later = Player(bigJackpot, ("Spins", 1), ("SpinPrize.Nothing", 25)).Play(string.Format(Spin, "StartSpin"));
+		Assert.Contains("prizeDescription: Jackpot: 350 Bucks", later.Output);
+		Assert.Equal("350", later.Pref("Bucks"));
+
+		// A free spin draws from the prizes that are no consumable when the server's trial odds say so (1: always).
+		HostRun trial = Player(p => { bigJackpot(p); Set(p, "Nothing", "weight", 1); p["meta"]["trialProb"] = 1; },
+			("Spins", 1), ("SpinnerManager.freeSpinCount", 1)).Play(string.Format(Spin, "StartSpin"));
+		Assert.Contains("prizeDescription: No prize this time", trial.Output);
+		Assert.Equal("0", trial.Pref("SpinnerManager.freeSpinCount"));
+
+		foreach (HostRun run in new[] { early, later, trial }) Assert.DoesNotContain("Exception:", run.Output);
+	}
+
+	[Fact]
+	public void BuyingASpinChargesItsPriceOrOpensTheInAppStore()
+	{
+		HostRun run = Player(p => { Set(p, "Bucks", "available", false); Set(p, "FreeSpin", "available", false); }, ("Bucks", 20), ("Spins", 0))
+			.Play(string.Format(Spin, "StartNoSpin").Replace("quit\n", "click StartNoSpin\nwait 1\nshow\nquit\n"));
+
+		// 15 Bucks paid, no held spin touched; with 5 left the same button opens the in-app store instead.
+		Assert.Contains("currencyCountLabel: 5\n", run.Output);
+		Assert.Contains("prizeDescription: No prize this time", run.Output);
+		Assert.Equal("5", run.Pref("Bucks"));
+		Assert.Equal("0", Spins(run));
+		Assert.Contains("--- screen: menu VanillaMenuHandler", run.Output.Substring(run.Output.LastIndexOf("--- screen")));
+		Assert.DoesNotContain("Exception:", run.Output);
+	}
+
+	[Fact]
+	public void FreeSpinsComeWithNetworkTimeByIntervalUpToTheCap()
+	{
+		// (hours since the last free spin, free spins held, spins then shown); none before means a first run.
+		var cases = new (int? hours, int held, string shown)[] { (null, 0, "1 SPIN LEFT"), (23, 0, "0 SPINS LEFT"), (121, 0, "3 SPINS LEFT"), (337, 1, "1 SPIN LEFT") };
+		HostRun[] runs = cases.Select(c =>
+		{
+			var prefs = new List<(string, object)> { ("Spins", c.held), ("SpinnerManager.freeSpinCount", c.held) };
+			if (c.hours.HasValue) prefs.Add(("SpinnerManager.lastRewarded", DateTime.UtcNow.AddHours(-c.hours.Value).ToString("u")));
+			return Player(null, prefs.ToArray()).Play("wait 10\nclick OnSpinnerClicked\nwait 2\nshow\nquit\n", "--speed", "20", "--ntp", "127.0.0.1");
+		}).ToArray();
+
+		for (int i = 0; i < cases.Length; i++)
+		{
+			Assert.Contains("spinsLeftLabel: " + cases[i].shown, runs[i].Output);
+			Assert.DoesNotContain("Exception:", runs[i].Output);
+		}
+		// An hour to go, and the reminders are booked for when the spins come due.
+		string left = runs[1].Output.Split('\n').First(l => l.Contains("Next Free Spin in ")).Split(" in ")[1];
+		Assert.InRange(TimeSpan.Parse(left), TimeSpan.FromMinutes(58), TimeSpan.FromHours(1));
+		Assert.Contains("Snow Surfers! - You've earned a Free Spin", runs[1].Output);
+		Assert.Contains("Snow Surfers! - You've earned five free spins", runs[1].Output);
+	}
+}
