@@ -10,12 +10,14 @@ public class SpinnerTests
 {
 	const string Spin = "wait 1\nclick OnSpinnerClicked\nwait 1\nclick {0}\nwait 1\nshow\nwait 11\nshow\nclick winAcceptanceButton\nwait 1\nshow\nquit\n";
 
-	/// A player past the first run with these saved values, and the prizes file as the server tuned it (the shipped one, changed).
+	/// A player past the first run, last given a free spin now, with these saved values (null: none), and the prizes
+	/// file as the server tuned it (the shipped one, changed).
 	static HostRun Player(Action<JsonObject> tune, params (string key, object value)[] prefs)
 	{
 		var run = new HostRun();
-		var saved = new Dictionary<string, object> { ["pRfInitGoogle"] = new { t = "i", v = 1 } };
-		foreach (var (key, value) in prefs) saved[key] = value is int ? new { t = "i", v = value } : (object)new { t = "s", v = value };
+		var saved = new Dictionary<string, object> { ["pRfInitGoogle"] = 1, ["SpinnerManager.lastRewarded"] = DateTime.UtcNow.ToString("u") };
+		foreach (var (key, value) in prefs) saved[key] = value;
+		saved = saved.Where(p => p.Value != null).ToDictionary(p => p.Key, p => p.Value is int ? new { t = "i", v = p.Value } : (object)new { t = "s", v = p.Value });
 		File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"), JsonSerializer.Serialize(saved));
 		if (tune != null)
 		{
@@ -32,19 +34,27 @@ public class SpinnerTests
 
 	static string Spins(HostRun run) { return run.Pref("Spins"); }
 
+	/// What each "show" printed, in order.
+	static string[] Screens(HostRun run) { return run.Output.Split("--- screen").Skip(1).ToArray(); }
+
 	[Fact]
-	public void SpinUsesAHeldSpinAndGrantsThePrize()
+	public void SpinUsesAHeldSpinAndGrantsThePrizeAlsoAfterLeavingAndComingBack()
 	{
-		HostRun run = Player(p => { Set(p, "Nothing", "available", false); Set(p, "FreeSpin", "available", false); }, ("Spins", 1))
-			.Play(string.Format(Spin, "StartSpin"));
+		string again = "click Leave\nwait 1\nclick OnSpinnerClicked\nwait 1\nclick StartSpin\nwait 12\nclick winAcceptanceButton\nwait 1\nquit\n";
+		HostRun run = Player(p => { Set(p, "Nothing", "available", false); Set(p, "FreeSpin", "available", false); }, ("Spins", 2))
+			.Play(string.Format(Spin, "StartSpin").Replace("quit\n", again));
 
 		// While the reels turn the held spin is gone and every button is off; then the win dialog offers the prize.
-		Assert.Contains("spinsLeftLabel: 0 SPINS LEFT\nbuttons: \n", run.Output);
-		Assert.Contains("winDialog/prizeDescription: 25 Bucks", run.Output);
+		string[] screens = Screens(run);
+		Assert.Contains("spinsLeftLabel: 1 SPIN LEFT", screens[0]);
+		Assert.Contains("buttons: \n", screens[0]);
+		Assert.Contains("winDialog/prizeDescription: 25 Bucks", screens[1]);
+		Assert.Contains("currencyCountLabel: 25\n", screens[2]);
+		Assert.Contains("buttons: Leave, StartSpin, ViewAvailablePrizes", screens[2]);
+		// The panel opened again spins the same way.
 		Assert.Equal("0", Spins(run));
-		Assert.Equal("25", run.Pref("Bucks"));
-		Assert.Equal("1", run.Pref("SpinPrize.Bucks"));
-		Assert.Contains("buttons: Leave, StartNoSpin, ViewAvailablePrizes", run.Output.Substring(run.Output.LastIndexOf("--- screen")));
+		Assert.Equal("50", run.Pref("Bucks"));
+		Assert.Equal("2", run.Pref("SpinPrize.Bucks"));
 		Assert.DoesNotContain("Exception:", run.Output);
 	}
 
@@ -78,11 +88,11 @@ public class SpinnerTests
 			.Play(string.Format(Spin, "StartNoSpin").Replace("quit\n", "click StartNoSpin\nwait 1\nshow\nquit\n"));
 
 		// 15 Bucks paid, no held spin touched; with 5 left the same button opens the in-app store instead.
-		Assert.Contains("currencyCountLabel: 5\n", run.Output);
+		Assert.Contains("currencyCountLabel: 5\n", Screens(run)[0]);
 		Assert.Contains("prizeDescription: No prize this time", run.Output);
 		Assert.Equal("5", run.Pref("Bucks"));
 		Assert.Equal("0", Spins(run));
-		Assert.Contains("--- screen: menu VanillaMenuHandler", run.Output.Substring(run.Output.LastIndexOf("--- screen")));
+		Assert.StartsWith(": menu VanillaMenuHandler", Screens(run)[3]);
 		Assert.DoesNotContain("Exception:", run.Output);
 	}
 
@@ -93,9 +103,8 @@ public class SpinnerTests
 		var cases = new (int? hours, int held, string shown)[] { (null, 0, "1 SPIN LEFT"), (23, 0, "0 SPINS LEFT"), (121, 0, "3 SPINS LEFT"), (337, 1, "1 SPIN LEFT") };
 		HostRun[] runs = cases.Select(c =>
 		{
-			var prefs = new List<(string, object)> { ("Spins", c.held), ("SpinnerManager.freeSpinCount", c.held) };
-			if (c.hours.HasValue) prefs.Add(("SpinnerManager.lastRewarded", DateTime.UtcNow.AddHours(-c.hours.Value).ToString("u")));
-			return Player(null, prefs.ToArray()).Play("wait 10\nclick OnSpinnerClicked\nwait 2\nshow\nquit\n", "--speed", "20", "--ntp", "127.0.0.1");
+			string last = c.hours.HasValue ? DateTime.UtcNow.AddHours(-c.hours.Value).ToString("u") : null;
+			return Player(null, ("Spins", c.held), ("SpinnerManager.freeSpinCount", c.held), ("SpinnerManager.lastRewarded", last)).Play("wait 10\nclick OnSpinnerClicked\nwait 2\nshow\nquit\n", "--speed", "20", "--ntp", "127.0.0.1");
 		}).ToArray();
 
 		for (int i = 0; i < cases.Length; i++)
