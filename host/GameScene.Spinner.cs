@@ -16,6 +16,9 @@ public static partial class GameScene
 		spinner.noSpinButton = SpinnerButton(panel.transform, "StartNoSpin");
 		spinner.buySpinButtonLabel = Child<UILabel>(spinner.noSpinButton, "buySpinButtonLabel");
 		spinner.prizeListingButton = SpinnerButton(panel.transform, "ViewAvailablePrizes");
+		// Shown while there is no network time, so no free spins.
+		spinner.spinDisclaimerLabel = Child<UILabel>(spinner, "spinDisclaimerLabel");
+		spinner.spinDisclaimerLabel.text = "Free spins need network time";
 
 		// The win dialog: the prize's text and the accept button, which PresentPrize points at the prize.
 		spinner.winDialog = Obj("winDialog", panel.transform, false);

@@ -104,7 +104,7 @@ public class SpinnerTests
 		HostRun[] runs = cases.Select(c =>
 		{
 			string last = c.hours.HasValue ? DateTime.UtcNow.AddHours(-c.hours.Value).ToString("u") : null;
-			return Player(null, ("Spins", c.held), ("SpinnerManager.freeSpinCount", c.held), ("SpinnerManager.lastRewarded", last)).Play("wait 10\nclick OnSpinnerClicked\nwait 2\nshow\nquit\n", "--speed", "20", "--ntp", "127.0.0.1");
+			return Player(null, ("Spins", c.held), ("SpinnerManager.freeSpinCount", c.held), ("SpinnerManager.lastRewarded", last)).Play("wait 20\nclick OnSpinnerClicked\nwait 2\nshow\nquit\n", "--speed", "10", "--ntp", "127.0.0.1");
 		}).ToArray();
 
 		for (int i = 0; i < cases.Length; i++)
