@@ -59,6 +59,7 @@ public sealed class Options
 		UnityEngine.Resources.Root = FindResources();
 		if (Sdk != null) GameScene.LoadSdkData(Sdk);
 		if (Seed.HasValue) UnityEngine.Random.InitState(Seed.Value);
+		if (Ntp != null) FetchTime.TIME_SERVER = Ntp;
 		if (Server != null)
 		{
 			BSBaseService.ServerUrl = Server.TrimEnd('/');
