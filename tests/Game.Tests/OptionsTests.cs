@@ -38,6 +38,24 @@ public class OptionsTests
 	}
 
 	[Fact]
+	public void NotificationSwitchStopsTheSpinRemindersAndBringsThemBackAtTheNextPause()
+	{
+		var run = new HostRun();
+		File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"), "{\"pRfInitGoogle\":{\"t\":\"i\",\"v\":1},\"SpinnerManager.lastRewarded\":" +
+			"{\"t\":\"s\",\"v\":\"" + System.DateTime.UtcNow.AddHours(-1).ToString("u") + "\"}}");
+		const string toggle = "click OnOptionsClicked\nwait 0.2\nclick notificationCheckBox\nclick OnCloseClicked\nwait 0.2\n";
+		run.Play("wait 20\nclick OnSpinnerClicked\nwait 1\nclick Leave\nwait 1\n" + toggle + "pause\nresume\nwait 1\nshow\n" + toggle + "pause\nquit\n",
+			"--speed", "10", "--ntp", "127.0.0.1");
+
+		string[] parts = run.Output.Split("--- screen: ");
+		// Reminders booked while the spinner opened; switched off, a pause only clears them; switched on, the next pause books them again.
+		Assert.Contains("scheduled for", parts[0].Substring(0, parts[0].IndexOf("Notifications 1 purged: 3")));
+		Assert.DoesNotContain("scheduled for", parts[0].Substring(parts[0].IndexOf("Notifications 1 purged: 3")));
+		Assert.Contains("Snow Surfers! - You've earned a Free Spin", parts[1]);
+		Assert.Equal("1", run.Pref("LocalNotify"));
+	}
+
+	[Fact]
 	public void OfferwallCurrencyEarnedOutsideTheAppIsCreditedAsBucksOnReturn()
 	{
 		var run = WithSdk("{\"offerwall\":40}");
