@@ -122,22 +122,17 @@ public static partial class GameScene
 		menus.passwordMenu.view = Panel<GuiMenuPassword>("Password");
 
 		// Before a run and after it.
-		menus.powerUpsMenu = Handler<PowerUpsMenuHandler>("PowerUpsMenuHandler");
-		GUIMenuPowerUps powerUps = Panel<GUIMenuPowerUps>("PowerUps");
+		// Awake at load (GUIMenuPowerUps.Instance is read before its first show); its handler beside it hides it.
+		GUIMenuPowerUps powerUps = Panel<GUIMenuPowerUps>("PowerUps", true);
 		powerUps.gameObject.AddComponent<GuiMenuPowerUpCloudNames>();
 		Made.Add(powerUps.GetComponent<GuiMenuPowerUpCloudNames>());
+		menus.powerUpsMenu = Also<PowerUpsMenuHandler>(powerUps);
 		menus.powerUpsMenu.view = powerUps;
 		Singletons[typeof(GameHud)].GetComponent<GameHud>().powerUpsMenu = powerUps;
 		menus.soloPreGameMenu = Handler<SoloPreGameMenuHandler>("SoloPreGameMenuHandler");
 		menus.soloPreGameMenu.view = Panel<GuiMenuSoloPreGame>("SoloPreGame");
 		menus.soloGameOverMenu = Handler<SoloGameOverMenuHandler>("SoloGameOverMenuHandler");
 		menus.soloGameOverMenu.view = Panel<GuiMenuSoloGameOver>("SoloGameOver");
-
-		PauseMenuPanel pause = Panel<PauseMenuPanel>("PauseMenu");
-		PauseMenuPanel tutorial = Panel<PauseMenuPanel>("TutorialPause");
-		PauseHandler pauseHandler = (PauseHandler)Singletons[typeof(PauseHandler)];
-		pauseHandler.pauseMenuView = pause;
-		pauseHandler.tutorialMenuView = tutorial;
 
 		// The store panels and the spinner.
 		main.storePanel = Panel<ProductPanel>("Store");

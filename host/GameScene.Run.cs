@@ -24,6 +24,7 @@ public static partial class GameScene
 		Also<WeightingProfiler>(generator);
 		Tombstone tombstone = Part<Tombstone>("Tombstone", world);
 		tombstone.marker = Obj("marker", tombstone.transform, false);
+		tombstone.nameLabel = Add<UILabel>("name", tombstone.marker.transform);
 		generator.tombstone = tombstone;
 
 		// The six start tiles the track begins with, 10 apart.
@@ -83,6 +84,9 @@ public static partial class GameScene
 		intro.mainCamPos = Obj("MainCamPos").transform;
 		intro.snowMusicRoot = "Sounds/Music/";
 		intro.snowMusicPaths = new[] { "SnowRun1" };
+		// The solo cut-scene: its waits are fractions of the clip's length.
+		intro.introYeti = Anim("IntroYeti", null, "yetiIntro", 4f);
+		intro.introYeti.gameObject.SetActive(false);
 		Single<PauseHandler>("PauseHandler");
 	}
 
@@ -94,15 +98,46 @@ public static partial class GameScene
 		hud.guiHud = guiHud;
 		hud.hudScreen = guiHud.gameObject;
 		Buttons(guiHud);
+		// The speedometer: a needle pose sampled from one clip, and a glow played when the avalanche HUD comes on.
+		guiHud.animNeedle = Anim("animNeedle", guiHud.transform, "NeedleRange", 1f);
+		Anim("NeedleGlow", guiHud.animNeedle.transform, "glow", 0.5f);
 		guiHud.timeLabelSolo = Add<UILabel>("timeLabelSolo", guiHud.transform);
 		guiHud.timeLabelSolo.gameObject.AddComponent<UIWidgetHelper>();
 		guiHud.avalancheWarning = Add<UIWidgetHelper>("avalancheWarning", guiHud.transform);
 		guiHud.avalancheWarning.gameObject.AddComponent<UISprite>();
+		guiHud.distMeterAvalanche = Add<UIWidgetHelper>("distMeterAvalanche", guiHud.transform).transform;
 		hud.activePowerupButtons = PowerupButtons(guiHud.transform, "ActivePowerup", 3);
 		hud.passivePowerupButtons = PowerupButtons(guiHud.transform, "PassivePowerup", 3);
 		hud.mysteryBoxHUD = PowerupButtons(guiHud.transform, "MysteryBox", 1)[0];
-		Single<GameOverScript>("GameOverScript", hud.transform);
+		PauseHandler pauseHandler = (PauseHandler)Singletons[typeof(PauseHandler)];
+		pauseHandler.pauseMenuView = PauseView(hud, "PauseMenu", guiHud, "OnResumeClicked", "OnQuitClicked", "OnOptionsClicked");
+		pauseHandler.tutorialMenuView = PauseView(hud, "TutorialPause", guiHud, "OnResumeClicked");
+		GameOverScript gameOver = Single<GameOverScript>("GameOverScript", hud.transform);
+		// Rings up the bolts of a run into coins.
+		gameOver.ringer = Part<ConsumableRinger>("Ringer", gameOver.transform);
+		gameOver.ringer.labelToUpdate = Child<UILabel>(gameOver.ringer, "coins");
 		Single<LoadingScene>("LoadingScene");
+	}
+
+	/// A pause view: its menu group of buttons (hidden until shown), the HUD's pause button and a countdown label.
+	static PauseMenuPanel PauseView(GameHud hud, string name, GuiHudHandler guiHud, params string[] buttons)
+	{
+		PauseMenuPanel view = Part<PauseMenuPanel>(name, hud.transform);
+		view.pauseMenu = Obj("Menu", view.transform, false);
+		foreach (string b in buttons) Button(view.pauseMenu.transform, b, view.gameObject, b);
+		view.quitButton = view.pauseMenu.transform.Find("OnQuitClicked")?.gameObject;
+		view.pauseButton = guiHud.transform.Find("OnPauseClicked").gameObject;
+		view.countdownLabel = Child<UILabel>(view, "countdown");
+		return view;
+	}
+
+	/// An Animation whose first clip is its default one.
+	static Animation Anim(string name, Transform parent, string clip, float length)
+	{
+		Animation anim = Add<Animation>(name, parent);
+		anim.clip = new AnimationClip { name = clip, length = length };
+		anim.clips.Add(anim.clip);
+		return anim;
 	}
 
 	/// The HUD power-up slots: an icon with its frame, a count and a button message GameHud points at itself.

@@ -1039,8 +1039,8 @@ public class GameHud : MonoBehaviour
 
         Time.timeScale = 1.5f;
 
-        lastRunShown = false;
-        bestRunShown = false;
+        player.lastRunShown = false;
+        player.bestRunShown = false;
 
         HidePanel(Panels.MenuPanel);
         inMainMenu = false;
@@ -1153,17 +1153,15 @@ public class GameHud : MonoBehaviour
 		{
 			yield return new WaitForSeconds(LOSE_HEALTH_TIMER);
 
-			// Health drain per tick falls as speed rises: at runSpeed 0 it is 1, and it reaches 0
-			// once runSpeed equals the cap minus the start speed. Faster than that would give a
-			// negative drain, which is clamped below so health never grows here. If the cap equals
-			// the start speed this divides by zero.
-			float val = 1.0f - ((player.runSpeed) / (RUN_SPEED_CAP - START_SPEED));
+			// Health drain per tick falls as speed rises: at the start speed it is 1, and it reaches 0
+			// at the speed cap, so health never grows here. If the cap equals the start speed this
+			// divides by zero.
+			float val = 1.0f - ((player.runSpeed - START_SPEED) / (RUN_SPEED_CAP - START_SPEED));
 			if (val<0){
 				val = 0;
 			}
-			// Only lowers health; it never clamps to 0 or triggers death. Death starts in
-			// SoloAddHealth when a later call leaves health at or below 0.
-			soloHealthLeft -= val;
+			// Only lowers health; at 0 SoloAddHealth starts the avalanche death.
+			SoloAddHealth(-val);
 		}
 	}
 

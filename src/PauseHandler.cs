@@ -110,14 +110,6 @@ public class PauseHandler : MonoBehaviour
             // a death animation it skips the pause.
             if (Time.timeScale != 0 && pauseMenuView.CanPause() && !openingAnimation.inIntro)
                 Pause();
-            if (player)
-                player.PauseLoopingSounds();
-
-        }
-        else
-        {
-            if (player)
-                player.PauseLoopingSounds();
         }
     }
     public void StopTime(bool keepGui = false)

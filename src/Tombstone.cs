@@ -36,7 +36,7 @@ public class Tombstone : MonoBehaviour
 			marker.SetActive(true);
 			active = true;
 		}
-		else if (active && (player.dead || player.transform.position.z > transform.position.z + 10f))
+		else if (active && (!tileGenerator.startGame || player.transform.position.z > transform.position.z + 10f))
 		{
 			marker.SetActive(false);
 			active = false;

@@ -40,7 +40,8 @@ namespace UnityEngine
 		public static implicit operator bool(AnimationState s) { return s != null; }
 	}
 
-	public class Animation : Behaviour, IEnumerable
+	// A MonoBehaviour here only so the player loop ticks its Update.
+	public class Animation : MonoBehaviour, IEnumerable
 	{
 		public AnimationClip clip;
 		public List<AnimationClip> clips = new List<AnimationClip>();
