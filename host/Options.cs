@@ -50,10 +50,13 @@ public sealed class Options
 	public void Apply()
 	{
 		GamePlatform.app_platform = Platform;
+		// The iOS builds run on an iPhone, the others on Android.
+		Application.platform = Platform.StartsWith("iOS") ? RuntimePlatform.IPhonePlayer : RuntimePlatform.Android;
 		Application.persistentDataPath = Path.GetFullPath(Data ?? Path.Combine(Path.GetTempPath(), "snow-surfers-data"));
 		Directory.CreateDirectory(Application.persistentDataPath);
 		UnityEngine.Resources.Root = FindResources();
 		if (Seed.HasValue) UnityEngine.Random.InitState(Seed.Value);
+		if (Ntp != null) FetchTime.TIME_SERVER = Ntp;
 		if (Server != null)
 		{
 			BSBaseService.ServerUrl = Server.TrimEnd('/');
