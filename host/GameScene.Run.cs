@@ -119,6 +119,30 @@ public static partial class GameScene
 		Single<LoadingScene>("LoadingScene");
 	}
 
+	/// The run's part of the menu panels: the power-ups screen's icons and extra-slot control.
+	static void BuildRunMenus()
+	{
+		var powerUps = (GUIMenuPowerUps)((MenuManager)Singletons[typeof(MenuManager)]).powerUpsMenu.view;
+		// Its buy-slot button stands for the extra-slot control (GUIMenuPowerUps.Awake reads its UIWidgetHelper).
+		Transform buySlot = powerUps.transform.Find("OnBuySlotClicked");
+		powerUps.buySlotButton = buySlot.GetComponent<UIButton>();
+		buySlot.gameObject.AddComponent<UIWidgetHelper>();
+		powerUps.earnSlotAchievement = Part<Achievement>("earnSlotAchievement", powerUps.transform);
+		powerUps.boltButton = Icon(powerUps, "OnBoltClicked");
+		powerUps.jumpStartButton = Icon(powerUps, "OnMegaBoostClicked");
+		powerUps.powerUp1Icon = Icon(powerUps, "OnPowerUp1Clicked");
+		powerUps.powerUp2Icon = Icon(powerUps, "OnPowerUp2Clicked");
+		powerUps.powerUp3Icon = Icon(powerUps, "OnPowerUp3Clicked");
+	}
+
+	/// The icon (with its frame) on a panel's button.
+	static GUIIconHelper Icon(Component panel, string button)
+	{
+		GUIIconHelper icon = panel.transform.Find(button).gameObject.AddComponent<GUIIconHelper>();
+		Made.Add(icon);
+		return icon;
+	}
+
 	/// A pause view: its menu group of buttons (hidden until shown), the HUD's pause button and a countdown label.
 	static PauseMenuPanel PauseView(GameHud hud, string name, GuiHudHandler guiHud, params string[] buttons)
 	{

@@ -45,6 +45,7 @@ public static partial class GameScene
 		BuildPlayer();
 		BuildHud();
 		BuildMenus();
+		BuildRunMenus();
 		BuildStore();
 		BuildSpinner();
 		BuildAccount();

@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Solo briefing before an avalanche run; Next runs the action MenuManager was given.
+/// Solo briefing before an avalanche run; Next opens the power-ups screen (coins shown, as
+/// GUIMenuPowerUps prices solo picks), whose Play runs the action MenuManager was given.
 /// </summary>
 public class SoloPreGameMenuHandler : MonoBehaviour, IMenuHandler {
 	public SoloPreGameMenuView view;
@@ -43,7 +44,7 @@ public class SoloPreGameMenuHandler : MonoBehaviour, IMenuHandler {
 	}
 
 	public void NextPressed() {
-		nextAction();
+		MenuManager.Instance.OpenPowerUpsMenu(true, nextAction);
 	}
 
 	public void BackPressed() {

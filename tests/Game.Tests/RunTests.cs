@@ -5,8 +5,8 @@ using Xunit;
 
 public class RunTests
 {
-	// Main menu -> solo briefing -> run; the first run stops at once for the tutorial pause.
-	const string StartSolo = "wait 2\nclick OnSoloClicked\nwait 1\nclick OnNextClicked\nwait 12\nclick OnResumeClicked\nwait 4\n";
+	// Main menu -> solo briefing -> power-ups (none picked) -> run; the first run stops at once for the tutorial pause.
+	const string StartSolo = "wait 2\nclick OnSoloClicked\nwait 1\nclick OnNextClicked\nwait 1\nclick OnPlayClicked\nwait 12\nclick OnResumeClicked\nwait 4\n";
 
 	static string Label(string output, string name)
 	{
