@@ -3717,10 +3717,11 @@ public class PlayerController : MonoBehaviour
 
 	/// <summary>
 	/// Logs distance in 1000 m buckets (first bucket 1-500 and 500-1000, then "15000+"), then ends
-	/// the run with the avalanche clip.
+	/// the run with the avalanche clip. The run's time ends here, as at a finish line.
 	/// </summary>
 	public void SoloDeath()
 	{
+		raceTime = (Time.time - startTime) / 1.5f;
 		if (Distance < 500f)
 		{
 			StatsTracking.logEvent("singlePlayerDistance", "Distance", "1-500");
