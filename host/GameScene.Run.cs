@@ -113,9 +113,9 @@ public static partial class GameScene
 		pauseHandler.pauseMenuView = PauseView(hud, "PauseMenu", guiHud, "OnResumeClicked", "OnQuitClicked", "OnOptionsClicked");
 		pauseHandler.tutorialMenuView = PauseView(hud, "TutorialPause", guiHud, "OnResumeClicked");
 		GameOverScript gameOver = Single<GameOverScript>("GameOverScript", hud.transform);
-		// Rings up the bolts of a run into coins.
+		// Rings up the bolts of a run into coins; its counter belongs to the old game-over panel, which is not shown.
 		gameOver.ringer = Part<ConsumableRinger>("Ringer", gameOver.transform);
-		gameOver.ringer.labelToUpdate = Child<UILabel>(gameOver.ringer, "coins");
+		gameOver.ringer.labelToUpdate = Add<UILabel>("coins", gameOver.ringer.transform, false);
 		Single<LoadingScene>("LoadingScene");
 	}
 
