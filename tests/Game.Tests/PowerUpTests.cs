@@ -8,11 +8,6 @@ public class PowerUpTests
 	// Main menu -> solo briefing -> the power-ups screen (500 bucks at the first start; picks cost 20, 40, 40).
 	const string OpenPowerUps = "wait 2\nclick OnSoloClicked\nwait 1\nclick OnNextClicked\nwait 1\n";
 
-	static string Label(string output, string name)
-	{
-		return Regex.Matches(output, "/" + name + ": (.*)").Last().Groups[1].Value.Trim();
-	}
-
 	static string Menu(string output)
 	{
 		return Regex.Matches(output, "--- screen: menu (.*)").Last().Groups[1].Value;
@@ -31,7 +26,7 @@ public class PowerUpTests
 		Assert.Contains("PassivePowerup0/badge/count: 1", screens[2]);
 		// The speed boost is used up: its count goes and the rider speeds past the start speed (33.56 MPH).
 		Assert.DoesNotContain("ActivePowerup0/badge/count", screens[3]);
-		Assert.True(float.Parse(Label(screens[3], "speedlabel")) > 40f, screens[3]);
+		Assert.True(float.Parse(RunTests.Label(screens[3], "speedlabel")) > 40f, screens[3]);
 		Assert.Contains("PassivePowerup0/badge/count: 1", screens[3]);
 		Assert.Contains("MainMenu/CoinCountLable: 440", screens[4]);
 		Assert.Equal("440", run.Pref("Bucks"));
@@ -42,7 +37,7 @@ public class PowerUpTests
 	{
 		// Two slots: a third pick opens the in-app store instead.
 		HostRun run = new HostRun().Play(OpenPowerUps + "click OnShieldClicked\nclick OnBoostClicked\nshow\nclick OnBoltMagnetClicked\nwait 1\nshow\nquit\n");
-		Assert.Equal("440", Label(run.Output, "coinsLabel"));
+		Assert.Equal("440", RunTests.Label(run.Output, "coinsLabel"));
 		Assert.Equal("VanillaMenuHandler", Menu(run.Output));
 		Assert.Contains("InApp/ExtraSlot/Name", run.Output);
 

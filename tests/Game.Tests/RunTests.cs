@@ -8,7 +8,8 @@ public class RunTests
 	// Main menu -> solo briefing -> power-ups (none picked) -> run; the first run stops at once for the tutorial pause.
 	const string StartSolo = "wait 2\nclick OnSoloClicked\nwait 1\nclick OnNextClicked\nwait 1\nclick OnPlayClicked\nwait 12\nclick OnResumeClicked\nwait 4\n";
 
-	static string Label(string output, string name)
+	/// The text of the last shown label of that name.
+	internal static string Label(string output, string name)
 	{
 		return Regex.Matches(output, "/" + name + ": (.*)").Last().Groups[1].Value.Trim();
 	}
