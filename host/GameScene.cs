@@ -89,8 +89,8 @@ public static partial class GameScene
 		Single<LocalNotificationsManager>("LocalNotificationsManager", services);
 		Single<BSUserManager>("BSUserManager", services);
 		Single<RenmeNixManager>("RenmeNixManager", services);
-		SocialManager social = Single<SocialManager>("SocialManager", services);
-		social.scoreManager = Also<FBScoreManager>(social);
+		// It adds its FBScoreManager itself.
+		Single<SocialManager>("SocialManager", services);
 		Single<StatsTracking>("StatsTracking", services);
 		Single<InventoryManager>("InventoryManager", services);
 		Single<VersusStoreManager>("StoreManager", services);

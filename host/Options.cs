@@ -8,6 +8,7 @@ public sealed class Options
 	public string Data;
 	public string Server;
 	public string Ntp;
+	public string Facebook;
 	public string Platform = "Google";
 	public string Script;
 	public int? Seed;
@@ -24,12 +25,13 @@ public sealed class Options
 				case "--data": o.Data = value; i++; break;
 				case "--server": o.Server = value; i++; break;
 				case "--ntp": o.Ntp = value; i++; break;
+				case "--facebook": o.Facebook = value; i++; break;
 				case "--platform": o.Platform = value; i++; break;
 				case "--script": o.Script = value; i++; break;
 				case "--seed": o.Seed = int.Parse(value); i++; break;
 				case "--speed": o.Speed = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
 				default:
-					Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--ntp HOST] [--platform Google] [--seed N] [--speed K] [--script FILE]");
+					Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--ntp HOST] [--facebook FILE] [--platform Google] [--seed N] [--speed K] [--script FILE]");
 					return null;
 			}
 		}
@@ -55,6 +57,7 @@ public sealed class Options
 		Application.persistentDataPath = Path.GetFullPath(Data ?? Path.Combine(Path.GetTempPath(), "snow-surfers-data"));
 		Directory.CreateDirectory(Application.persistentDataPath);
 		UnityEngine.Resources.Root = FindResources();
+		if (Facebook != null) global::Facebook.Unity.FB.DataFile = Path.GetFullPath(Facebook);
 		if (Seed.HasValue) UnityEngine.Random.InitState(Seed.Value);
 		if (Server != null)
 		{

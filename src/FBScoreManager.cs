@@ -1,4 +1,5 @@
 using UnityEngine;
+using Facebook.Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -86,7 +87,39 @@ public class FBScoreManager : MonoBehaviour
 			return;
 		}
 
-		Dictionary<string, object> queries = new Dictionary<string, object>() {{"q", FriendsScoresFQL}};
+		// The player (the "user" query), then the scores of the player and the friends with the app.
+		FB.API("me?fields=id,name", HttpMethod.GET, delegate(IGraphResult me) {
+			if (me.Error != null || !me.ResultDictionary.ContainsKey("id")) {
+				Debug.LogError("FBScoreManager - player request failed: " + me.Error);
+				return;
+			}
+			FBPlayer player = new FBPlayer();
+			player.facebookId = (string)me.ResultDictionary["id"];
+			player.name = me.ResultDictionary.ContainsKey("name") ? (string)me.ResultDictionary["name"] : null;
+			FB.API("/app/scores", HttpMethod.GET, delegate(IGraphResult scores) {
+				FBScoresParser parser = new FBScoresParser();
+				if (scores.Error != null || !parser.ParseScoresResponse(scores.ResultDictionary)) {
+					Debug.LogError("FBScoreManager - scores request failed: " + scores.Error);
+					return;
+				}
+				// A player who never posted has no entry: a best of 0.
+				long best = 0;
+				List<FBScore> friends = new List<FBScore>();
+				foreach (FBScore entry in parser.scoreList) {
+					if (entry.player.facebookId == player.facebookId) {
+						best = entry.score.Value;
+					} else {
+						friends.Add(entry);
+					}
+				}
+				currentPlayer = player;
+				friendsScores = friends;
+				currentScore = best;
+				if (scoreToReport != null && scoreToReport.Value > best) {
+					DoReportScore(scoreToReport.Value);
+				}
+			});
+		});
 	}
 	
 	
@@ -131,7 +164,14 @@ public class FBScoreManager : MonoBehaviour
 	
 	private void DoReportScore(long score)
 	{
-		Dictionary<string, object> queries = new Dictionary<string, object>() {{"score", score.ToString()}};
+		Dictionary<string, string> queries = new Dictionary<string, string>() {{"score", score.ToString()}};
+		FB.API("/me/scores", HttpMethod.POST, delegate(IGraphResult result) {
+			if (result.Error != null) {
+				Debug.LogError("FBScoreManager - posting score failed: " + result.Error);
+				return;
+			}
+			currentScore = score;
+		}, queries);
 	}
 
 	public List<FBScore> BuildPresentableScoreList(){

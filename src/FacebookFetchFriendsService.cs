@@ -91,7 +91,7 @@ public class FacebookFetchFriendsService : MonoBehaviour {
 			}
 		);
 		Debug.Log("FacebookFetchFriendsService - FetchFriends - call api to get my details");
-		FB.API("me", HttpMethod.GET, delegate(IGraphResult r) {
+		FB.API("me?fields=id,name,email,picture.width(100)", HttpMethod.GET, delegate(IGraphResult r) {
 				Debug.Log("FacebookFetchFriendsService - FetchFriends - me request came back: " + r.RawResult);
 				if (r.Error == null) {
 					this.meObject = r.ResultDictionary;

@@ -3,11 +3,11 @@ using Facebook.Unity;
 using UnityEngine;
 
 /// <summary>
-/// Facebook friends' best distances (the app's Graph scores): loaded when the player signs in to
-/// Facebook and when the board opens, shown on the leaderboard screen, and used during a run to
-/// name the friend whose distance was just passed.
+/// Facebook friends' best distances (the app's Graph scores, as FBScoreManager last loaded them):
+/// shown on the leaderboard screen, and used during a run to name the friend whose distance was
+/// just passed.
 /// </summary>
-public class LeaderboardManager : MonoBehaviour, ISocialManagerObserver
+public class LeaderboardManager : MonoBehaviour
 {
 	private static LeaderboardManager s_Instance;
 	public static LeaderboardManager GetInstance
@@ -20,8 +20,6 @@ public class LeaderboardManager : MonoBehaviour, ISocialManagerObserver
 	// A row carrying FBLeaderboardListItem and a UILabel.
 	public GameObject listItemPrefab;
 
-	// Lowest score first, as FBScoresParser sorts them; includes the player's own entry.
-	private List<FBScore> scores = new List<FBScore>();
 	private List<GameObject> listItems = new List<GameObject>();
 	private float lastCheckedDistance;
 
@@ -30,58 +28,13 @@ public class LeaderboardManager : MonoBehaviour, ISocialManagerObserver
 		s_Instance = this;
 	}
 
-	void Start()
+	/// <summary>
+	/// Highest first, the player's own entry among them; empty until the scores are loaded.
+	/// </summary>
+	private List<FBScore> Scores()
 	{
-		if (SocialManager.instance != null)
-		{
-			SocialManager.instance.AddObserver(this);
-			if (SocialManager.instance.IsConnectedToFB())
-			{
-				LoadScores();
-			}
-		}
-	}
-
-	void OnDestroy()
-	{
-		if (SocialManager.instance != null)
-		{
-			SocialManager.instance.RemoveObserver(this);
-		}
-	}
-
-	public void LoggedIntoFacebook()
-	{
-		LoadScores();
-	}
-
-	public void LoggedOutOfFacebook()
-	{
-		scores.Clear();
-	}
-
-	private void LoadScores()
-	{
-		FB.API("/app/scores", HttpMethod.GET, OnScoresLoaded);
-	}
-
-	private void OnScoresLoaded(IGraphResult result)
-	{
-		if (!string.IsNullOrEmpty(result.Error))
-		{
-			UtilScript.LogError("LeaderboardManager: loading scores failed: " + result.Error);
-			return;
-		}
-		FBScoresParser parser = new FBScoresParser();
-		if (!parser.ParseScoresResponse(result.ResultDictionary))
-		{
-			return;
-		}
-		scores = parser.scoreList;
-		if (leaderboardPanel.activeSelf)
-		{
-			ShowList();
-		}
+		List<FBScore> scores = SocialManager.instance != null ? SocialManager.instance.scoreManager.BuildPresentableScoreList() : null;
+		return scores ?? new List<FBScore>();
 	}
 
 	/// <summary>
@@ -96,11 +49,12 @@ public class LeaderboardManager : MonoBehaviour, ISocialManagerObserver
 		}
 		string myId = AccessToken.CurrentAccessToken != null ? AccessToken.CurrentAccessToken.UserId : null;
 		string passed = null;
-		foreach (FBScore score in scores)
+		foreach (FBScore score in Scores())
 		{
 			if (score.player.facebookId != myId && score.score.Value > lastCheckedDistance && score.score.Value <= distance)
 			{
 				passed = score.player.name;
+				break;
 			}
 		}
 		lastCheckedDistance = distance;
@@ -111,10 +65,6 @@ public class LeaderboardManager : MonoBehaviour, ISocialManagerObserver
 	{
 		NGUITools.SetActive(leaderboardPanel, true);
 		ShowList();
-		if (SocialManager.instance != null && SocialManager.instance.IsConnectedToFB())
-		{
-			LoadScores();
-		}
 	}
 
 	public void Deactivate()
@@ -126,10 +76,11 @@ public class LeaderboardManager : MonoBehaviour, ISocialManagerObserver
 	private void ShowList()
 	{
 		ClearList();
-		for (int i = scores.Count - 1; i >= 0; i--)
+		List<FBScore> scores = Scores();
+		for (int i = 0; i < scores.Count; i++)
 		{
 			GameObject item = NGUITools.AddChild(listGrid.gameObject, listItemPrefab);
-			item.GetComponentInChildren<UILabel>().text = (scores.Count - i) + ". " + scores[i].player.name + "  " + scores[i].score.Value;
+			item.GetComponentInChildren<UILabel>().text = (i + 1) + ". " + scores[i].player.name + "  " + scores[i].score.Value;
 			listItems.Add(item);
 		}
 		listGrid.repositionNow = true;

@@ -212,11 +212,15 @@ public class MenuManager : MonoBehaviour, ISocialManagerObserver {
 	// MAIN MENU ============================================================
 
 	/// <summary>
-	/// The game list is the root menu, so the stack restarts from it.
+	/// The game list is the root menu, so the stack restarts from it. A Facebook user's friends are
+	/// fetched again as it opens; the list waits for them (GameListMenuHandler.WaitOnFacebook).
 	/// </summary>
 	public void OpenGameList() {
 		menuStack.Clear();
 		Open(gameListMenu);
+		if (CurrentLoginType == LoginType.Facebook && !fbFriendsManager.IsUpdating) {
+			fbFriendsManager.UpdateFriends();
+		}
 
 		if (newFriend != null) {
 			PromptToPlayNewFriend();
@@ -311,7 +315,11 @@ public class MenuManager : MonoBehaviour, ISocialManagerObserver {
 		Open(soloPreGameMenu);
 	}
 
+	/// <summary>
+	/// The run's distance is also the player's Facebook score, posted when it beats the best one.
+	/// </summary>
 	public void SetSoloInfo(float distance, int stumbleCount, float topSpeed) {
+		SocialManager.instance.scoreManager.ReportScore((long)distance);
 		soloGameOverMenu.distance = distance;
 		soloGameOverMenu.stumbleCount = stumbleCount;
 		soloGameOverMenu.topSpeed = topSpeed;
@@ -544,8 +552,8 @@ public class MenuManager : MonoBehaviour, ISocialManagerObserver {
 	}
 
 	/// <summary>
-	/// After a login the login screens (or a stale game list) give way to a fresh game list, and a
-	/// Facebook user's friends are fetched. A background re-login changes nothing.
+	/// After a login the login screens (or a stale game list) give way to a fresh game list, which
+	/// fetches a Facebook user's friends. A background re-login changes nothing.
 	/// </summary>
 	private void CurrentUserUpdated(bool isLoggedIn, BSUser user, bool isRefresh) {
 		if (isRefresh) {
@@ -555,10 +563,6 @@ public class MenuManager : MonoBehaviour, ISocialManagerObserver {
 		if (!isLoggedIn) {
 			fbFriendsManager.Reset();
 			return;
-		}
-
-		if (user.IsFacebookUser()) {
-			fbFriendsManager.UpdateFriends();
 		}
 
 		// The main menu's invite button shows the login panel without its handler; it closes too.

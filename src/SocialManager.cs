@@ -257,7 +257,7 @@ public class SocialManager : MonoBehaviour
 		FB.AppRequest(setting, new string[]
 		{
 			inviteToken
-		}, list, new string[0], new int?(1), "Invite Friends", string.Empty, new FacebookDelegate<IAppRequestResult>(this.OnAppRequest));
+		}, list, new string[0], new int?(1), string.Empty, "Invite Friends", new FacebookDelegate<IAppRequestResult>(this.OnAppRequest));
 	}
 
 	private void OnAppRequest(IResult response)
@@ -317,7 +317,7 @@ public class SocialManager : MonoBehaviour
 
 	private void onLoginAttempt(ILoginResult result)
 	{
-		if (!string.IsNullOrEmpty(result.Error))
+		if (!string.IsNullOrEmpty(result.Error) || result.Cancelled)
 		{
 			Debug.Log("Facebook login failed, post message = " + result.Error);
 			GameHud.GetInstance.HideLoadScreen();

@@ -10,25 +10,20 @@ namespace Facebook.Unity
 {
 	public static class FB
 	{
-		public class SentAppRequest
-		{
-			public string Message;
-			public List<string> To;
-			public List<object> Filters;
-			public int? MaxRecipients;
-			public string Data;
-			public string Title;
-			public string RequestId;
-		}
-
-		// Path of the JSON file holding {"me":{id,name,...,score}, "friends":[...], "invitable_friends":[...]}; set by the host.
+		// Path of the JSON file holding {"me":{id,name,...,score}, "friends":[...], "invitable_friends":[...], "cancelLogins":N}; set by the host.
+		// The first N login dialogs of a run are answered as cancelled by the user.
 		public static string DataFile;
-		// When set, the login dialog is answered as cancelled by the user.
-		public static bool CancelLogin;
-		public static readonly List<SentAppRequest> AppRequests = new List<SentAppRequest>();
 
 		private static Dictionary<string, object> data;
 		private static string dataPath;
+		private static int loginDialogs;
+		private static int appRequests;
+
+		// The session the SDK keeps on the device between starts, as the native SDK does.
+		private static string SessionFile
+		{
+			get { return Path.Combine(Application.persistentDataPath, "FacebookSession.txt"); }
+		}
 
 		public static bool IsLoggedIn
 		{
@@ -37,7 +32,12 @@ namespace Facebook.Unity
 
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
 		{
-			Debug.Log("FB: initialized");
+			if (AccessToken.CurrentAccessToken == null && File.Exists(SessionFile))
+			{
+				string[] session = File.ReadAllLines(SessionFile);
+				AccessToken.CurrentAccessToken = new AccessToken(session[0], session[1]);
+			}
+			Debug.Log("FB: initialized" + (IsLoggedIn ? ", session of " + AccessToken.CurrentAccessToken.UserId : ""));
 			if (onInitComplete != null)
 				onInitComplete();
 		}
@@ -46,13 +46,16 @@ namespace Facebook.Unity
 		{
 			FacebookResult result;
 			Dictionary<string, object> me = Me();
-			if (CancelLogin)
+			Dictionary<string, object> d = Data();
+			loginDialogs++;
+			if (d != null && d.ContainsKey("cancelLogins") && loginDialogs <= Convert.ToInt32(d["cancelLogins"]))
 				result = new FacebookResult(new Dictionary<string, object> { { "cancelled", true } });
 			else if (me == null || !me.ContainsKey("id"))
 				result = FacebookResult.Failure("No Facebook user: FB.DataFile has no \"me\"");
 			else
 			{
 				AccessToken.CurrentAccessToken = new AccessToken("EAAB" + Guid.NewGuid().ToString("N"), me["id"].ToString());
+				File.WriteAllLines(SessionFile, new[] { AccessToken.CurrentAccessToken.TokenString, AccessToken.CurrentAccessToken.UserId });
 				Dictionary<string, object> reply = new Dictionary<string, object>();
 				reply["access_token"] = AccessToken.CurrentAccessToken.TokenString;
 				reply["user_id"] = AccessToken.CurrentAccessToken.UserId;
@@ -67,6 +70,7 @@ namespace Facebook.Unity
 		public static void LogOut()
 		{
 			AccessToken.CurrentAccessToken = null;
+			File.Delete(SessionFile);
 			Debug.Log("FB: logged out");
 		}
 
@@ -78,33 +82,31 @@ namespace Facebook.Unity
 				callback(result);
 		}
 
+		// The request dialog: sent to the ids given, or to the friends the user picks in it (here none: it is closed).
 		public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
 		{
 			FacebookResult result;
+			List<string> recipients = new List<string>();
+			if (to != null)
+			{
+				foreach (string id in to)
+				{
+					if (!string.IsNullOrEmpty(id))
+						recipients.Add(id);
+				}
+			}
 			if (!IsLoggedIn)
 				result = FacebookResult.Failure("An active access token must be used to send an app request.");
+			else if (recipients.Count == 0)
+				result = new FacebookResult(new Dictionary<string, object> { { "cancelled", true } });
 			else
 			{
-				SentAppRequest sent = new SentAppRequest();
-				sent.Message = message;
-				sent.To = new List<string>();
-				if (to != null)
-				{
-					foreach (string id in to)
-					{
-						if (!string.IsNullOrEmpty(id))
-							sent.To.Add(id);
-					}
-				}
-				sent.Filters = filters == null ? new List<object>() : new List<object>(filters);
-				sent.MaxRecipients = maxRecipients;
-				sent.Data = data;
-				sent.Title = title;
-				sent.RequestId = (1000000000L + AppRequests.Count).ToString();
-				AppRequests.Add(sent);
-				result = new FacebookResult(new Dictionary<string, object> { { "request", sent.RequestId }, { "to", sent.To } });
+				appRequests++;
+				Dictionary<string, object> reply = new Dictionary<string, object> { { "request", (1000000000L + appRequests).ToString() }, { "to", recipients } };
+				result = new FacebookResult(reply);
 			}
-			Debug.Log("FB: app request \"" + message + "\" -> " + result.RawResult);
+			Debug.Log("FB: app request titled \"" + title + "\" \"" + message + "\" data \"" + data + "\" filters " + Json.Serialize(filters)
+				+ " max " + maxRecipients + " -> " + result.RawResult);
 			if (callback != null)
 				callback(result);
 		}

@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+/// Facebook through the start: login and its reward, friends, invites, the friends' board, log out. The friends file is friends.json.
+public class SocialTests : IClassFixture<GameServerFixture>
+{
+	readonly GameServerFixture server;
+
+	public SocialTests(GameServerFixture server)
+	{
+		this.server = server;
+	}
+
+	const string FacebookLogin = "wait 2\nclick OnContactsInviteClicked\nwait 1\nclick OnFacebookClicked\nwait 3\n";
+
+	/// friends.json as the Facebook user with that id and email, changed as a test needs, in a file of its own.
+	static string Friends(string id, Action<JsonObject> change = null)
+	{
+		string source = Path.Combine(AppContext.BaseDirectory, "../../../friends.json");
+		JsonObject friends = (JsonObject)JsonNode.Parse(File.ReadAllText(source));
+		friends["me"]["id"] = id;
+		friends["me"]["email"] = id + "@fb.example";
+		change?.Invoke(friends);
+		string file = Path.Combine(Directory.CreateTempSubdirectory("snow-fb-").FullName, "friends.json");
+		File.WriteAllText(file, friends.ToJsonString());
+		return file;
+	}
+
+	HostRun Play(HostRun run, string friends, string commands)
+	{
+		run.Play(commands, "--server", server.Url, "--speed", "10", "--facebook", friends);
+		Assert.DoesNotContain("Exception:", run.Output);
+		return run;
+	}
+
+	static string[] Screens(HostRun run)
+	{
+		return run.Output.Split("--- screen: ").Skip(1).Select(s => s.Substring(0, s.IndexOf("\n---\n"))).ToArray();
+	}
+
+	[Fact]
+	public void CancelledLoginPaysNothing_LoginRegistersWithFacebookAndPaysOnce_NextStartLogsInFromCache_LogOutAndBackIn()
+	{
+		string friends = Friends("200001", f => f["cancelLogins"] = 1);
+		HostRun run = Play(new HostRun(), friends, FacebookLogin + "show\nclick OnFacebookClicked\nwait 3\nshow\nquit\n");
+
+		string[] screens = Screens(run);
+		Assert.StartsWith("menu WelcomeMenuHandler", screens[0]);
+		Assert.Single(run.Output.Split("Fb connected, awarding: 50\n").Skip(1));
+		Assert.Contains("UI Root/MainMenu/CoinCountLable: 550", screens[1]);
+		// A Facebook account: no password made and mailed.
+		string uuid = run.Pref("BSCurrentUserUuid");
+		Assert.Contains("user created: " + uuid + " 200001@fb.example", server.Output);
+		Assert.DoesNotContain("mail to 200001@fb.example", server.Output);
+
+		Play(run, Friends("200001"), "wait 3\nshow\nclick OnOptionsClicked\nwait 1\nclick OnLogoutClicked\nwait 1\nclick OnCloseClicked\nwait 1\n"
+			+ "click OnContactsInviteClicked\nwait 1\nclick OnFacebookClicked\nwait 3\nshow\nquit\n");
+
+		screens = Screens(run);
+		Assert.Contains("BSUserManager - cached creds found...", run.Output);
+		Assert.Contains("Suggested Games", screens[0]);
+		Assert.Contains("FB: logged out", run.Output);
+		Assert.Contains("UI Root/MainMenu/CoinCountLable: 550", screens[1]);
+		Assert.DoesNotContain("awarding", run.Output);
+		Assert.Equal(uuid, run.Pref("BSCurrentUserUuid"));
+	}
+
+	[Fact]
+	public void FriendsAreSuggestedAndSubmitted_ProfileSynced_ANewFriendWithTheAppIsAnnouncedOnce()
+	{
+		HostRun run = Play(new HostRun(), Friends("200002"), FacebookLogin + "show\nquit\n");
+
+		string list = Screens(run)[0];
+		Assert.Contains("Label: Suggested Games", list);
+		Assert.Contains("userLabel: Ann Slope", list);
+		Assert.Contains("userLabel: Bob Powder", list);
+		Assert.DoesNotContain("New Friend!", list);
+		Assert.Equal("100002,100003", run.Pref("FrIndsCache"));
+		Assert.Equal("1", run.Pref("FrIndsSBMted"));
+		// Registered as "Sam R.", then renamed after the Facebook profile.
+		Assert.Equal("Sam Rider", (string)server.Call("GET", "/users/" + run.Pref("BSCurrentUserUuid"))["user"]["name"]);
+
+		string more = Friends("200002", f => ((JsonArray)f["friends"]).Add(new JsonObject { ["id"] = "100004", ["name"] = "Eve Carver" }));
+		Play(run, more, "wait 3\nshow\nclick OnCancelClicked\nquit\n");
+		Assert.Contains("UI Root/Dialog/bodyLabel: Eve Carver is playing now. Challenge them to a race?", Screens(run)[0]);
+
+		Play(run, more, "wait 3\nshow\nquit\n");
+		Assert.DoesNotContain("New Friend!", Screens(run)[0]);
+		Assert.Equal("100002,100003,100004", run.Pref("FrIndsCache"));
+	}
+
+	[Fact]
+	public void InviteListRacesFriendsWithTheAppAndSearchesTheOthersToSendAnAppRequest()
+	{
+		HostRun run = Play(new HostRun(), Friends("200003"), FacebookLogin + "click OnNewGameClicked\nwait 1\nshow\nclick OnInviteClicked\nwait 1\n"
+			+ "type searchInput a\nshow\ntype searchInput CA\nshow\nclick 00001 - FriendRow(Clone)\nwait 1\nquit\n");
+
+		string[] screens = Screens(run);
+		Assert.Contains("FacebookInvite/ScrollList/00000 - Tab(Clone)/Label: CHOOSE FRIEND\n"
+			+ "UI Root/FacebookInvite/ScrollList/00001 - FriendRow(Clone)/userLabel: Ann Slope\n"
+			+ "UI Root/FacebookInvite/ScrollList/00002 - FriendRow(Clone)/userLabel: Bob Powder\n", screens[0]);
+		Assert.Contains("errorLabel: Please enter at least 2 letters", screens[1]);
+		Assert.Contains("ScrollList/00001 - FriendRow(Clone)/userLabel: Carl Mogul", screens[2]);
+		Assert.DoesNotContain("Dana Ice", screens[2]);
+		Assert.Contains("FB: app request titled \"Invite Friends\" \"You've been challenged to a race in Word Meister Friends!\" data \"\" "
+			+ "filters [\"app_non_users\"] max 1 -> {\"request\":\"1000000001\",\"to\":[\"AVkT0kenCarl\"]}", run.Output);
+	}
+
+	[Fact]
+	public void FriendsBoardListsScoresHighestFirst_AlonePlayerIsAskedToInvite()
+	{
+		HostRun run = Play(new HostRun(), Friends("200004"), FacebookLogin + "click OnStatsClicked\nwait 2\nclick OnFBLeaderboardClicked\nwait 1\nshow\nquit\n");
+
+		Assert.Contains("ScoreRow(Clone)/userLabel: Bob Powder\nUI Root/FBLeaderboard/ScrollList/00001 - ScoreRow(Clone)/scoreLabel: 900\n"
+			+ "UI Root/FBLeaderboard/ScrollList/00002 - ScoreRow(Clone)/userLabel: Sam Rider\nUI Root/FBLeaderboard/ScrollList/00002 - ScoreRow(Clone)/scoreLabel: 300\n"
+			+ "UI Root/FBLeaderboard/ScrollList/00003 - ScoreRow(Clone)/userLabel: Ann Slope\nUI Root/FBLeaderboard/ScrollList/00003 - ScoreRow(Clone)/scoreLabel: 250\n",
+			Screens(run)[0]);
+		Assert.DoesNotContain("inviteMessage", Screens(run)[0]);
+
+		// Friends who never posted a score: the player is alone on the board; its invite opens the invite list's search.
+		string alone = Friends("200004", f =>
+		{
+			foreach (JsonNode friend in (JsonArray)f["friends"]) friend.AsObject().Remove("score");
+		});
+		Play(run, alone, "wait 3\nclick OnStatsClicked\nwait 2\nclick OnFBLeaderboardClicked\nwait 1\nshow\nclick OnInviteClicked\nwait 1\nshow\nquit\n");
+
+		string[] screens = Screens(run);
+		Assert.Contains("00001 - ScoreRow(Clone)/userLabel: Sam Rider", screens[0]);
+		Assert.DoesNotContain("00002 - ScoreRow", screens[0]);
+		Assert.Contains("UI Root/FBLeaderboard/Invite/inviteMessage: Tired of racing alone?  Invite Friends!", screens[0]);
+		Assert.StartsWith("menu FacebookInviteMenuHandler", screens[1]);
+		Assert.Contains("buttons: OnBackClicked, OnPlayClicked", screens[1]);
+	}
+
+	[Fact]
+	public void ScoresParseOnlyEntriesWithAUserAndANumberFirstOfEachUserLowestFirst()
+	{
+		var response = new Dictionary<string, object>
+		{
+			["data"] = new List<object>
+			{
+				Entry("1", "Ann", 250L),
+				Entry("2", "Bob", 900.0),
+				Entry("1", "Ann again", 10L),
+				Entry("3", "Cy", "lots"),
+				new Dictionary<string, object> { ["score"] = 5L },
+				Entry("4", "Di", 40),
+			},
+		};
+		FBScoresParser parser = new FBScoresParser();
+
+		Assert.True(parser.ParseScoresResponse(response));
+		Assert.Equal(new[] { "Di 40", "Ann 250", "Bob 900" }, parser.scoreList.Select(s => s.player.name + " " + s.score));
+		Assert.False(parser.ParseScoresResponse(new Dictionary<string, object> { ["error"] = "x" }));
+	}
+
+	static Dictionary<string, object> Entry(string id, string name, object score)
+	{
+		return new Dictionary<string, object> { ["user"] = new Dictionary<string, object> { ["id"] = id, ["name"] = name }, ["score"] = score };
+	}
+}
