@@ -88,9 +88,13 @@ public class SocialTests : IClassFixture<GameServerFixture>
 		Play(run, more, "wait 3\nshow\nclick OnCancelClicked\nquit\n");
 		Assert.Contains("UI Root/Dialog/bodyLabel: Eve Carver is playing now. Challenge them to a race?", Screens(run)[0]);
 
-		Play(run, more, "wait 3\nshow\nquit\n");
-		Assert.DoesNotContain("New Friend!", Screens(run)[0]);
+		// A suggested friend is raced: the power-ups screen opens and its Play starts the run.
+		Play(run, more, "wait 3\nshow\nclick 00002 - UserRow(Clone)\nwait 1\nshow\nclick UI Root/PowerUps/OnPlayClicked\nwait 1\nshow\nquit\n");
+		string[] screens = Screens(run);
+		Assert.DoesNotContain("New Friend!", screens[0]);
 		Assert.Equal("100002,100003,100004", run.Pref("FrIndsCache"));
+		Assert.StartsWith("menu PowerUpsMenuHandler", screens[1]);
+		Assert.StartsWith("menu none", screens[2]);
 	}
 
 	[Fact]
@@ -134,6 +138,30 @@ public class SocialTests : IClassFixture<GameServerFixture>
 		Assert.Contains("UI Root/FBLeaderboard/Invite/inviteMessage: Tired of racing alone?  Invite Friends!", screens[0]);
 		Assert.StartsWith("menu FacebookInviteMenuHandler", screens[1]);
 		Assert.Contains("buttons: OnBackClicked, OnPlayClicked", screens[1]);
+	}
+
+	[Fact]
+	public void SoloRunPassesAFriendsTombstoneAndPostsItsDistanceToTheFriendsBoard()
+	{
+		string friends = Friends("200005", f =>
+		{
+			f["me"].AsObject().Remove("score");
+			f["friends"][0]["score"] = 40;
+			f["friends"][1].AsObject().Remove("score");
+		});
+		HostRun run = Play(new HostRun(), friends, FacebookLogin + "click OnSoloClicked\nwait 1\nclick OnNextClicked\nwait 1\nclick OnPlayClicked\n"
+			+ "wait 12\nclick OnResumeClicked\n" + string.Concat(Enumerable.Repeat("wait 0.5\nshow\n", 16)) + "wait 60\nshow\n"
+			+ "click OnFBLeaderboardClicked\nwait 1\nshow\nquit\n");
+
+		string[] screens = Screens(run);
+		Assert.Contains(screens, s => s.Contains("World/Tombstone/marker/name: Ann Slope"));
+		string gameOver = screens[screens.Length - 2];
+		Assert.StartsWith("menu SoloGameOverMenuHandler", gameOver);
+		string metres = RunTests.Label(gameOver, "distanceLabel").Replace(" m", "");
+		// No score of the player's own yet: the run's distance is posted and heads the board above Ann's 40.
+		Assert.Contains("FB: POST /me/scores", run.Output);
+		Assert.Contains("00001 - ScoreRow(Clone)/userLabel: Sam Rider\nUI Root/FBLeaderboard/ScrollList/00001 - ScoreRow(Clone)/scoreLabel: " + metres + "\n",
+			screens[screens.Length - 1]);
 	}
 
 	[Fact]
