@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 public class OptionsTests
@@ -96,6 +97,80 @@ public class OptionsTests
 		Assert.Contains("MainMenu/CoinCountLable: 550", screens[1]);
 		Assert.Contains("MainMenu/CoinCountLable: 570", screens[2]);
 		Assert.StartsWith("menu GameListMenuHandler", screens[2]);
+	}
+
+	// One solo run from the game list to its results, then Next (the first run stops once for the tutorial).
+	const string SoloRun = "wait 2\nclick OnSoloClicked\nwait 1\nclick OnNextClicked\nwait 1\nclick OnPlayClicked\nwait 12\nclick OnResumeClicked\nwait 64\nshow\nclick OnNextClicked\nwait 3\n";
+
+	/// A player with these saved values and the remote settings cached from an earlier start.
+	static HostRun Player(string prefs, string settings)
+	{
+		var run = new HostRun();
+		if (prefs != null) File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.json"), prefs);
+		if (settings != null) File.WriteAllText(Path.Combine(run.Data, "settings.txt"), settings);
+		return run;
+	}
+
+	/// For each solo run, what came between its results and the next screen.
+	static string[] AfterResults(HostRun run)
+	{
+		return run.Output.Split("--- screen: menu SoloGameOverMenuHandler").Skip(1).ToArray();
+	}
+
+	[Fact]
+	public void InterstitialShowsBetweenTheSoloResultsAndTheGameList()
+	{
+		HostRun run = new HostRun().Play(SoloRun + "show\nquit\n");
+
+		string after = AfterResults(run).Single();
+		Assert.Contains("BrinerexAds: interstitial shown\nBrinerexAds: interstitial closed\n", after);
+		Assert.StartsWith("menu GameListMenuHandler", after.Substring(after.IndexOf("--- screen: ") + 12));
+		Assert.DoesNotContain("Exception:", run.Output);
+	}
+
+	[Fact]
+	public void InterstitialWaitsForTheLaunchesRunsAndTimeTheSettingsAsk()
+	{
+		const string settings = "{\"AdProfiles\":{\"Regular\":{\"launchesBeforeAds\":1,\"runsBeforeAds\":1,\"timeBetweenAds\":600}}}";
+
+		// First launch: one launch is not more than one.
+		HostRun first = Player(null, settings).Play(SoloRun + "quit\n");
+		Assert.DoesNotContain("interstitial shown", AfterResults(first).Single());
+
+		// A launch counted before (written through PlayerPrefs, read through KeychainPrefs): the first run of the session is not
+		// more than one, the second is, and the third comes within the time asked between ads.
+		HostRun later = Player("{\"LaunchCountForAds\":{\"t\":\"i\",\"v\":1}}", settings).Play(SoloRun + SoloRun + SoloRun + "quit\n");
+		Assert.Equal(new[] { false, true, false }, AfterResults(later).Select(a => a.Contains("interstitial shown")).ToArray());
+		Assert.Equal("2", later.Pref("LaunchCountForAds"));
+	}
+
+	[Fact]
+	public void InterstitialGivesWayToNoAdsAndToAWaitingPullMessage()
+	{
+		HostRun noAds = Player("{\"NoAdsPurcashed\":{\"t\":\"i\",\"v\":1}}", null).Play(SoloRun + "quit\n");
+		Assert.Contains("no ads is purchased", AfterResults(noAds).Single());
+		Assert.DoesNotContain("interstitial shown", noAds.Output);
+
+		// The game list takes the first message at launch; the second waits for the interstitial and pays its reward.
+		HostRun message = WithSdk("{\"yerdy\":{\"game_over\":[{\"Coin\":50},{\"Coin\":20}]}}");
+		message.Play(SoloRun + "quit\n", "--sdk", Sdk(message));
+		string after = AfterResults(message).Single();
+		Assert.Contains("Yerdy: message shown at game_over\nAddItemCount Bucks,20\n", after);
+		Assert.DoesNotContain("interstitial shown", message.Output);
+	}
+
+	[Fact]
+	public void DailyRewardIsPaidOnTheFirstSoloResultsOfTheDay()
+	{
+		HostRun run = new HostRun().Play("wait 18\n" + SoloRun + SoloRun + "quit\n", "--speed", "20", "--ntp", "127.0.0.1");
+
+		string[] screens = run.Output.Split("--- screen: menu SoloGameOverMenuHandler");
+		Assert.Equal(3, screens.Length);
+		// The starting bucks, then the day's reward (dailyRewardVal's default) with the first results; none with the second.
+		Assert.Equal(2, screens[0].Split("AddItemCount Bucks,500\n").Length - 1);
+		Assert.DoesNotContain("AddItemCount Bucks,500", screens[1]);
+		Assert.Equal("0", run.Pref("dailyReward"));
+		Assert.DoesNotContain("Exception:", run.Output);
 	}
 
 	[Fact]
