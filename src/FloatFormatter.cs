@@ -11,9 +11,11 @@ public static class FloatFormatter {
 	}
 	
 	/// <summary>
-	/// 75.5 gives "1:15.500"; under a minute, 9.25 gives "9.250".
+	/// 75.5 gives "1:15.500"; under a minute, 9.25 gives "9.250"; -1.28 gives "-1.280".
 	/// </summary>
 	public static string FormatTime(float newTime) {
+		string sign = newTime < 0f ? "-" : string.Empty;
+		newTime = Math.Abs(newTime);
 		long millis = ((long) (newTime * 1000)) % 1000;
 		long seconds = ((long) newTime) % 60;
 		long minutes = ((long) newTime) / 60;
@@ -23,6 +25,6 @@ public static class FloatFormatter {
 		} else {
 			time = string.Format("{0}.{1:000}", seconds, millis);
 		}
-		return time;
+		return sign + time;
 	}
 }

@@ -573,13 +573,13 @@ public class GameOverScript : MonoBehaviour {
 			}
 		}
 
-		//is a solo game
-		if(GameState.multiplayerSession.SessionState == MultiplayerSession.State.Solo) {
+		//is a new game's first turn (invite, rematch or matchmaking)
+		if(GameState.multiplayerSession.SessionState == MultiplayerSession.State.Inviting) {
 			// add run time
 			GameState.instance.AddRunTime(Player.One, player.raceTime);
 			
-			// Matchmaking in a solo session is sent with UpdateGame. Otherwise the run goes out as
-			// an invite, either to the challenge game or to the chosen opponent.
+			// A matchmade first turn is sent with UpdateGame. Otherwise the run goes out as an
+			// invite, either to the challenge game or to the chosen opponent.
 			if(GameState.multiplayerSession.IsMatchmaking)	{
 				//which is the same as a bot game
 				MenuManager.Instance.UpdateGame(GameState.multiplayerSession.Game, GameState.instance, (BSGame game, GameState gameState) => {
@@ -623,7 +623,7 @@ public class GameOverScript : MonoBehaviour {
 					MenuManager.Instance.SendInvite(GameState.multiplayerSession.Opponent, GameState.instance, completionAction);
 				}
 			}
-		} else { // Not a solo session
+		} else { // A turn in a game already on the server
 			BSGame currentGame = GameState.multiplayerSession.Game;
 			string uuid = BSUserManager.Instance.CurrentUser.Uuid;
 			// Turn-based online game: the run time is stored under Player.One or Player.Two
@@ -631,7 +631,7 @@ public class GameOverScript : MonoBehaviour {
 			bool currentPlayerIsPlayerOne = currentGame.UuidOne == uuid;
 			GameState.instance.AddRunTime(currentPlayerIsPlayerOne ? Player.One : Player.Two, player.raceTime);
 			
-			//is not a solo game
+			//is not a first turn
 			float timeDelta;
 			bool finished = GameState.instance.IsFinished(out timeDelta);
 			if(finished)	{
@@ -697,7 +697,7 @@ public class GameOverScript : MonoBehaviour {
 			}
 		}
 
-		// Any online game without a random-game record counts as a friends game, including a solo
+		// Any online game without a random-game record counts as a friends game, including an
 		// invite whose Game is null.
 		if(GameState.multiplayerSession.Game != null && GameState.multiplayerSession.Game.isRandomGame) {
 			int rndPlays = PlayerPrefs.GetInt(RNDPLAYCOUNTER_NAME, 0) + 1;
