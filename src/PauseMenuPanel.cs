@@ -32,7 +32,7 @@ public class PauseMenuPanel : PauseMenuView {
 	/// A run can be paused while its pause button is up and the menu is not already showing.
 	/// </summary>
 	public override bool CanPause() {
-		return !pauseShowing && pauseButton != null && pauseButton.activeSelf;
+		return !pauseShowing && pauseButton != null && pauseButton.activeInHierarchy;
 	}
 
 	public override void ShowCountDownText(String newText) {
