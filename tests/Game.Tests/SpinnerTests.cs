@@ -59,9 +59,9 @@ public class SpinnerTests
 	}
 
 	[Fact]
-	public void DrawSkipsBigPrizesEarlyWeighsTheRestAndGivesFreeSpinsTheTrialPool()
+	public void DrawSkipsBigPrizesEarlyWeighsTheRestAndGivesFreeSpinsTheTrialPoolWithTheBoardNotYetOwned()
 	{
-		Action<JsonObject> bigJackpot = p => { Set(p, "Nothing", "weight", 0); Set(p, "Bucks", "weight", 1); Set(p, "FreeSpin", "available", false); Set(p, "Jackpot", "weight", 1000); };
+		Action<JsonObject> bigJackpot = p => { Set(p, "Nothing", "weight", 0); Set(p, "GoldBoard", "weight", 0); Set(p, "Bucks", "weight", 1); Set(p, "FreeSpin", "available", false); Set(p, "Jackpot", "weight", 1000); };
 
 		// Fewer than 25 spins so far: the jackpot (value level 2) is left out whatever its weight; a weight of 0 never wins.
 		HostRun early = Player(bigJackpot, ("Spins", 1)).Play(string.Format(Spin, "StartSpin"));
@@ -72,13 +72,17 @@ public class SpinnerTests
 		Assert.Contains("prizeDescription: Jackpot: 350 Bucks", later.Output);
 		Assert.Equal("350", later.Pref("Bucks"));
 
-		// A free spin draws from the prizes that are no consumable when the server's trial odds say so (1: always).
-		HostRun trial = Player(p => { bigJackpot(p); Set(p, "Nothing", "weight", 1); p["meta"]["trialProb"] = 1; },
-			("Spins", 1), ("SpinnerManager.freeSpinCount", 1)).Play(string.Format(Spin, "StartSpin"));
-		Assert.Contains("prizeDescription: No prize this time", trial.Output);
+		// A free spin draws from the prizes that are no consumable when the server's trial odds say so (1: always), the
+		// least won first: the board, granted to own. Once owned it is left out.
+		Action<JsonObject> trialOdds = p => { bigJackpot(p); Set(p, "Nothing", "weight", 1); Set(p, "GoldBoard", "weight", 1); p["meta"]["trialProb"] = 1; };
+		HostRun trial = Player(trialOdds, ("Spins", 1), ("SpinnerManager.freeSpinCount", 1), ("SpinPrize.Nothing", 25)).Play(string.Format(Spin, "StartSpin"));
+		Assert.Contains("prizeDescription: The Gold Rush board", trial.Output);
+		Assert.Equal("1", trial.Pref("GoldBoard"));
 		Assert.Equal("0", trial.Pref("SpinnerManager.freeSpinCount"));
+		HostRun owned = Player(trialOdds, ("Spins", 1), ("SpinnerManager.freeSpinCount", 1), ("SpinPrize.Nothing", 25), ("GoldBoard", 1)).Play(string.Format(Spin, "StartSpin"));
+		Assert.Contains("prizeDescription: No prize this time", owned.Output);
 
-		foreach (HostRun run in new[] { early, later, trial }) Assert.DoesNotContain("Exception:", run.Output);
+		foreach (HostRun run in new[] { early, later, trial, owned }) Assert.DoesNotContain("Exception:", run.Output);
 	}
 
 	[Fact]
