@@ -70,7 +70,7 @@ public class SocialTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
-	public void FriendsAreSuggestedAndSubmitted_ProfileSynced_ANewFriendWithTheAppIsAnnouncedOnce()
+	public void FriendsAreSuggestedAndSubmitted_ProfileSynced_ANewFriendWithTheAppIsAnnouncedOnce_ARacedFriendIsChallengedOnTheServerAndPlaysIt()
 	{
 		HostRun run = Play(new HostRun(), Friends("200002"), FacebookLogin + "show\nquit\n");
 
@@ -88,13 +88,31 @@ public class SocialTests : IClassFixture<GameServerFixture>
 		Play(run, more, "wait 3\nshow\nclick OnCancelClicked\nquit\n");
 		Assert.Contains("UI Root/Dialog/bodyLabel: Eve Carver is playing now. Challenge them to a race?", Screens(run)[0]);
 
-		// A suggested friend is raced: the power-ups screen opens and its Play starts the run.
-		Play(run, more, "wait 3\nshow\nclick 00002 - UserRow(Clone)\nwait 1\nshow\nclick UI Root/PowerUps/OnPlayClicked\nwait 1\nshow\nquit\n");
+		// A suggested friend is raced: the power-ups screen opens, its Play starts the run, and its end sends the challenge.
+		Play(run, more, "wait 3\nshow\nclick 00002 - UserRow(Clone)\nwait 1\nshow\nclick UI Root/PowerUps/OnPlayClicked\nwait 1\nshow\n"
+			+ "wait 12\nclick OnResumeClicked\nwait 90\nshow\nquit\n");
 		string[] screens = Screens(run);
 		Assert.DoesNotContain("New Friend!", screens[0]);
 		Assert.Equal("100002,100003,100004", run.Pref("FrIndsCache"));
 		Assert.StartsWith("menu PowerUpsMenuHandler", screens[1]);
 		Assert.StartsWith("menu none", screens[2]);
+		string name = RunTests.Label(screens[3], "Versus/opponentLable");
+		Assert.Equal("It's " + name + "'s turn!", RunTests.Label(screens[3], "Versus/turnLabel"));
+
+		// The friend, unknown to the server until challenged, logs in with Facebook on a device of their own and plays the challenge.
+		JsonNode friend = JsonNode.Parse(File.ReadAllText(more))["friends"].AsArray().First(f => (string)f["name"] == name);
+		HostRun theirs = Play(new HostRun(), Friends((string)friend["id"], f =>
+		{
+			f["me"]["name"] = name;
+			f["me"]["first_name"] = name.Split(' ')[0];
+			f["me"]["last_name"] = name.Split(' ')[1];
+			f["friends"] = new JsonArray(new JsonObject { ["id"] = "200002", ["name"] = "Sam Rider" });
+		}), FacebookLogin + "show\nclick 00002 - GameRow(Clone)\nwait 3\nshow\nclick OnNextClicked\nwait 1\nshow\nclick OnPlayClicked\nwait 12\nshow\nquit\n");
+		Assert.Contains("user created: " + theirs.Pref("BSCurrentUserUuid") + "  (invited)", server.Output);
+		screens = Screens(theirs);
+		Assert.Contains("GameRow(Clone)/nameLabel: Sam Rider\nUI Root/MainMenu/ScrollList/00002 - GameRow(Clone)/statusLabel: has challenged you to a game!", screens[0]);
+		Assert.Equal("It's your turn!", RunTests.Label(screens[1], "Versus/turnLabel"));
+		Assert.Contains("GameHud/GuiHud/timeLabel", screens[3]);
 	}
 
 	[Fact]
