@@ -17,6 +17,7 @@ public sealed class HostRun
 
 	public HostRun Play(string commands, params string[] extraArgs)
 	{
+		if (extraArgs.Contains("--ntp")) LocalNtp.Ensure();
 		string script = Path.Combine(Data, "commands.txt");
 		File.WriteAllText(script, commands.Replace("\r", ""));
 		string host = Path.Combine(AppContext.BaseDirectory, "Host.dll");
