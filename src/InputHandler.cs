@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Turns a finger swipe, or an arrow key, into one pending InputEvent that the player reads once.
+/// Turns a finger swipe into one pending InputEvent that the player reads once.
 /// A swipe counts as soon as the finger has moved minSwipeDistance pixels from where it touched
 /// down; its main axis gives the direction.
 /// </summary>
@@ -24,15 +24,6 @@ public class InputHandler : MonoBehaviour
 
 	void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.LeftArrow))
-			pendingEvent = InputEvent.SwipeLeft;
-		else if (Input.GetKeyDown(KeyCode.RightArrow))
-			pendingEvent = InputEvent.SwipeRight;
-		else if (Input.GetKeyDown(KeyCode.UpArrow))
-			pendingEvent = InputEvent.SwipeUp;
-		else if (Input.GetKeyDown(KeyCode.DownArrow))
-			pendingEvent = InputEvent.SwipeDown;
-
 		if (Input.touchCount == 0)
 			return;
 		Touch touch = Input.GetTouch(0);

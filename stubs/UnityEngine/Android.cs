@@ -11,12 +11,10 @@ namespace UnityEngine
 			new Dictionary<string, Func<AndroidJavaObject, string, object[], object>>();
 
 		public readonly string className;
-		public readonly object[] constructorArgs;
 
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			this.className = className;
-			constructorArgs = args;
 			Invoke("<init>", args);
 		}
 

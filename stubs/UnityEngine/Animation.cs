@@ -45,9 +45,7 @@ namespace UnityEngine
 	{
 		public AnimationClip clip;
 		public List<AnimationClip> clips = new List<AnimationClip>();
-		public bool playAutomatically = true;
 		public AnimationCullingType cullingType;
-		public WrapMode wrapMode;
 		readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
 
 		AnimationState State(string name)
@@ -63,8 +61,6 @@ namespace UnityEngine
 		public AnimationState this[string name] { get { return State(name); } }
 
 		public IEnumerator GetEnumerator() { return clips.Where(c => c != null).Select(c => State(c.name)).ToList().GetEnumerator(); }
-
-		public int GetClipCount() { return clips.Count; }
 
 		public AnimationClip GetClip(string name) { return clips.FirstOrDefault(c => c != null && c.name == name); }
 
@@ -102,12 +98,6 @@ namespace UnityEngine
 		public void CrossFade(string name) { Play(name); }
 
 		public void CrossFade(string name, float fadeLength) { Play(name); }
-
-		public AnimationState PlayQueued(string name)
-		{
-			if (!isPlaying) Play(name);
-			return State(name);
-		}
 
 		public void Stop()
 		{

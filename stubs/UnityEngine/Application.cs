@@ -16,7 +16,6 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static int targetFrameRate = -1;
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 
 		public static void OpenURL(string url) { Debug.Output("OpenURL " + url); }
@@ -29,10 +28,6 @@ namespace UnityEngine
 		}
 
 		public static void LoadLevel(string name) { Runtime.QueueLoad(name, false); }
-
-		public static AsyncOperation LoadLevelAsync(string name) { return Runtime.QueueLoad(name, false); }
-
-		public static void LoadLevelAdditive(string name) { Runtime.QueueLoad(name, true); }
 
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Runtime.QueueLoad(name, true); }
 	}

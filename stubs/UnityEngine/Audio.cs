@@ -13,7 +13,6 @@ namespace UnityEngine
 		public float pitch = 1f;
 		public bool loop;
 		public bool mute;
-		public bool playOnAwake = true;
 		float m_StartTime = -1f, m_PausedAt = -1f;
 
 		public bool isPlaying
@@ -35,10 +34,6 @@ namespace UnityEngine
 			m_StartTime = Time.realtimeSinceStartup;
 			m_PausedAt = -1f;
 		}
-
-		public void PlayOneShot(AudioClip oneShot) { }
-
-		public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
 
 		public void Stop()
 		{

@@ -19,7 +19,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		bool m_Done;
-		public bool allowSceneActivation = true;
 		public bool isDone { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
 		internal void Complete() { m_Done = true; }
@@ -63,7 +62,6 @@ namespace UnityEngine
 			if (w is Coroutine c) return c.m_Done;
 			if (w is AsyncOperation op) return op.isDone;
 			if (w is WWW www) return www.isDone;
-			if (w is CustomYieldInstruction cy) return !cy.keepWaiting;
 			return Runtime.frameCount > m_Frame;
 		}
 
@@ -98,7 +96,7 @@ namespace UnityEngine
 					continue;
 				}
 				object current = top.Current;
-				if (current is IEnumerator nested && !(current is CustomYieldInstruction))
+				if (current is IEnumerator nested)
 				{
 					m_Stack.Push(nested);
 					continue;
@@ -111,11 +109,4 @@ namespace UnityEngine
 		}
 	}
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
 }

@@ -75,11 +75,6 @@ namespace UnityEngine
 			if (before != after) Runtime.ActiveChanged(this, after);
 		}
 
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in transform.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(state);
-		}
-
 		public Component AddComponent(Type componentType)
 		{
 			var c = (Component)Activator.CreateInstance(componentType, true);
@@ -145,18 +140,6 @@ namespace UnityEngine
 			return Runtime.SceneObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return Runtime.SceneObjects().FirstOrDefault(go => go.m_Tag == tag && go.activeInHierarchy);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Runtime.SceneObjects().Where(go => go.m_Tag == tag && go.activeInHierarchy).ToArray();
-		}
-
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -188,16 +171,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-			}
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = transform; t != null; t = t.parent) received |= t.gameObject.Deliver(methodName, value, true);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 			}
 		}
 

@@ -9,8 +9,6 @@ namespace UnityEngine
 	{
 		internal bool m_Awoken, m_Started, m_OnEnableCalled;
 
-		public bool useGUILayout = true;
-
 		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -39,8 +37,6 @@ namespace UnityEngine
 			if (routine == null || m_Destroyed || !gameObject.activeInHierarchy) return null;
 			return Runtime.StartCoroutine(this, routine, methodName);
 		}
-
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 
 		public void StopCoroutine(string methodName) { Runtime.StopCoroutines(this, c => c.m_MethodName == methodName); }
 

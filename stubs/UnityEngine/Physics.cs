@@ -111,7 +111,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public bool isKinematic;
-		public bool useGravity = true;
 		public Vector3 velocity = Vector3.zero;
 	}
 
@@ -124,6 +123,5 @@ namespace UnityEngine
 		public Collider collider { get { return m_Collider; } }
 		public GameObject gameObject { get { return m_Collider.gameObject; } }
 		public Transform transform { get { return m_Collider.transform; } }
-		public Rigidbody rigidbody { get { return m_Collider.attachedRigidbody; } }
 	}
 }

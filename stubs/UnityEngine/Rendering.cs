@@ -28,8 +28,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, float> s_Globals = new Dictionary<string, float>();
 
 		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
-
-		public static float GetGlobalFloat(string propertyName) { return s_Globals.TryGetValue(propertyName, out float v) ? v : 0f; }
 	}
 
 	public class Material : Object
@@ -58,7 +56,6 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh mesh;
-		public Mesh sharedMesh;
 	}
 
 	public class Renderer : Component
@@ -127,6 +124,5 @@ namespace UnityEngine
 	public static class RenderSettings
 	{
 		public static float fogStartDistance;
-		public static float fogEndDistance;
 	}
 }

@@ -116,7 +116,5 @@ namespace UnityEngine
 			op.Complete();
 			return op;
 		}
-
-		public static void UnloadAsset(Object asset) { }
 	}
 }

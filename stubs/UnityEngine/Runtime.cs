@@ -53,8 +53,6 @@ namespace UnityEngine
 		/// The scene builders, by scene name; the host registers them.
 		public static void RegisterScene(string name, Action build) { s_SceneBuilders[name] = build; }
 
-		public static bool HasScene(string name) { return s_SceneBuilders.ContainsKey(name); }
-
 		/// Objects created inside the scope are assets (prefabs): no lifecycle, not found by Find.
 		public static IDisposable AssetScope()
 		{
@@ -482,7 +480,6 @@ namespace UnityEngine
 			ResumeCoroutines(Coroutine.Phase.EndOfFrame);
 			RunDestroys();
 			RunSceneLoads();
-			Input.EndFrame();
 			PlayerPrefs.Flush();
 		}
 

@@ -8,15 +8,9 @@ namespace UnityEngine
 		static bool s_InFixed;
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
-		public static float maximumDeltaTime = 0.3333333f;
-		public static int captureFramerate = 30;
 
 		public static float time { get { return s_InFixed ? s_FixedTime : s_Time; } }
-		public static float timeSinceLevelLoad { get { return s_Time; } }
 		public static float deltaTime { get { return s_InFixed ? fixedDeltaTime : s_Delta; } }
-		public static float unscaledDeltaTime { get { return FrameLength; } }
-		public static float unscaledTime { get { return s_Real; } }
-		public static float smoothDeltaTime { get { return s_Delta; } }
 		public static float fixedTime { get { return s_FixedTime; } }
 		public static float realtimeSinceStartup { get { return s_Real; } }
 		public static int frameCount { get { return Runtime.frameCount; } }

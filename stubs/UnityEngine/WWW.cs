@@ -13,8 +13,6 @@ namespace UnityEngine
 
 		public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
 
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
 		public byte[] data
 		{
 			get
