@@ -41,6 +41,7 @@ namespace UnityEngine
 		string m_Error;
 		readonly Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
 		public readonly string url;
+		readonly int m_SentFrame = Time.frameCount;
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
 
@@ -93,7 +94,8 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return m_Task.IsCompleted; } }
+		/// A reply travels over the network: it is in at the earliest in the frame after the one that sent the request.
+		public bool isDone { get { return m_Task.IsCompleted && Time.frameCount > m_SentFrame; } }
 
 		public float progress { get { return isDone ? 1f : 0f; } }
 

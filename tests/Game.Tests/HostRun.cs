@@ -30,6 +30,7 @@ public sealed class HostRun
 		{
 			var stderr = p.StandardError.ReadToEndAsync();
 			Output = p.StandardOutput.ReadToEnd() + stderr.Result;
+			File.WriteAllText(Path.Combine(Data, "output.txt"), Output);
 			if (!p.WaitForExit(300000)) p.Kill(true);
 			ExitCode = p.ExitCode;
 		}

@@ -121,7 +121,7 @@ public class VersusTests : IClassFixture<ShortTracks>
 		string last = Screens(b).Last();
 		float mine = Seconds(Label(last, "Versus/total/player")), theirs = Seconds(Label(last, "Versus/total/opponent"));
 		float rounds = Enumerable.Range(1, 3).Sum(r => Seconds(Label(last, "Versus/round" + r + "/player")));
-		Assert.Equal(rounds, mine, 2);
+		Assert.Equal(rounds, mine, 0.005f);
 		Assert.Equal(mine < theirs ? "You Win!" : "You Lost!", Label(last, "Versus/turnLabel"));
 		Assert.Equal("REMATCH", Label(last, "Versus/OnNextClicked/label"));
 		// On the server: player one (A) loses when player two was faster.

@@ -18,7 +18,11 @@ namespace HTTP
 
 		public Response response;
 		public Exception exception;
-		public volatile bool isDone;
+		private volatile bool finished;
+		private int sentFrame;
+
+		// A reply travels over the network: it is in at the earliest in the frame after the one that sent the request.
+		public bool isDone { get { return finished && UnityEngine.Time.frameCount > sentFrame; } }
 
 		public Request(string method, string uri)
 		{
@@ -39,7 +43,8 @@ namespace HTTP
 		// Any status is a response; only a failure to get one (no connection, timeout) sets exception.
 		public void Send()
 		{
-			isDone = false;
+			finished = false;
+			sentFrame = UnityEngine.Time.frameCount;
 			exception = null;
 			response = null;
 			UnityEngine.Runtime.RequestStarted();
@@ -71,7 +76,7 @@ namespace HTTP
 				exception = e;
 			}
 			UnityEngine.Runtime.RequestEnded();
-			isDone = true;
+			finished = true;
 		}
 	}
 }
