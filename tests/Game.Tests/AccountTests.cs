@@ -23,11 +23,6 @@ public class AccountTests : IClassFixture<GameServerFixture>
 		return run;
 	}
 
-	/// What each "show" printed, in order.
-	static string[] Screens(HostRun run)
-	{
-		return run.Output.Split("--- screen: ").Skip(1).Select(s => s.Substring(0, s.IndexOf("\n---\n"))).ToArray();
-	}
 
 	[Fact]
 	public void RegisterThenLoggedInFromCacheAtTheNextStartThenLogOutAndBackIn()
@@ -35,14 +30,14 @@ public class AccountTests : IClassFixture<GameServerFixture>
 		HostRun run = Play(new HostRun(), OpenEmailLogin + "type emailInput a@b.com\ntype nameInput Al\nclick OnLoginClicked\nwait 5\nshow\nquit\n", server);
 
 		Assert.Contains("user created: " + run.Pref("BSCurrentUserUuid") + " a@b.com", server.Output);
-		Assert.StartsWith("menu GameListMenuHandler", Screens(run)[0]);
+		Assert.StartsWith("menu GameListMenuHandler", run.Screens[0]);
 		string uuid = run.Pref("BSCurrentUserUuid");
 
 		Play(run, "wait 5\nclick OnLogoutClicked\nwait 1\nclick OnFeedbackClicked\nwait 1\nshow\nclick UI Root/OK/OnCloseClicked\n"
 			+ OpenEmailLogin + "click OnLoginClicked\nwait 5\nshow\nquit\n", server);
 
 		Assert.Contains("BSUserManager - cached creds found...\nBSBaseService - POST " + server.Url + "/users/login", run.Output);
-		string[] screens = Screens(run);
+		string[] screens = run.Screens;
 		// Logged out, feedback asks for a login; the login form, filled from the last email login, logs in with its password.
 		Assert.Contains("UI Root/OK/bodyLabel: You need to Login first so we know who you are", screens[0]);
 		Assert.StartsWith("menu GameListMenuHandler", screens[1]);
@@ -59,7 +54,7 @@ public class AccountTests : IClassFixture<GameServerFixture>
 			+ "type emailInput pw@b.com\nclick OnLoginClicked\nwait 5\nshow\ntype passwordInput wrong\nclick OnLoginClicked\nwait 5\nshow\n"
 			+ "click UI Root/OK/OnCloseClicked\ntype passwordInput secret1\nclick OnLoginClicked\nwait 5\nshow\nquit\n", server);
 
-		string[] screens = Screens(run);
+		string[] screens = run.Screens;
 		Assert.Contains("UI Root/Dialog/titleLabel: Invalid Email", screens[0]);
 		Assert.Single(run.Output.Split("POST " + server.Url + "/users\n").Skip(1));
 		Assert.Contains("UI Root/Password/emailLabel: pw@b.com", screens[1]);
@@ -84,7 +79,7 @@ public class AccountTests : IClassFixture<GameServerFixture>
 
 		Play(run, "wait 3\nclick OnStatsClicked\nwait 3\nshow\nquit\n", server);
 
-		string stats = Screens(run)[0];
+		string stats = run.Screens[0];
 		Assert.Contains("UI Root/Stats/victories: 1\n", stats);
 		Assert.Contains("UI Root/Stats/losses: 2\n", stats);
 		Assert.Contains("UI Root/Stats/friendRaced: 3\n", stats);
@@ -101,7 +96,7 @@ public class AccountTests : IClassFixture<GameServerFixture>
 		Play(run, "wait 3\nclick OnFeedbackClicked\nwait 1\nclick OnSendClicked\nwait 3\nshow\nclick UI Root/OK/OnCloseClicked\n"
 			+ "type feedbackInput Great game\nclick OnSendClicked\nwait 3\nshow\nclick UI Root/Loading/OnCloseClicked\nquit\n", server);
 
-		string[] screens = Screens(run);
+		string[] screens = run.Screens;
 		Assert.Contains("UI Root/OK/bodyLabel: Feedback message is empty", screens[0]);
 		Assert.Contains("UI Root/OK/titleLabel: Success!", screens[1]);
 		Assert.Contains("feedback from " + uuid + ": Great game", server.Output);
@@ -126,7 +121,7 @@ public class AccountTests : IClassFixture<GameServerFixture>
 			Play(run, "wait 3\nshow\nclick OnRetryClicked\nwait 3\nshow\nclick OnOfflineClicked\nwait 1\nshow\nquit\n", own);
 		}
 
-		string[] screens = Screens(run);
+		string[] screens = run.Screens;
 		Assert.Contains("UI Root/NetworkFailure/label: Servers napping, back soon", screens[0]);
 		Assert.Equal(2, run.Output.Split("/users/login\n").Length - 1);
 		Assert.Contains("UI Root/NetworkFailure/label", screens[1]);

@@ -37,6 +37,12 @@ public sealed class HostRun
 		return this;
 	}
 
+	/// What each "show" printed, in order: the open menu, then the labels and buttons.
+	public string[] Screens
+	{
+		get { return Output.Split("--- screen: ").Skip(1).Select(s => s.Substring(0, s.IndexOf("\n---\n") + 1)).ToArray(); }
+	}
+
 	/// The value a key holds in the saved preferences, as text.
 	public string Pref(string key)
 	{

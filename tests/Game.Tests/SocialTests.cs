@@ -37,10 +37,6 @@ public class SocialTests : IClassFixture<GameServerFixture>
 		return run;
 	}
 
-	static string[] Screens(HostRun run)
-	{
-		return run.Output.Split("--- screen: ").Skip(1).Select(s => s.Substring(0, s.IndexOf("\n---\n"))).ToArray();
-	}
 
 	[Fact]
 	public void CancelledLoginPaysNothing_LoginRegistersWithFacebookAndPaysOnce_NextStartLogsInFromCache_LogOutAndBackIn()
@@ -48,7 +44,7 @@ public class SocialTests : IClassFixture<GameServerFixture>
 		string friends = Friends("200001", f => f["cancelLogins"] = 1);
 		HostRun run = Play(new HostRun(), friends, FacebookLogin + "show\nclick OnFacebookClicked\nwait 3\nshow\nquit\n");
 
-		string[] screens = Screens(run);
+		string[] screens = run.Screens;
 		Assert.StartsWith("menu WelcomeMenuHandler", screens[0]);
 		Assert.Single(run.Output.Split("Fb connected, awarding: 50\n").Skip(1));
 		Assert.Contains("UI Root/MainMenu/CoinCountLable: 550", screens[1]);
@@ -60,7 +56,7 @@ public class SocialTests : IClassFixture<GameServerFixture>
 		Play(run, Friends("200001"), "wait 3\nshow\nclick OnOptionsClicked\nwait 1\nclick OnLogoutClicked\nwait 1\nclick OnCloseClicked\nwait 1\n"
 			+ "click OnContactsInviteClicked\nwait 1\nclick OnFacebookClicked\nwait 3\nshow\nquit\n");
 
-		screens = Screens(run);
+		screens = run.Screens;
 		Assert.Contains("BSUserManager - cached creds found...", run.Output);
 		Assert.Contains("Suggested Games", screens[0]);
 		Assert.Contains("FB: logged out", run.Output);
@@ -74,7 +70,7 @@ public class SocialTests : IClassFixture<GameServerFixture>
 	{
 		HostRun run = Play(new HostRun(), Friends("200002"), FacebookLogin + "show\nquit\n");
 
-		string list = Screens(run)[0];
+		string list = run.Screens[0];
 		Assert.Contains("Label: Suggested Games", list);
 		Assert.Contains("userLabel: Ann Slope", list);
 		Assert.Contains("userLabel: Bob Powder", list);
@@ -86,12 +82,12 @@ public class SocialTests : IClassFixture<GameServerFixture>
 
 		string more = Friends("200002", f => ((JsonArray)f["friends"]).Add(new JsonObject { ["id"] = "100004", ["name"] = "Eve Carver" }));
 		Play(run, more, "wait 3\nshow\nclick OnCancelClicked\nquit\n");
-		Assert.Contains("UI Root/Dialog/bodyLabel: Eve Carver is playing now. Challenge them to a race?", Screens(run)[0]);
+		Assert.Contains("UI Root/Dialog/bodyLabel: Eve Carver is playing now. Challenge them to a race?", run.Screens[0]);
 
 		// A suggested friend is raced: the power-ups screen opens, its Play starts the run, and its end sends the challenge.
 		Play(run, more, "wait 3\nshow\nclick 00002 - UserRow(Clone)\nwait 1\nshow\nclick UI Root/PowerUps/OnPlayClicked\nwait 1\nshow\n"
 			+ "wait 12\nclick OnResumeClicked\nwait 90\nshow\nquit\n");
-		string[] screens = Screens(run);
+		string[] screens = run.Screens;
 		Assert.DoesNotContain("New Friend!", screens[0]);
 		Assert.Equal("100002,100003,100004", run.Pref("FrIndsCache"));
 		Assert.StartsWith("menu PowerUpsMenuHandler", screens[1]);
@@ -109,7 +105,7 @@ public class SocialTests : IClassFixture<GameServerFixture>
 			f["friends"] = new JsonArray(new JsonObject { ["id"] = "200002", ["name"] = "Sam Rider" });
 		}), FacebookLogin + "show\nclick 00002 - GameRow(Clone)\nwait 3\nshow\nclick OnNextClicked\nwait 1\nshow\nclick OnPlayClicked\nwait 12\nshow\nquit\n");
 		Assert.Contains("user created: " + theirs.Pref("BSCurrentUserUuid") + "  (invited)", server.Output);
-		screens = Screens(theirs);
+		screens = theirs.Screens;
 		Assert.Contains("GameRow(Clone)/nameLabel: Sam Rider\nUI Root/MainMenu/ScrollList/00002 - GameRow(Clone)/statusLabel: has challenged you to a game!", screens[0]);
 		Assert.Equal("It's your turn!", RunTests.Label(screens[1], "Versus/turnLabel"));
 		Assert.Contains("GameHud/GuiHud/timeLabel", screens[3]);
@@ -121,7 +117,7 @@ public class SocialTests : IClassFixture<GameServerFixture>
 		HostRun run = Play(new HostRun(), Friends("200003"), FacebookLogin + "click OnNewGameClicked\nwait 1\nshow\nclick OnInviteClicked\nwait 1\n"
 			+ "type searchInput a\nshow\ntype searchInput CA\nshow\nclick 00001 - FriendRow(Clone)\nwait 1\nquit\n");
 
-		string[] screens = Screens(run);
+		string[] screens = run.Screens;
 		Assert.Contains("FacebookInvite/ScrollList/00000 - Tab(Clone)/Label: CHOOSE FRIEND\n"
 			+ "UI Root/FacebookInvite/ScrollList/00001 - FriendRow(Clone)/userLabel: Ann Slope\n"
 			+ "UI Root/FacebookInvite/ScrollList/00002 - FriendRow(Clone)/userLabel: Bob Powder\n", screens[0]);
@@ -140,8 +136,8 @@ public class SocialTests : IClassFixture<GameServerFixture>
 		Assert.Contains("ScoreRow(Clone)/userLabel: Bob Powder\nUI Root/FBLeaderboard/ScrollList/00001 - ScoreRow(Clone)/scoreLabel: 900\n"
 			+ "UI Root/FBLeaderboard/ScrollList/00002 - ScoreRow(Clone)/userLabel: Sam Rider\nUI Root/FBLeaderboard/ScrollList/00002 - ScoreRow(Clone)/scoreLabel: 300\n"
 			+ "UI Root/FBLeaderboard/ScrollList/00003 - ScoreRow(Clone)/userLabel: Ann Slope\nUI Root/FBLeaderboard/ScrollList/00003 - ScoreRow(Clone)/scoreLabel: 250\n",
-			Screens(run)[0]);
-		Assert.DoesNotContain("inviteMessage", Screens(run)[0]);
+			run.Screens[0]);
+		Assert.DoesNotContain("inviteMessage", run.Screens[0]);
 
 		// Friends who never posted a score: the player is alone on the board; its invite opens the invite list's search.
 		string alone = Friends("200004", f =>
@@ -150,7 +146,7 @@ public class SocialTests : IClassFixture<GameServerFixture>
 		});
 		Play(run, alone, "wait 3\nclick OnStatsClicked\nwait 2\nclick OnFBLeaderboardClicked\nwait 1\nshow\nclick OnInviteClicked\nwait 1\nshow\nquit\n");
 
-		string[] screens = Screens(run);
+		string[] screens = run.Screens;
 		Assert.Contains("00001 - ScoreRow(Clone)/userLabel: Sam Rider", screens[0]);
 		Assert.DoesNotContain("00002 - ScoreRow", screens[0]);
 		Assert.Contains("UI Root/FBLeaderboard/Invite/inviteMessage: Tired of racing alone?  Invite Friends!", screens[0]);
@@ -171,7 +167,7 @@ public class SocialTests : IClassFixture<GameServerFixture>
 			+ "wait 12\nclick OnResumeClicked\n" + string.Concat(Enumerable.Repeat("wait 0.5\nshow\n", 16)) + "wait 60\nshow\n"
 			+ "click OnFBLeaderboardClicked\nwait 1\nshow\nquit\n");
 
-		string[] screens = Screens(run);
+		string[] screens = run.Screens;
 		Assert.Contains(screens, s => s.Contains("World/Tombstone/marker/name: Ann Slope"));
 		string gameOver = screens[screens.Length - 2];
 		Assert.StartsWith("menu SoloGameOverMenuHandler", gameOver);

@@ -35,7 +35,6 @@ public class SpinnerTests
 	static string Spins(HostRun run) { return run.Pref("Spins"); }
 
 	/// What each "show" printed, in order.
-	static string[] Screens(HostRun run) { return run.Output.Split("--- screen").Skip(1).ToArray(); }
 
 	[Fact]
 	public void SpinUsesAHeldSpinAndGrantsThePrizeAlsoAfterLeavingAndComingBack()
@@ -45,7 +44,7 @@ public class SpinnerTests
 			.Play(string.Format(Spin, "StartSpin").Replace("quit\n", again));
 
 		// While the reels turn the held spin is gone and every button is off; then the win dialog offers the prize.
-		string[] screens = Screens(run);
+		string[] screens = run.Screens;
 		Assert.Contains("spinsLeftLabel: 1 SPIN LEFT", screens[0]);
 		Assert.Contains("buttons: \n", screens[0]);
 		Assert.Contains("winDialog/prizeDescription: 25 Bucks", screens[1]);
@@ -92,11 +91,11 @@ public class SpinnerTests
 			.Play(string.Format(Spin, "StartNoSpin").Replace("quit\n", "click StartNoSpin\nwait 1\nshow\nquit\n"));
 
 		// 15 Bucks paid, no held spin touched; with 5 left the same button opens the in-app store instead.
-		Assert.Contains("currencyCountLabel: 5\n", Screens(run)[0]);
+		Assert.Contains("currencyCountLabel: 5\n", run.Screens[0]);
 		Assert.Contains("prizeDescription: No prize this time", run.Output);
 		Assert.Equal("5", run.Pref("Bucks"));
 		Assert.Equal("0", Spins(run));
-		Assert.StartsWith(": menu VanillaMenuHandler", Screens(run)[3]);
+		Assert.StartsWith("menu VanillaMenuHandler", run.Screens[3]);
 		Assert.DoesNotContain("Exception:", run.Output);
 	}
 

@@ -55,11 +55,6 @@ public class VersusTests : IClassFixture<ShortTracks>
 		return run;
 	}
 
-	/// What each "show" printed, in order.
-	static string[] Screens(HostRun run)
-	{
-		return run.Output.Split("--- screen: ").Skip(1).Select(s => s.Substring(0, s.IndexOf("\n---\n"))).ToArray();
-	}
 
 	static string Label(string screen, string path)
 	{
@@ -96,7 +91,7 @@ public class VersusTests : IClassFixture<ShortTracks>
 
 		// A finds no one waiting and plays the first round; the day's first race also pays the daily reward.
 		Play(a, "wait 3\nclick OnRandomClicked\nwait 3\nclick OnPlayClicked\nwait 45\nshow\n");
-		string first = Screens(a).Last();
+		string first = a.Screens.Last();
 		Assert.Equal("It's your opponent's turn!", Label(first, "Versus/turnLabel"));
 		Assert.Equal("--", Label(first, "Versus/round1/opponent"));
 		Assert.Equal("DAILY REWARD!", Label(first, "Versus/dailyReward/title"));
@@ -105,7 +100,7 @@ public class VersusTests : IClassFixture<ShortTracks>
 		// B joins A's game: races A's track against A's ghost, with the split at the checkpoint, then sets round 2.
 		Play(b, "wait 3\nclick OnRandomClicked\nwait 3\nshow\n" + "click OnNextClicked\nwait 1\nclick OnPlayClicked\n"
 			+ string.Concat(Enumerable.Repeat("wait 1\nshow\n", 40)) + Turn + "show\n");
-		string[] screens = Screens(b), versus = screens.Where(s => s.StartsWith("menu VersusMenuHandler")).ToArray();
+		string[] screens = b.Screens, versus = screens.Where(s => s.StartsWith("menu VersusMenuHandler")).ToArray();
 		Assert.Equal("It's your turn!", Label(versus[0], "Versus/turnLabel"));
 		// The time travels packed to 1/255 s.
 		Assert.Equal(Seconds(Label(first, "Versus/round1/player")), Seconds(Label(versus[0], "Versus/round1/opponent")), 0.005f);
@@ -115,10 +110,10 @@ public class VersusTests : IClassFixture<ShortTracks>
 
 		// A replays round 2 and sets round 3; B replays it and the game ends.
 		Play(a, "wait 3\nclick " + FirstRow + "\nwait 3\n" + Turn + Turn + "show\n");
-		Assert.Equal("It's mm-b@x.com's turn!", Label(Screens(a).Last(), "Versus/turnLabel"));
+		Assert.Equal("It's mm-b@x.com's turn!", Label(a.Screens.Last(), "Versus/turnLabel"));
 		Play(b, "wait 3\nclick " + FirstRow + "\nwait 3\n" + Turn + "show\n");
 
-		string last = Screens(b).Last();
+		string last = b.Screens.Last();
 		float mine = Seconds(Label(last, "Versus/total/player")), theirs = Seconds(Label(last, "Versus/total/opponent"));
 		float rounds = Enumerable.Range(1, 3).Sum(r => Seconds(Label(last, "Versus/round" + r + "/player")));
 		Assert.Equal(rounds, mine, 0.005f);
@@ -148,7 +143,7 @@ public class VersusTests : IClassFixture<ShortTracks>
 		Play(me, "wait 3\nshow\nclick Nudge\nwait 1\nclick 00010 - GameRow(Clone)\nwait 2\nshow\nclick OnBackClicked\nwait 2\n"
 			+ "click UI Root/MainMenu/ScrollList/" + FirstRow + "/Forfeit\nwait 1\nshow\nclick OnYesClicked\nwait 2\nshow\n");
 
-		string[] screens = Screens(me);
+		string[] screens = me.Screens;
 		string[] tabs = Regex.Matches(screens[0], "Tab\\(Clone\\)/Label: (.*)").Select(m => m.Groups[1].Value).ToArray();
 		Assert.Equal(new[] { "Your Turn", "Their Turn", "Finished Games" }, tabs);
 		Assert.Equal("has challenged you to a game!", Label(screens[0], FirstRow + "/statusLabel"));
@@ -180,7 +175,7 @@ public class VersusTests : IClassFixture<ShortTracks>
 		Play(me, "wait 3\nclick " + FirstRow + "\nwait 2\n" + Turn + "show\nclick OnNextClicked\nwait 3\n"
 			+ "click OnNewGameClicked\nwait 1\ntype emailInput nf@x.com\nclick OnStartGameClicked\nwait 1\nclick OnPlayClicked\nwait 45\nshow\n");
 
-		string[] screens = Screens(me);
+		string[] screens = me.Screens;
 		Assert.Equal("It's ir@x.com's turn!", Label(screens[0], "Versus/turnLabel"));
 		Assert.Equal("It's nf@x.com's turn!", Label(screens[1], "Versus/turnLabel"));
 		Assert.Contains(" nf@x.com (invited)", server.Output);
@@ -198,7 +193,7 @@ public class VersusTests : IClassFixture<ShortTracks>
 		string local = Path.Combine(device.Data, "CachedGames", "LOCAL");
 		// The reset button drops the first try; round 1 is then played by both players, and the app closed.
 		Play(device, "wait 2\nclick OnPlayClicked\nwait 1\nshow\n" + Turn + "show\nclick OnResetPNPClicked\nwait 1\nshow\n" + Turn + Turn + "show\n");
-		string[] screens = Screens(device);
+		string[] screens = device.Screens;
 		Assert.Equal("It's Player 1's turn!", Label(screens[0], "Versus/turnLabel"));
 		Assert.Equal("It's Player 2's turn!", Label(screens[1], "Versus/turnLabel"));
 		Assert.Equal("--", Label(screens[2], "Versus/round1/player"));
@@ -209,7 +204,7 @@ public class VersusTests : IClassFixture<ShortTracks>
 
 		Play(device, "wait 2\nclick OnPlayClicked\nwait 1\nshow\n" + Turn + Turn + Turn + Turn + "show\nclick OnNextClicked\nwait 1\nshow\n");
 		string[] before = screens;
-		screens = Screens(device);
+		screens = device.Screens;
 		// The cache keeps the times packed to 1/255 s.
 		foreach (string side in new[] { "player", "opponent" })
 		{
