@@ -81,12 +81,9 @@ public class FetchTime : MonoBehaviour
                 // Clears the offset, so GetNtpTime reports MinValue on an active object until a
                 // retry succeeds.
                 SetToday(System.DateTime.MinValue);
-                if (thread.IsAlive)
-                {
-                    thread.Abort();
-                }
 
-                // since this call is async, it wont block the UI and if it did 60s is not long
+                // The thread ends on its own within its socket's receive timeout; this runtime
+                // cannot abort a thread.
                 thread.Join();
 
                 // Must be reset before the retry, or the new coroutine would exit at once on the
