@@ -132,7 +132,9 @@ public static partial class GameScene
 		menus.soloPreGameMenu = Handler<SoloPreGameMenuHandler>("SoloPreGameMenuHandler");
 		menus.soloPreGameMenu.view = Panel<GuiMenuSoloPreGame>("SoloPreGame");
 		menus.soloGameOverMenu = Handler<SoloGameOverMenuHandler>("SoloGameOverMenuHandler");
-		menus.soloGameOverMenu.view = Panel<GuiMenuSoloGameOver>("SoloGameOver");
+		GuiMenuSoloGameOver soloGameOver = Panel<GuiMenuSoloGameOver>("SoloGameOver");
+		soloGameOver.dailyRewardPopup = DailyRewardPopup(soloGameOver);
+		menus.soloGameOverMenu.view = soloGameOver;
 
 		// The store panels and the spinner.
 		main.storePanel = Panel<ProductPanel>("Store");

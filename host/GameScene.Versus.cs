@@ -34,15 +34,22 @@ public static partial class GameScene
 		// The reset button and the daily reward popup are shown only when the screen turns them on.
 		versus.resetPNPButtonObject = Add<UIWidgetHelper>("resetPNP", versus.transform);
 		versus.transform.Find("OnResetPNPClicked").SetParent(versus.resetPNPButtonObject.transform, false);
-		versus.dailyRewardPopup = Add<UIWidgetHelper>("dailyReward", versus.transform);
-		Child<UILabel>(versus.dailyRewardPopup, "title").text = "DAILY REWARD!";
-		Button(versus.dailyRewardPopup.transform, "CloseDailyPopupClicked", versus.gameObject, "CloseDailyPopupClicked");
+		versus.dailyRewardPopup = DailyRewardPopup(versus);
 
 		// The split against the rival's checkpoint times, shown a few seconds at each checkpoint.
 		PlayerController player = (PlayerController)Singletons[typeof(PlayerController)];
 		GameHud hud = (GameHud)Singletons[typeof(GameHud)];
 		player.splitWidget = Add<UIWidgetHelper>("split", hud.guiHud.transform);
 		player.splitLabel = Child<UILabel>(player.splitWidget, "label");
+	}
+
+	/// A results screen's daily reward popup: its title, and the close button that hides it.
+	static UIWidgetHelper DailyRewardPopup(Component panel)
+	{
+		UIWidgetHelper popup = Add<UIWidgetHelper>("dailyReward", panel.transform);
+		Child<UILabel>(popup, "title").text = "DAILY REWARD!";
+		Button(popup.transform, "CloseDailyPopupClicked", panel.gameObject, "CloseDailyPopupClicked");
+		return popup;
 	}
 
 	/// A portrait: the texture the versus screen loads, which a round row's winner picture copies.

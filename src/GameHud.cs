@@ -294,6 +294,7 @@ public class GameHud : MonoBehaviour
     public void QuitGame()
     {
         soloGame = false;
+        StopCoroutine("LoseHealthOverTime");
 
         Camera.main.enabled = false;
         quitFromPause = true;

@@ -116,7 +116,7 @@ public class GuiMenuStats : UIPanelHelper
 		}
 		if (this.lastRaceMaxSpeed)
 		{
-			this.lastRaceMaxSpeed.text = UtilScript.FormatFloat(KeychainPrefs.GetFloat(GuiMenuStats.LAST_SPEED_KEY, 0f));
+			this.lastRaceMaxSpeed.text = UtilScript.FormatFloat(KeychainPrefs.GetFloat(GuiMenuStats.LAST_SPEED_KEY, 0f) * 2.237f);
 		}
 	}
 

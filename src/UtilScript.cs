@@ -18,9 +18,9 @@ public static class UtilScript
 	public static bool isShittyDevice() { return SystemInfo.systemMemorySize < LOW_END_MEMORY_MB; }
 
 	/// <summary>
-	/// One decimal place, as the stats screen shows speeds.
+	/// Two decimal places, as the stats and results screens show speeds.
 	/// </summary>
-	public static string FormatFloat(float value) { return value.ToString("0.0"); }
+	public static string FormatFloat(float value) { return value.ToString("0.00"); }
 
 	public static double UnixTime(DateTime time)
 	{

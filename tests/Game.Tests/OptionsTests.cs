@@ -162,13 +162,18 @@ public class OptionsTests
 	[Fact]
 	public void DailyRewardIsPaidOnTheFirstSoloResultsOfTheDay()
 	{
-		HostRun run = new HostRun().Play("wait 18\n" + SoloRun + SoloRun + "quit\n", "--speed", "20", "--ntp", "127.0.0.1");
+		string closePopup = SoloRun.Replace("show\n", "show\nclick CloseDailyPopupClicked\nshow\n");
+		HostRun run = new HostRun().Play("wait 18\n" + closePopup + SoloRun + "quit\n", "--speed", "20", "--ntp", "127.0.0.1");
 
 		string[] screens = run.Output.Split("--- screen: menu SoloGameOverMenuHandler");
-		Assert.Equal(3, screens.Length);
-		// The starting bucks, then the day's reward (dailyRewardVal's default) with the first results; none with the second.
+		Assert.Equal(4, screens.Length);
+		// The starting bucks, then the day's reward (dailyRewardVal's default) with the first results, and its popup until closed;
+		// none with the second.
 		Assert.Equal(2, screens[0].Split("AddItemCount Bucks,500\n").Length - 1);
-		Assert.DoesNotContain("AddItemCount Bucks,500", screens[1]);
+		Assert.Contains("dailyReward/title: DAILY REWARD!", screens[1]);
+		Assert.DoesNotContain("DAILY REWARD!", screens[2]);
+		Assert.DoesNotContain("AddItemCount Bucks,500", screens[2] + screens[3]);
+		Assert.DoesNotContain("DAILY REWARD!", screens[3]);
 		Assert.Equal("0", run.Pref("dailyReward"));
 		Assert.DoesNotContain("Exception:", run.Output);
 	}

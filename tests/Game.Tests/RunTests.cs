@@ -32,6 +32,17 @@ public class RunTests
 		HostRun again = new HostRun(run.Data).Play("wait 2\nclick OnStatsClicked\nwait 1\nshow\nquit\n");
 		Assert.Equal((500 + metres / 100).ToString(), Label(again.Output, "CoinCountLable"));
 		Assert.Equal(metres + " m", Label(again.Output, "longestSoloLabel"));
+		Assert.Equal(Label(run.Output, "topSpeedLabel"), Label(again.Output, "lastRaceMaxSpeed"));
+	}
+
+	[Fact]
+	public void SoloRunStartedRightAfterAQuitPlaysToTheAvalanche()
+	{
+		HostRun run = new HostRun().Play(StartSolo + "click OnPauseClicked\nclick OnQuitClicked\nclick OnYesClicked\nwait 1\n" +
+			"click OnSoloClicked\nwait 1\nclick OnNextClicked\nwait 1\nclick OnPlayClicked\nwait 60\nshow\nquit\n");
+
+		Assert.Contains("menu SoloGameOverMenuHandler", run.Output);
+		Assert.True(int.Parse(Label(run.Output, "distanceLabel").Replace(" m", "")) > 100, run.Output);
 	}
 
 	[Fact]
