@@ -54,6 +54,8 @@ public static partial class GameScene
 
 		RingCollect rings = Single<RingCollect>("RingCollect", player.transform);
 		rings.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		// A body of its own, so what its trigger meets reaches the ring collector alone and not the rider a second time.
+		rings.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 		player.ringCollector = rings;
 
 		Avalanche avalanche = Single<Avalanche>("Avalanche");

@@ -6,10 +6,10 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// A game server whose remote settings make every fresh track 600 m: one checkpoint, a run of half a minute.
+/// A game server whose remote settings make every fresh track 1100 m: two checkpoints, a run of some 40 s.
 public sealed class ShortTracks : IDisposable
 {
-	public const string Settings = "{\"minTrackLength\": 600, \"maxTrackLength\": 600}";
+	public const string Settings = "{\"minTrackLength\": 1100, \"maxTrackLength\": 1100}";
 	public readonly GameServerFixture Server;
 
 	public ShortTracks()
@@ -33,7 +33,7 @@ public class VersusTests : IClassFixture<ShortTracks>
 	}
 
 	// From a versus screen: its play button, then the power-ups screen's; the run ends at the finish line.
-	const string Turn = "click OnNextClicked\nwait 1\nclick OnPlayClicked\nwait 45\n";
+	const string Turn = "click OnNextClicked\nwait 1\nclick OnPlayClicked\nwait 60\n";
 	const string FirstRow = "00002 - GameRow(Clone)";
 
 	/// A data dir as a device that has run before: settings fetched, tutorial seen; logged in as a new user when an email is given.
@@ -90,21 +90,40 @@ public class VersusTests : IClassFixture<ShortTracks>
 		HostRun b = Device("mm-b@x.com");
 
 		// A finds no one waiting and plays the first round; the day's first race also pays the daily reward.
-		Play(a, "wait 3\nclick OnRandomClicked\nwait 3\nclick OnPlayClicked\nwait 45\nshow\n");
+		Play(a, "wait 3\nclick OnRandomClicked\nwait 3\nclick OnPlayClicked\nwait 60\nshow\n");
 		string first = a.Screens.Last();
 		Assert.Equal("It's your opponent's turn!", Label(first, "Versus/turnLabel"));
 		Assert.Equal("--", Label(first, "Versus/round1/opponent"));
 		Assert.Equal("DAILY REWARD!", Label(first, "Versus/dailyReward/title"));
 		Assert.Equal((500 + 15 + 500).ToString(), a.Pref("Bucks"));
+		// A's time at each checkpoint, as the game on the server keeps it.
+		JsonObject loginA = Login("mm-a@x.com");
+		string path = "/users/" + Uuid(loginA) + "/games", secretA = (string)loginA["secret"];
+		path += "/" + (string)server.Call("GET", path, secret: secretA)["games"][0]["uuid"] + "/data";
+		byte[] bytes = BSUtil.UnpackData((string)server.Call("GET", path, secret: secretA)["data"]);
+		List<float> checkpoints = GameStateDeserializer.GetDeserializer(bytes).Deserialize(bytes).GetAllCheckpointTimes();
+		Assert.Equal(2, checkpoints.Count);
 
 		// B joins A's game: races A's track against A's ghost, with the split at the checkpoint, then sets round 2.
 		Play(b, "wait 3\nclick OnRandomClicked\nwait 3\nshow\n" + "click OnNextClicked\nwait 1\nclick OnPlayClicked\n"
-			+ string.Concat(Enumerable.Repeat("wait 1\nshow\n", 40)) + Turn + "show\n");
+			+ string.Concat(Enumerable.Repeat("wait 1\nshow\n", 55)) + Turn + "show\n");
 		string[] screens = b.Screens, versus = screens.Where(s => s.StartsWith("menu VersusMenuHandler")).ToArray();
 		Assert.Equal("It's your turn!", Label(versus[0], "Versus/turnLabel"));
 		// The time travels packed to 1/255 s.
 		Assert.Equal(Seconds(Label(first, "Versus/round1/player")), Seconds(Label(versus[0], "Versus/round1/opponent")), 0.005f);
-		Assert.Contains(screens, s => Regex.IsMatch(s, "GameHud/GuiHud/split/label: [-+] \\d+\\.\\d{3} s"));
+		// At each checkpoint the split is A's time there less B's, B's lying between the times shown a second apart.
+		int gate = 0;
+		for (int i = 1; i < screens.Length; i++)
+		{
+			string split = Label(screens[i], "GameHud/GuiHud/split/label");
+			if (split == null || Label(screens[i - 1], "GameHud/GuiHud/split/label") != null) continue;
+			Assert.Matches("^[-+] \\d+\\.\\d{3} s$", split);
+			float ahead = float.Parse(split.Substring(2, split.Length - 4)) * (split[0] == '-' ? 1 : -1);
+			float before = Seconds(Label(screens[i - 1], "GameHud/GuiHud/timeLabel")), after = Seconds(Label(screens[i], "GameHud/GuiHud/timeLabel"));
+			Assert.InRange(ahead, checkpoints[gate] - after - 0.05f, checkpoints[gate] - before + 0.05f);
+			gate++;
+		}
+		Assert.Equal(2, gate);
 		Assert.Equal("It's your turn!", Label(versus[1], "Versus/turnLabel"));
 		Assert.Equal("It's mm-a@x.com's turn!", Label(versus.Last(), "Versus/turnLabel"));
 
@@ -120,7 +139,7 @@ public class VersusTests : IClassFixture<ShortTracks>
 		Assert.Equal(mine < theirs ? "You Win!" : "You Lost!", Label(last, "Versus/turnLabel"));
 		Assert.Equal("REMATCH", Label(last, "Versus/OnNextClicked/label"));
 		// On the server: player one (A) loses when player two was faster.
-		JsonObject loginA = Login("mm-a@x.com");
+		loginA = Login("mm-a@x.com");
 		JsonObject game = (JsonObject)server.Call("GET", "/users/" + Uuid(loginA) + "/games", secret: (string)loginA["secret"])["games"][0];
 		Assert.Equal(mine < theirs ? "Lose" : "Win", (string)game["status"]);
 		Assert.Equal(mine < theirs ? 1 : 0, (int)Login("mm-b@x.com")["user"]["wins"]);
@@ -173,7 +192,7 @@ public class VersusTests : IClassFixture<ShortTracks>
 
 		// The finished game's REMATCH, then a new game against an email nobody has registered.
 		Play(me, "wait 3\nclick " + FirstRow + "\nwait 2\n" + Turn + "show\nclick OnNextClicked\nwait 3\n"
-			+ "click OnNewGameClicked\nwait 1\ntype emailInput nf@x.com\nclick OnStartGameClicked\nwait 1\nclick OnPlayClicked\nwait 45\nshow\n");
+			+ "click OnNewGameClicked\nwait 1\ntype emailInput nf@x.com\nclick OnStartGameClicked\nwait 1\nclick OnPlayClicked\nwait 60\nshow\n");
 
 		string[] screens = me.Screens;
 		Assert.Equal("It's ir@x.com's turn!", Label(screens[0], "Versus/turnLabel"));
