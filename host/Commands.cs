@@ -50,7 +50,7 @@ public sealed class Commands
 	/// An NGUI tap on the active, clickable object of that name.
 	static void Click(string name)
 	{
-		GameObject target = Find(name).Where(go => go.GetComponent<Collider>() != null && go.GetComponent<Collider>().enabled)
+		GameObject target = Find(name).Where(ScreenText.Offered)
 			.OrderByDescending(Runtime.ShownAt).FirstOrDefault();
 		if (target == null) Say("click: no active button " + name);
 		else UICamera.Click(target);

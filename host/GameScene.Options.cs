@@ -19,6 +19,9 @@ public static partial class GameScene
 		options.notificationCheckBox.functionName = "OnNotificationClicked";
 		Button(options.transform, "MusicCreditsClicked", options.gameObject, "MusicCreditsClicked");
 		Button(options.transform, "HelpButtonClicked", options.gameObject, "HelpButtonClicked");
+		// The logout button sits in the widget that the panel moves and hides.
+		options.logoutWidget = Obj("logoutWidget", options.transform);
+		options.transform.Find("OnLogoutClicked").SetParent(options.logoutWidget.transform, false);
 		options.musicCreditsPopup = Popup(options, "musicCreditsPopup");
 		options.tutorialInfographicPopup = Popup(options, "tutorialInfographicPopup");
 

@@ -33,9 +33,15 @@ public sealed class Options
 				case "--seed": o.Seed = int.Parse(value); i++; break;
 				case "--speed": o.Speed = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture); i++; break;
 				default:
-					Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--ntp HOST] [--facebook FILE] [--platform Google] [--seed N] [--speed K] [--script FILE] [--sdk FILE]");
+					Console.Error.WriteLine("usage: Host [--data DIR] [--server URL] [--ntp HOST] [--facebook FILE] [--platform Google|Amazon|iOS-Free] [--seed N] [--speed K] [--script FILE] [--sdk FILE]");
 					return null;
 			}
+		}
+		// Only the free builds: the paid one is what the app store sells.
+		if (Array.IndexOf(new[] { "Google", "Amazon", "iOS-Free" }, o.Platform) < 0)
+		{
+			Console.Error.WriteLine("--platform: " + o.Platform + " is not a free build (Google, Amazon, iOS-Free)");
+			return null;
 		}
 		return o;
 	}
@@ -56,7 +62,7 @@ public sealed class Options
 		GamePlatform.app_platform = Platform;
 		// The iOS builds run on an iPhone, the others on Android.
 		Application.platform = Platform.StartsWith("iOS") ? RuntimePlatform.IPhonePlayer : RuntimePlatform.Android;
-		Application.persistentDataPath = Path.GetFullPath(Data ?? Path.Combine(Path.GetTempPath(), "snow-surfers-data"));
+		Application.persistentDataPath = Path.GetFullPath(Data ?? Path.Combine(Path.GetTempPath(), "game-data"));
 		Directory.CreateDirectory(Application.persistentDataPath);
 		UnityEngine.Resources.Root = FindResources();
 		if (Facebook != null) global::Facebook.Unity.FB.DataFile = Path.GetFullPath(Facebook);

@@ -17,14 +17,21 @@ public static class Program
 		Runtime.LoadSceneNow(Scenes.First, false);
 
 		var lines = new BlockingCollection<string>();
-		var reader = new Thread(() =>
+		// A script is read whole before the first frame, so one seed and script give one run; typed lines come as they are typed.
+		if (options.Script != null)
 		{
-			TextReader input = options.Script != null ? new StringReader(File.ReadAllText(options.Script)) : Console.In;
-			string line;
-			while ((line = input.ReadLine()) != null) lines.Add(line);
+			foreach (string line in File.ReadAllLines(options.Script)) lines.Add(line);
 			lines.CompleteAdding();
-		}) { IsBackground = true };
-		reader.Start();
+		}
+		else
+		{
+			new Thread(() =>
+			{
+				string line;
+				while ((line = Console.In.ReadLine()) != null) lines.Add(line);
+				lines.CompleteAdding();
+			}) { IsBackground = true }.Start();
+		}
 
 		var commands = new Commands();
 		var clock = Stopwatch.StartNew();

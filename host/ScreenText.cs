@@ -6,6 +6,16 @@ public static class ScreenText
 {
 	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
+	/// A button a finger can reach: its collider is on, and it lies on the screen or in a list that scrolls.
+	public static bool Offered(GameObject go)
+	{
+		Collider collider = go.GetComponent<Collider>();
+		Vector3 at = go.transform.position - go.transform.root.position;
+		bool onScreen = Mathf.Abs(at.x) <= Screen.width / 2f && Mathf.Abs(at.y) <= Screen.height / 2f;
+		return collider != null && collider.enabled && (onScreen || go.GetComponentInParent<UIDraggablePanel>() != null ||
+			go.GetComponentInParent<UIGrid>() != null);
+	}
+
 	public static void Show()
 	{
 		MenuManager menus = MenuManager.Instance;
@@ -24,7 +34,7 @@ public static class ScreenText
 			string clips = anim == null ? "" : string.Join(" ", anim.Cast<AnimationState>().Where(s => s.enabled).Select(s => s.name));
 			Debug.Output("rider: lane " + rider.transform.position.x.ToString("0.#") + (clips.Length > 0 ? ", playing " + clips : ""));
 		}
-		var buttons = Object.FindObjectsOfType<UIButtonMessage>().Where(b => b.GetComponent<Collider>() != null && b.GetComponent<Collider>().enabled);
+		var buttons = Object.FindObjectsOfType<UIButtonMessage>().Where(b => Offered(b.gameObject));
 		Debug.Output("buttons: " + string.Join(", ", buttons.Select(b => b.name).Distinct()));
 		Debug.Output("---");
 	}

@@ -33,7 +33,7 @@ public class AccountTests : IClassFixture<GameServerFixture>
 		Assert.StartsWith("menu GameListMenuHandler", run.Screens[0]);
 		string uuid = run.Pref("BSCurrentUserUuid");
 
-		Play(run, "wait 5\nclick OnLogoutClicked\nwait 1\nclick OnFeedbackClicked\nwait 1\nshow\nclick UI Root/OK/OnCloseClicked\n"
+		Play(run, "wait 5\nclick OnOptionsClicked\nwait 1\nclick OnLogoutClicked\nwait 1\nclick OnCloseClicked\nwait 1\nclick OnFeedbackClicked\nwait 1\nshow\nclick UI Root/OK/OnCloseClicked\n"
 			+ OpenEmailLogin + "click OnLoginClicked\nwait 5\nshow\nquit\n", server);
 
 		Assert.Contains("BSUserManager - cached creds found...\nBSBaseService - POST " + server.Url + "/users/login", run.Output);

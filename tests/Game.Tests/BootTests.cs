@@ -12,4 +12,13 @@ public class BootTests
 		Assert.Contains("InitialLoadScene - Update visibility to active = False", run.Output);
 		Assert.DoesNotContain("Exception:", run.Output);
 	}
+
+	[Fact]
+	public void ThePaidBuildIsRefusedAsTheAppStoreSellsIt()
+	{
+		HostRun run = new HostRun().Play("wait 1\nquit\n", "--platform", "iOS-Payed");
+
+		Assert.Equal(2, run.ExitCode);
+		Assert.DoesNotContain("InitialLoadScene", run.Output);
+	}
 }

@@ -28,10 +28,14 @@ public sealed class HostRun
 		}
 		using (Process p = Process.Start(psi))
 		{
+			var stdout = p.StandardOutput.ReadToEndAsync();
 			var stderr = p.StandardError.ReadToEndAsync();
-			Output = p.StandardOutput.ReadToEnd() + stderr.Result;
+			bool ended = p.WaitForExit(300000);
+			if (!ended) p.Kill(true);
+			p.WaitForExit();
+			Output = stdout.Result + stderr.Result;
 			File.WriteAllText(Path.Combine(Data, "output.txt"), Output);
-			if (!p.WaitForExit(300000)) p.Kill(true);
+			if (!ended) throw new TimeoutException("the start did not end within 5 minutes:\n" + Output);
 			ExitCode = p.ExitCode;
 		}
 		return this;

@@ -35,6 +35,8 @@ public class OptionsTests
 		Assert.Contains("Options/soundSlider: slider 0.25", run.Output);
 		Assert.Contains("Options/musicSlider: slider 0.5", run.Output);
 		Assert.Contains("Options/notificationCheckBox: unchecked", run.Output);
+		// No one is logged in: no logout button.
+		Assert.DoesNotContain("OnLogoutClicked", run.Screens.Last());
 		Assert.DoesNotContain("Exception:", run.Output);
 	}
 
@@ -52,7 +54,7 @@ public class OptionsTests
 		// Reminders booked while the spinner opened; switched off, a pause only clears them; switched on, the next pause books them again.
 		Assert.Contains("scheduled for", parts[0].Substring(0, parts[0].IndexOf("Notifications 1 purged: 3")));
 		Assert.DoesNotContain("scheduled for", parts[0].Substring(parts[0].IndexOf("Notifications 1 purged: 3")));
-		Assert.Contains("Snow Surfers! - You've earned a Free Spin", parts[1]);
+		Assert.Contains("You've earned a Free Spin", parts[1]);
 		Assert.Equal("1", run.Pref("LocalNotify"));
 	}
 

@@ -118,7 +118,7 @@ public class SpinnerTests
 		// An hour to go, and the reminders are booked for when the spins come due.
 		string left = runs[1].Output.Split('\n').First(l => l.Contains("Next Free Spin in ")).Split(" in ")[1];
 		Assert.InRange(TimeSpan.Parse(left), TimeSpan.FromMinutes(58), TimeSpan.FromHours(1));
-		Assert.Contains("Snow Surfers! - You've earned a Free Spin", runs[1].Output);
-		Assert.Contains("Snow Surfers! - You've earned five free spins", runs[1].Output);
+		Assert.Contains("You've earned a Free Spin", runs[1].Output);
+		Assert.Contains("You've earned five free spins", runs[1].Output);
 	}
 }
