@@ -129,7 +129,7 @@ public static partial class GameScene
 		Transform buySlot = powerUps.transform.Find("OnBuySlotClicked");
 		powerUps.buySlotButton = buySlot.GetComponent<UIButton>();
 		buySlot.gameObject.AddComponent<UIWidgetHelper>();
-		powerUps.earnSlotAchievement = Part<Achievement>("earnSlotAchievement", powerUps.transform);
+		powerUps.earnSlotAchievement = Resources.Load<Achievement>("Achievements/Complete100Races");
 		powerUps.boltButton = Icon(powerUps, "OnBoltClicked");
 		powerUps.jumpStartButton = Icon(powerUps, "OnMegaBoostClicked");
 		powerUps.powerUp1Icon = Icon(powerUps, "OnPowerUp1Clicked");

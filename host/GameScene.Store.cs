@@ -91,6 +91,11 @@ public static partial class GameScene
 			equip.equipButton = Button(go.transform, "Equip", go, "HandleEquipClicked").GetComponent<UIButton>();
 			equip.equipButton.gameObject.SetActive(false);
 			equip.equipMarkerSprite = Label(go, "Equipped", "EQUIPPED", false).gameObject;
+			// An item that an achievement unlocks: locked, with the achievement's text and progress, until it is done.
+			ProdButUnlockBehavior unlock = go.AddComponent<ProdButUnlockBehavior>();
+			unlock.buyButton = button.buyButton;
+			unlock.lockedSprite = Label(go, "Locked", "LOCKED", false).gameObject;
+			unlock.unlockLabel = Label(go, "Unlock");
 			if (withModel) go.AddComponent<ProdBut3DModel>();
 		});
 	}

@@ -146,6 +146,24 @@ public class VersusTests : IClassFixture<ShortTracks>
 	}
 
 	[Fact]
+	public void The25thOnlineRunUnlocksRubyWhoIsThenEquippedAndRidden()
+	{
+		HostRun me = Device("ruby@x.com", new Dictionary<string, object> { ["Achievement.snowracer.complete25runs"] = 24 });
+		const string Ruby = "UI Root/Store/Grid/Ruby/";
+		Play(me, "wait 3\nclick OnStoreClicked\nwait 1\nshow\nclick OnBackClicked\nwait 1\nclick OnRandomClicked\nwait 3\nclick OnPlayClicked\nwait 60\nshow\n"
+			+ "click OnOkClicked\nclick OnBackClicked\nwait 1\nclick OnStoreClicked\nwait 1\nclick " + Ruby + "Equip\nwait 1\nshow\n"
+			+ "click OnBackClicked\nwait 1\nclick OnSoloClicked\nwait 1\nclick OnNextClicked\nwait 1\nclick OnPlayClicked\nwait 2\n");
+		string[] screens = me.Screens;
+		// Locked, with its progress, until the 25th online run; then owned, shown by a dialog, and equipped for the next run.
+		Assert.Contains(Ruby + "Unlock: Complete 25 online runs to unlock Ruby\n24/25", screens[0]);
+		Assert.DoesNotContain(Ruby + "Equip", screens[0]);
+		Assert.Contains("UI Root/Dialog/bodyLabel: You have unlocked Ruby, the fiery redhead!", screens[1]);
+		Assert.Contains(Ruby + "Equipped: EQUIPPED", screens[2]);
+		Assert.DoesNotContain("Dialog", screens[2]);
+		Assert.Equal("FemaleRuby", Regex.Matches(me.Output, "Loading surfer: (.*)").Last().Groups[1].Value);
+	}
+
+	[Fact]
 	public void GameListRowsNudgeOpenAFinishedGameAndForfeitAfterAConfirm()
 	{
 		HostRun me = Device("list-me@x.com");
