@@ -173,9 +173,8 @@ public class OptionsTests
 		// none with the second.
 		Assert.Equal(2, screens[0].Split("AddItemCount Bucks,500\n").Length - 1);
 		Assert.Contains("dailyReward/title: DAILY REWARD!", screens[1]);
-		Assert.DoesNotContain("DAILY REWARD!", screens[2]);
+		Assert.DoesNotContain("DAILY REWARD!", screens[2] + screens[3]);
 		Assert.DoesNotContain("AddItemCount Bucks,500", screens[2] + screens[3]);
-		Assert.DoesNotContain("DAILY REWARD!", screens[3]);
 		Assert.Equal("0", run.Pref("dailyReward"));
 		Assert.DoesNotContain("Exception:", run.Output);
 	}
