@@ -85,7 +85,7 @@ public static class BSGameExtensions
         }
 
         float timeDifference = 0.0f;
-        if (float.TryParse(game.ShortData, out timeDifference))
+        if (float.TryParse(game.ShortData, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out timeDifference))
         {
             string userUuid = BSUserManager.Instance.CurrentUser.Uuid;
 
@@ -113,7 +113,7 @@ public static class BSGameExtensions
         }
 
         float timeDifference = 0.0f;
-        if (float.TryParse(game.ShortData, out timeDifference))
+        if (float.TryParse(game.ShortData, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out timeDifference))
         {
             return timeDifference;
         }
@@ -129,7 +129,7 @@ public static class BSGameExtensions
         }
 
         float timeDifference = 0.0f;
-        if (float.TryParse(game.ShortData, out timeDifference))
+        if (float.TryParse(game.ShortData, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out timeDifference))
         {
             string userUuid = BSUserManager.Instance.CurrentUser.Uuid;
 

@@ -165,6 +165,7 @@ public class ContentDownloader : IDisposable
 			
 			string[] parts = line.Split();
 			if (parts.Length < 3) {
+				reader.Close();
 				return null;
 			}
 			ContentItem item = new ContentItem();
@@ -176,6 +177,7 @@ public class ContentDownloader : IDisposable
 			try {
 				item.version = Convert.ToInt32(parts[parts.Length - 1]);
 			} catch (FormatException) {
+				reader.Close();
 				return null;
 			}
 			items.Add(item.fileName, item);

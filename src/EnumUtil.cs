@@ -28,7 +28,7 @@ public static class EnumUtil {
     /// </summary>
     public static TEnum GetEnumFor<TEnum>(int intVal) {
         Array enumValues = Enum.GetValues(typeof(TEnum));
-        if(enumValues.Length > intVal) {
+        if(intVal >= 0 && enumValues.Length > intVal) {
             return (TEnum)enumValues.GetValue(intVal);
         }
         return (TEnum)enumValues.GetValue(0);

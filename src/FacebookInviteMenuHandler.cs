@@ -181,9 +181,9 @@ public class FacebookInviteMenuHandler : MonoBehaviour, IMenuHandler
 
 	private void FetchFriendsFailedWithError(string error)
 	{
-		// The error text is logged only; currentErrorMessage stays null, so the view shows no
-		// message.
+		// The error text is logged and shown by the view.
 		loadingFriends = false;
+		currentErrorMessage = error;
 		RefreshView();
 
 		Debug.LogError("Failed to load friends: " + error);

@@ -201,6 +201,7 @@ public class FetchPrices : FetchService {
 					}
 				}
 			}
+			anySales = sectionsWithSales.Count > 0;
 
 			if (dict.ContainsKey ("SoftProducts")) {
 				ParseAndAddProduct ("SoftProducts", dict);
@@ -315,13 +316,15 @@ public class FetchPrices : FetchService {
 	}
 
 	/// <summary>
-	/// Only "bucks" in any letter case is recognised; any other text gives the default.
+	/// "bucks" in any letter case gives Bucks and any other text Coins, as in the array parser; a
+	/// missing field gives the default.
 	/// </summary>
 	private InventoryManager.ComsumableType ParseJsonCurrency(Dictionary<string, object> dict, string key, InventoryManager.ComsumableType dflt = InventoryManager.ComsumableType.Bucks){
 		if (dict.ContainsKey (key)) {
 			string tmp = Convert.ToString(dict[key]);
 			if(tmp.ToLower() == "bucks")
 				return InventoryManager.ComsumableType.Bucks;
+			return InventoryManager.ComsumableType.Coins;
 		}
 		return dflt;
 	}

@@ -125,9 +125,9 @@ public class FetchTime : MonoBehaviour
     // Just to do some reference handling
     public System.DateTime GetNtpTime()
     {
-        // Applies the stored offset to the current clock. With no offset on an active object,
-        // MinValue is returned as the unknown marker.
-        return (ntpError.HasValue == false && this.gameObject.activeSelf == true) ? System.DateTime.MinValue : System.DateTime.Now.Subtract((System.TimeSpan)ntpError);
+        // Applies the stored offset to the current clock. With no offset, MinValue is returned as
+        // the unknown marker.
+        return (ntpError.HasValue == false) ? System.DateTime.MinValue : System.DateTime.Now.Subtract((System.TimeSpan)ntpError);
     }
 
         
@@ -208,7 +208,6 @@ public class FetchTimeThread
         // Port 123 is the NTP service port; only the first resolved address is tried.
         var remoteEP = new IPEndPoint(addressList[0], 123);
         var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-        socket.Connect(remoteEP);
         var ntpData = new byte[48];
         // 0x1B sets leap indicator 0, version 3 and mode 3 (client). The rest of the 48-byte
         // request stays zero.
@@ -218,12 +217,13 @@ public class FetchTimeThread
             ntpData[i] = 0;
         }
 
-        socket.Send(ntpData);
-        // Receive waits at most 1.5 s for the reply; a refused or unanswered request fails like the
-        // lookup above.
-        socket.ReceiveTimeout = 1500;
+        // Receive waits at most 1.5 s for the reply; a failed connect or send, or a refused or
+        // unanswered request, fails like the lookup above.
         try
         {
+            socket.Connect(remoteEP);
+            socket.Send(ntpData);
+            socket.ReceiveTimeout = 1500;
             socket.Receive(ntpData);
         }
         catch (System.Net.Sockets.SocketException e2)

@@ -2,11 +2,11 @@ using System;
 
 public static class FloatFormatter {
 	/// <summary>
-	/// Cuts the default string form by character count, not by decimal places; 3.14159 with length
+	/// Cuts the invariant string form by character count, not by decimal places; 3.14159 with length
 	/// 4 gives "3.14".
 	/// </summary>
 	public static string FormatFloat(float floatValue, int length) {
-		string floatString = floatValue.ToString();
+		string floatString = floatValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		return floatString.Substring(0, Math.Min(length, floatString.Length));
 	}
 	

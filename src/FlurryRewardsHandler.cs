@@ -19,6 +19,9 @@ public class FlurryRewardsHandler : MonoBehaviour {
     }
 
     void Start() {
+        service = new FlurryRewardsService();
+        service.gotCrackBucksDelegate += ServiceGotBucks;
+        FLIPCallbacks.ResumeLaunchDetected += SessionInit;
         RunServiceIfNeeded();
     }
 
@@ -39,12 +42,12 @@ public class FlurryRewardsHandler : MonoBehaviour {
         }
     }
 
-    void ServiceGotBucks(int amount, float lastInstallTimestamp) {
+    void ServiceGotBucks(int amount, double lastInstallTimestamp) {
         if (amount > 0) {
             StartCoroutine(WhenInventoryManagerLoaded(() => {
                 UtilScript.Log("**\n**\n** FLURRY GOT BUCKS: " + amount + "\n**\n**");
                 InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Bucks, amount, InventoryManager.TransactionType.Earned);
-                KeychainPrefs.SetFloat(LATEST_INSTALL_TIMESTAMP_KEY, lastInstallTimestamp);
+                KeychainPrefs.SetString(LATEST_INSTALL_TIMESTAMP_KEY, lastInstallTimestamp.ToString("R"));
                 KeychainPrefs.Save();
             }));
         }
@@ -57,9 +60,9 @@ public class FlurryRewardsHandler : MonoBehaviour {
         if (lastServiceAttempt == 0f || Time.realtimeSinceStartup - lastServiceAttempt > 60f) {
             lastServiceAttempt = Time.realtimeSinceStartup;
 
-            float timestamp = 0f;
+            double timestamp = 0.0;
             if (KeychainPrefs.HasKey(LATEST_INSTALL_TIMESTAMP_KEY)) {
-                timestamp = KeychainPrefs.GetFloat(LATEST_INSTALL_TIMESTAMP_KEY);
+                timestamp = double.Parse(KeychainPrefs.GetString(LATEST_INSTALL_TIMESTAMP_KEY));
             }
             service.FetchInstallsAfterTimestamp(timestamp);
         }

@@ -11,17 +11,17 @@ public class FlurryRewardsService : FLU.Service {
     /// - installTimestamp: string (in UTC milliseconds)
     /// - referralTimestamp: string (in UTC milliseconds)
     /// - cookie: name/value pair
-    public delegate void GotCrackBucksDelegate(int count, float latestTimestamp);
+    public delegate void GotCrackBucksDelegate(int count, double latestTimestamp);
     public GotCrackBucksDelegate gotCrackBucksDelegate;
 
-    private float currentTimestamp;
+    private double currentTimestamp;
 
     public FlurryRewardsService() {
         requestFactory = new RequestFactory("api.flurry.com");
         requestFactory.useSSL = true;
     }
 
-    public void FetchInstallsAfterTimestamp(float timestamp) {
+    public void FetchInstallsAfterTimestamp(double timestamp) {
         if(IsRunning()) return;
 
         currentTimestamp = timestamp;
@@ -101,15 +101,15 @@ public class FlurryRewardsService : FLU.Service {
         public bool isValid;
 
         public string udid;
-        public float installTimestamp;
-        public float referralTimestamp;
+        public double installTimestamp;
+        public double referralTimestamp;
         public Dictionary<string, string> cookies;
 
         public Reward(Dictionary<string, object> jsonObject) {
             try {
                 udid = (string)jsonObject["udid"];
-                installTimestamp = float.Parse((string)jsonObject["installTimestamp"]) / 1000f;
-                referralTimestamp = float.Parse((string)jsonObject["referralTimestamp"]) / 1000f;
+                installTimestamp = double.Parse((string)jsonObject["installTimestamp"]) / 1000.0;
+                referralTimestamp = double.Parse((string)jsonObject["referralTimestamp"]) / 1000.0;
 
                 cookies = new Dictionary<string, string>();
                 if(jsonObject.ContainsKey("cookie")) {

@@ -1082,10 +1082,12 @@ public class GameHud : MonoBehaviour
                 soloHealthLeft = maxHealthAmount;
         }
         else if (soloHealthLeft <= 0){
+            bool wasAlive = soloHealthLeft - healthToAdd > 0;
             soloHealthLeft = 0;
-            // Started by string name so SoloDeathTimer can be targeted by name; each call that
-            // leaves health at 0 starts another instance.
-            StartCoroutine("SoloDeathTimer");
+            // Started by string name so SoloDeathTimer can be targeted by name; only the call that
+            // takes health to 0 starts it.
+            if (wasAlive)
+                StartCoroutine("SoloDeathTimer");
         }
 
         guiHud.SetSoloHealthMeter(soloHealthLeft);

@@ -16,6 +16,8 @@ public class GnomeHop : MonoBehaviour
     public void StartHopping()
     {
         _enabled = true;
+        StopAllCoroutines();
+        hopping = false;
         myTransform.localPosition = new Vector3(myTransform.localPosition.x, 0f, myTransform.localPosition.z);
         // Delay and interval are drawn once per call, so one gnome keeps a steady rhythm until
         // restarted.
@@ -25,6 +27,8 @@ public class GnomeHop : MonoBehaviour
     public void StopHopping()
     {
         _enabled = false;
+        StopAllCoroutines();
+        hopping = false;
         myTransform.localPosition = new Vector3(myTransform.localPosition.x, 0f, myTransform.localPosition.z);
         CancelInvoke("Hop");
     }

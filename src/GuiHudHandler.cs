@@ -365,7 +365,8 @@ public class GuiHudHandler : UIPanelHelper
 
 	public void UpdateMetric(bool metric)
 	{
-		metriclabel.text = string.Empty;
+		isMetric = metric;
+		metriclabel.text = metric ? "KPH" : "MPH";
 	}
 
 	private void RefreshDistanceLabel()

@@ -368,13 +368,12 @@ public class GuiMainMenu : GameListMenuView
     }
 
     /// <summary>
-    /// Adds the current yOffset to the prefab's own local y, then lowers yOffset by height. The new
-    /// z is set from the old x, not the old z.
+    /// Adds the current yOffset to the prefab's own local y, then lowers yOffset by height.
     /// </summary>
     private void RepositionOnList(GameObject go, float height)
     {
 
-        go.transform.localPosition = new Vector3( go.transform.localPosition.x, go.transform.localPosition.y + yOffset, go.transform.localPosition.x );
+        go.transform.localPosition = new Vector3( go.transform.localPosition.x, go.transform.localPosition.y + yOffset, go.transform.localPosition.z );
         yOffset -= height;
     }
 

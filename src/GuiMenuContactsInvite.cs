@@ -137,7 +137,7 @@ public class GuiMenuContactsInvite : ContactsInviteMenuView
 		// Rows stack downward. Each item sits yOffset above its prefab position, then yOffset
 		// drops by the item's height. For example, a tab (107) followed by a row (120) places them
 		// at 450 and 343, and the next item goes to 223.
-		go.transform.localPosition = new Vector3 (go.transform.localPosition.x, go.transform.localPosition.y + yOffset, go.transform.localPosition.x);
+		go.transform.localPosition = new Vector3 (go.transform.localPosition.x, go.transform.localPosition.y + yOffset, go.transform.localPosition.z);
 		yOffset -= height;
 	}
 

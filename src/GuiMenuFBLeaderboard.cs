@@ -63,7 +63,7 @@ public class GuiMenuFBLeaderboard : FBLeaderboardMenuView
 	{
 		go.transform.localPosition = new Vector3(	go.transform.localPosition.x,
 		                                         	go.transform.localPosition.y + yOffset,
-		                                         	go.transform.localPosition.x);
+		                                         	go.transform.localPosition.z);
 		yOffset -= height;
 	}
 	

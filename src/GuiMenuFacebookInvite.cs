@@ -123,19 +123,25 @@ public class GuiMenuFacebookInvite : FacebookInviteMenuView
 				UpdateDisplayedList ();
 			}
 		}
+
+		if (errorMessage != null)
+		{
+			errorLabel.text = errorMessage;
+		}
 	}
 
 	private void RepositionOnList(GameObject go, float height)
 	{
 		go.transform.localPosition = new Vector3(	go.transform.localPosition.x,
 		                                         	go.transform.localPosition.y + yOffset,
-		                                         	go.transform.localPosition.x);
+		                                         	go.transform.localPosition.z);
 			yOffset -= height;
 	}
 	
 	private void UpdateDisplayedList()
 	{
 		ClearList();
+		StopCoroutine("ShowList");
 
 		// Only Play builds rows right away. Invite shows the search box and waits for search input
 		// (onAF).
@@ -161,6 +167,7 @@ public class GuiMenuFacebookInvite : FacebookInviteMenuView
 	{
 		ClearList();
 
+		StopCoroutine("ShowList");
 		string search = searchInput.text;
 		// Searches need at least 2 characters. Shorter input clears the list and shows a hint
 		// instead.

@@ -46,6 +46,7 @@ public class GuiMenuFeedback : UIPanelHelper
 		UnobserveFeedbackService();
 		Destroy(feedbackService);
 		feedbackService = null;
+		GameHud.GetInstance.HideLoadScreen();
 		Hide();
 	}
 
@@ -103,8 +104,10 @@ public class GuiMenuFeedback : UIPanelHelper
 	private void FeedbackFailure(BSError error)
 	{
 		Debug.Log("FeedbackHandler: Unable to send feedback: " + error);
-		// Clearing the reference ends the loading state and lets PostMessage retry. The failed
-		// component itself is not destroyed here.
+		// Clearing the reference ends the loading state and lets PostMessage retry with a new
+		// component once the failed one is gone.
+		UnobserveFeedbackService();
+		Destroy(feedbackService);
 		feedbackService = null;
 		currentErrorMessage = error.Message;
 		RefreshView();

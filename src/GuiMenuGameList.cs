@@ -183,9 +183,10 @@ public class GuiMenuGameList : GameListMenuView
 
     void ClearList()
     {
-        // Restart row naming at zero so the new rows sort from the top. portraitsDrawn is not
-        // reset here, so the cap counts across redraws.
+        // Restart row naming at zero so the new rows sort from the top, with a full portrait
+        // allowance.
         rowIndex = 0;
+        portraitsDrawn = 0;
         foreach (var goInScrollList in scrollListItems)
         {
             Destroy(goInScrollList);

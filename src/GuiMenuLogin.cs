@@ -47,12 +47,11 @@ public class GuiMenuLogin : LoginMenuView
     public override void UpdateState(bool newLoading, string newErrorMessage)
     {
         this.errorMessage = newErrorMessage ?? string.Empty;
-        // An error leaves the loading flag unchanged and does not close a load screen that is
-        // already showing.
+        // The load screen follows the loading flag, with or without an error.
         if (this.errorMessage != string.Empty)
         {
         }
-        else if (newLoading || this.loading)
+        if (newLoading || this.loading)
         {
             // Hide only on a loading-to-idle transition and show only while loading, so repeated
             // identical states do not stack show and hide calls.

@@ -18,8 +18,9 @@ public class GuiMenuNetworkFailure : UIPanelHelper
 
     public override void Show()
     {
-        // Subscribe only while shown. Hide must unsubscribe, or a hidden panel keeps receiving
-        // settings changes.
+        // Subscribe only while shown, once however often it is shown. Hide must unsubscribe, or a
+        // hidden panel keeps receiving settings changes.
+        FetchSettings.SettingsChangedEvent -= SettingsChanged;
         FetchSettings.SettingsChangedEvent += SettingsChanged;
         base.Show();
     }

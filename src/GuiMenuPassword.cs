@@ -51,13 +51,13 @@ public class GuiMenuPassword : PasswordMenuView
     {
         this.emailLabel.text = userEmail ?? string.Empty;
         this.errorMessage = newErrorMessage ?? string.Empty;
-        // Unlike the login screen, errors appear in the OK panel, and the loading flag is not
-        // changed.
+        // Unlike the login screen, errors appear in the OK panel; the load screen follows the
+        // loading flag either way.
         if (this.errorMessage != string.Empty)
         {
             this.okPanel.Show("Error!", this.errorMessage);
         }
-        else if (newLoading || this.loading)
+        if (newLoading || this.loading)
         {
             // The load screen changes only on a transition, so repeated states add no extra show
             // or hide calls.

@@ -43,6 +43,7 @@ public class LoginMenuHandler : MonoBehaviour, IMenuHandler {
     /// </summary>
     public void Activate() {
         currentErrorMessage = null;
+        loading = BSUserManager.Instance.IsWorking;
         view.UpdateState(BSUserManager.Instance.IsWorking, null);
         view.Show();
 
@@ -121,6 +122,7 @@ public class LoginMenuHandler : MonoBehaviour, IMenuHandler {
     }
 
     void WorkingStatusChanged(bool isWorking) {
+        loading = isWorking;
         view.UpdateState(BSUserManager.Instance.IsWorking, currentErrorMessage);
     }
 }

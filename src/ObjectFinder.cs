@@ -37,9 +37,8 @@ public class ObjectFinder : MonoBehaviour
 
     void OnDestroy()
     {
-        // This removes the key even when another object owns it, which can unregister a live
-        // object.
-        if (mapping.ContainsKey(myKey))
+        // Only the registrant removes its key, so a later duplicate cannot unregister a live object.
+        if (mapping.ContainsKey(myKey) && mapping[myKey] == gameObject)
         {
             mapping.Remove(myKey);
         }

@@ -110,6 +110,15 @@ public class PauseHandler : MonoBehaviour
             // a death animation it skips the pause.
             if (Time.timeScale != 0 && pauseMenuView.CanPause() && !openingAnimation.inIntro)
                 Pause();
+            else if (player && Time.timeScale != 0)
+                player.PauseLoopingSounds();
+
+        }
+        else
+        {
+            // Still running unpaused (a pause above stops time): the loops go on.
+            if (player && Time.timeScale != 0)
+                player.ResumeLoopingSounds();
         }
     }
     public void StopTime(bool keepGui = false)

@@ -1095,6 +1095,7 @@ public class PlayerController : MonoBehaviour
 		resurrectionsUsed = 0;
 		ResetLoopingSounds();
 		StopAllCoroutines();
+		numActionsQueued = 0;
 		HideParticles();
 		bestDist = KeychainPrefs.GetInt("bestDistance");
 		totalDist = KeychainPrefs.GetInt("totalDistance");
@@ -1760,13 +1761,13 @@ public class PlayerController : MonoBehaviour
 		{
 			StartCoroutine(QueueAction(PlayerController.Action.Jump));
 		}
-		// Tilt jump: a rise in x acceleration above 0.25 between two frames. The first frame is
+		// Tilt jump: a rise in y acceleration above 0.25 between two frames. The first frame is
 		// skipped because lastYAccel starts at 0.
-		if (usingTiltControls && lastYAccel != 0f && Input.acceleration.x - lastYAccel > tiltJumpThreshold)
+		if (usingTiltControls && lastYAccel != 0f && Input.acceleration.y - lastYAccel > tiltJumpThreshold)
 		{
 			StartCoroutine(QueueAction(PlayerController.Action.Jump));
 		}
-		lastYAccel = Input.acceleration.x;
+		lastYAccel = Input.acceleration.y;
 		if (inputEvent == InputHandler.InputEvent.SwipeLeft && !tripping && !dying && !usingTiltControls)
 		{
 			lastTurn = PlayerController.Action.TurnLeft;
@@ -2861,7 +2862,8 @@ public class PlayerController : MonoBehaviour
 		pauseShift = false;
 		jumping = false;
 		StopAllCoroutines();
-		modelOffset.transform.position = Vector3.zero;
+		numActionsQueued = 0;
+		modelOffset.transform.localPosition = Vector3.zero;
 		myCam.StopShaking();
 		GameOverForReals();
 	}
@@ -2970,9 +2972,8 @@ public class PlayerController : MonoBehaviour
 	private void SetDistance()
 	{
 		KeychainPrefs.SetInt("lastrundistance", (int)Distance);
-		// dateTime stays at MinValue here, so this always takes the else branch and the daily
-		// totals are not saved.
-		DateTime dateTime = DateTime.MinValue;
+		// Without network time the daily totals are not saved.
+		DateTime dateTime = FetchTime.GetInstance().GetNtpTime();
 		if (dateTime != DateTime.MinValue)
 		{
 			if (KeychainPrefs.HasKey("bucksTimer"))
@@ -3336,7 +3337,7 @@ public class PlayerController : MonoBehaviour
 	public IEnumerator PlayParticleAndDie(ParticleSystem pSystem, int emitCount)
 	{
 		pSystem.gameObject.SetActive(true);
-		pSystem.Emit(10);
+		pSystem.Emit(emitCount);
 		while (pSystem.isPlaying)
 		{
 			yield return new WaitForSeconds(0.2f);

@@ -74,6 +74,10 @@ public class RenmeNixManager : MonoBehaviour
             latestChangedDate = null;
             lastFullUpdate = null;
 
+            if (getGamesService != null) {
+                CancelGetGames();
+                getGamesService = null;
+            }
             GameHud.GetInstance.HideLoadScreen();
 
 

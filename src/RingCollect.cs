@@ -40,7 +40,7 @@ public class RingCollect: MonoBehaviour
 	public float currRings
 	{
 		get { return earnedRings-spentRings;}
-		set { earnedRings = value;}
+		set { earnedRings = value+spentRings;}
 	}
 	
 	public float EarnedRings

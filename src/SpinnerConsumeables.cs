@@ -145,7 +145,8 @@ public class SpinnerConsumeables : MonoBehaviour
 			
 			if(notifyMessage != null && _freeSpinCount < maxFreeSpinsAwarded)
 			{
-            	UpdateNotifications(lastRewarded);
+            	// From the reward time stored last, which a grant above may just have moved.
+            	UpdateNotifications(DateTime.Parse(KeychainPrefs.GetString(LAST_REWARDED_KEY)));
             }
 
             if(null != LocalNotificationsManager.Instance){

@@ -533,6 +533,7 @@ public class SpinnerManager : MonoBehaviour
 			if (prize.featured)
 			{
 				winningPrize = prize;
+				lastPrizeCharacteristic = winningPrize.prizeCharacteristic;
 				return;//for
 			}
 			if (randomPull < prize.weight)
@@ -558,7 +559,7 @@ public class SpinnerManager : MonoBehaviour
         win_uibm.target = clickBehaviourScript;
         win_uibm.functionName = clickMethodName;
         
-		if(winningPrize.valueLevel <= 3)
+		if(winningPrize.valueLevel < 2)
 		{
 			starBurstParticles.Clear();
 			starBurstParticles.Play();

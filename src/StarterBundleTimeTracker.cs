@@ -46,11 +46,15 @@ public class StarterBundleTimeTracker : MonoBehaviour
 			KeychainPrefs.SetString(LAST_VERSION_KEY, Platform.getAppVersion());
 		}
 		
-		// The handler is never removed, so the event keeps a reference to this component after it
-		// is destroyed.
+		// Removed again in OnDestroy.
 		FetchSettings.SettingsChangedEvent += Refresh;
 		
 		Refresh();
+	}
+	
+	void OnDestroy ()
+	{
+		FetchSettings.SettingsChangedEvent -= Refresh;
 	}
 	
 	void Refresh ()
@@ -97,8 +101,8 @@ public class StarterBundleTimeTracker : MonoBehaviour
 	
 	public bool ShouldDisplay()
 	{
-		// This reads FetchSettings without a null check, so it throws if settings are not loaded
-		// yet.
+		// we aren't loaded yet!
+		if (FetchSettings.GetInstance == null) { return false; }
 		int overrideShowBeginnerBundles = FetchSettings.GetInstance.GetSetting<int>(0, "overrideShowBeginnerBundles");
 		return GetTimeLeft() != null || overrideShowBeginnerBundles == 1;
 	}
@@ -140,7 +144,7 @@ public class StarterBundleTimeTracker : MonoBehaviour
 		}
 		else
 		{
-			p += " left!";
+			p += "left!";
 		}
 		return p;
 	}

@@ -170,8 +170,8 @@ public class StoreItem : MonoBehaviour, IComparable
 	}
 
 	/// <summary>
-	/// currency of -1 (the default) skips every price check; otherwise the item must cost strictly
-	/// less than currency.
+	/// currency of -1 (the default) skips every price check; otherwise the item must cost no more
+	/// than currency.
 	/// </summary>
 	public bool IsBuyable(int currency = -1)
 	{
@@ -182,8 +182,8 @@ public class StoreItem : MonoBehaviour, IComparable
 			return false;
 		}
 		// With currency given, returns false when neither the active sale price nor the regular
-		// price is below it; e.g. regular 100, no sale, currency 100 fails.
-		if (currency > -1 && ((!this.isOnSale || this.salePrice >= currency) && this.regularPrice >= currency))
+		// price is within it; e.g. regular 100, no sale, currency 99 fails.
+		if (currency > -1 && ((!this.isOnSale || this.salePrice > currency) && this.regularPrice > currency))
 		{
 			return false;
 		}
@@ -200,7 +200,7 @@ public class StoreItem : MonoBehaviour, IComparable
 			int itemCount = InventoryManager.instance.GetItemCount(upgradeItem.upgradableType);
 			if (currency > -1)
 			{
-				return itemCount < upgradeItem.levelBoosts.Length && upgradeItem.GetCurrentPrice(StoreManager.instance) < currency;
+				return itemCount < upgradeItem.levelBoosts.Length && upgradeItem.GetCurrentPrice(StoreManager.instance) <= currency;
 			}
 			return itemCount < upgradeItem.levelBoosts.Length;
 		}

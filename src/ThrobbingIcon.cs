@@ -73,6 +73,7 @@ public class ThrobbingIcon : MonoBehaviour {
 		currOscillation = 9999;
 		transform.localScale = startScale;
 		gameObject.tag = myTag;
+		isThrobbing = false;
 	}
 	
 	private void DoThrob()

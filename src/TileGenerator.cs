@@ -530,7 +530,7 @@ public class TileGenerator : MonoBehaviour
             UtilScript.Log(Environment.StackTrace);
             UtilScript.Log("Game over 1: in update function");
             UtilScript.Log("tile map:\n " + PrintTileMap());
-            UtilScript.Log("Current tile " + currentTile.name + " of type " + currentTile.currentType + " at position " + currentTileCenter + " and player is at " + playerTransform.position);
+            UtilScript.Log("Current tile " + (currentTile != null ? currentTile.name + " of type " + currentTile.currentType : "none") + " at position " + currentTileCenter + " and player is at " + playerTransform.position);
             if (player != null)
             {
                 UtilScript.Log("Last 3 player movements: " + player.lastMovement1 + ", " + player.lastMovement2 + ", " + player.lastMovement3);
@@ -686,7 +686,7 @@ public class TileGenerator : MonoBehaviour
         // or non-path current tile below counts as a broken track.
         nextTile = tileMap[3, 2];
         currentTile = tileMap[3, 1];
-        if (currentTile.tCounter <= 0)
+        if (currentTile != null && currentTile.tCounter <= 0)
         {
             preventTruck = false;
         }
@@ -697,7 +697,7 @@ public class TileGenerator : MonoBehaviour
             UtilScript.Log(Environment.StackTrace);
             UtilScript.Log("Game over 2: in GenerateTileMap function");
             UtilScript.Log("tile map:\n " + PrintTileMap());
-            UtilScript.Log("Current tile " + currentTile.name + " of type " + currentTile.currentType + " at position " + currentTileCenter + " and player is at " + playerTransform.position);
+            UtilScript.Log("Current tile " + (currentTile != null ? currentTile.name + " of type " + currentTile.currentType : "none") + " at position " + currentTileCenter + " and player is at " + playerTransform.position);
             UtilScript.Log("Last 3 player movements: " + player.lastMovement1 + ", " + player.lastMovement2 + ", " + player.lastMovement3);
             // Freezing time stops the run at the point where the path broke rather than letting
             // the player fall through.

@@ -84,17 +84,15 @@ namespace HTTP
         public static string Encode(string value)
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            foreach (char c in value)
+            foreach (byte c in System.Text.Encoding.UTF8.GetBytes(value))
             {
-                if (safeChars.IndexOf(c) != -1)
+                if (safeChars.IndexOf((char)c) != -1)
                 {
-                    sb.Append(c);
+                    sb.Append((char)c);
                 }
                 else
                 {
-                    // Encodes the UTF-16 code unit value, not UTF-8 bytes: a space becomes %20 and
-                    // 'é' becomes %E9. X2 pads to at least two hex digits, so chars above 0xFF
-                    // give more.
+                    // Encodes each UTF-8 byte: a space becomes %20 and 'é' becomes %C3%A9.
                     sb.Append('%' + String.Format("{0:X2}", (int)c));
                 }
             }

@@ -83,7 +83,7 @@ namespace LocalizationBrinerex
       string[] files = System.IO.Directory.GetFiles(DownloadedPath(), "*.txt");
       foreach (string fileFullPath in files)
       {
-        string[] splittedPath = fileFullPath.Split(new char[] {'/', '\''});
+        string[] splittedPath = fileFullPath.Split(new char[] {'/', '\\'});
         string fileName = splittedPath[splittedPath.Length-1];
         // The language key is the file name without ".txt", e.g. "English.txt" becomes "English".
         string language = fileName.Replace(".txt", string.Empty);

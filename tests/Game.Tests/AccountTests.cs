@@ -94,14 +94,15 @@ public class AccountTests : IClassFixture<GameServerFixture>
 		GameServerFixture.CacheLogin(run.Data, uuid, "pw");
 
 		Play(run, "wait 3\nclick OnFeedbackClicked\nwait 1\nclick OnSendClicked\nwait 3\nshow\nclick UI Root/OK/OnCloseClicked\n"
-			+ "type feedbackInput Great game\nclick OnSendClicked\nwait 3\nshow\nclick UI Root/Loading/OnCloseClicked\nquit\n", server);
+			+ "type feedbackInput Great game\nclick OnSendClicked\nwait 3\nshow\nclick UI Root/Loading/OnCloseClicked\n"
+			+ "click OnFeedbackClicked\nwait 1\ntype feedbackInput Again\nclick OnSendClicked\nclick UI Root/Feedback/OnCloseClicked\nwait 1\nclick UI Root/Loading/OnCloseClicked\nquit\n", server);
 
 		string[] screens = run.Screens;
 		Assert.Contains("UI Root/OK/bodyLabel: Feedback message is empty", screens[0]);
 		Assert.Contains("UI Root/OK/titleLabel: Success!", screens[1]);
 		Assert.Contains("feedback from " + uuid + ": Great game", server.Output);
-		// The load screen went down with the sent feedback.
-		Assert.Contains("click: no active button UI Root/Loading/OnCloseClicked", run.Output);
+		// The load screen went down with the sent feedback, and with the form closed while sending.
+		Assert.Equal(2, run.Output.Split("click: no active button UI Root/Loading/OnCloseClicked").Length - 1);
 	}
 
 	[Fact]

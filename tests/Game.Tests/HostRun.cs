@@ -9,6 +9,8 @@ public sealed class HostRun
 	public readonly string Data;
 	public string Output { get; private set; }
 	public int ExitCode { get; private set; }
+	/// The device's locale (LC_ALL), or null for the machine's.
+	public string Locale;
 
 	public HostRun(string data = null)
 	{
@@ -22,6 +24,7 @@ public sealed class HostRun
 		File.WriteAllText(script, commands.Replace("\r", ""));
 		string host = Path.Combine(AppContext.BaseDirectory, "Host.dll");
 		var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+		if (Locale != null) psi.Environment["LC_ALL"] = Locale;
 		foreach (string a in new[] { host, "--data", Data, "--speed", "200", "--seed", "1", "--script", script }.Concat(extraArgs))
 		{
 			psi.ArgumentList.Add(a);

@@ -176,6 +176,8 @@ public class OptionsTests
 		Assert.DoesNotContain("DAILY REWARD!", screens[2] + screens[3]);
 		Assert.DoesNotContain("AddItemCount Bucks,500", screens[2] + screens[3]);
 		Assert.Equal("0", run.Pref("dailyReward"));
+		// The day's distance is kept for the next start.
+		Assert.True(float.Parse(run.Pref("dailyRunsTotal")) > 0);
 		Assert.DoesNotContain("Exception:", run.Output);
 	}
 

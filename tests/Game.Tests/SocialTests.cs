@@ -126,6 +126,11 @@ public class SocialTests : IClassFixture<GameServerFixture>
 		Assert.DoesNotContain("Dana Ice", screens[2]);
 		Assert.Contains("FB: app request titled \"Invite Friends\" \"You've been challenged to a race in Word Meister Friends!\" data \"\" "
 			+ "filters [\"app_non_users\"] max 1 -> {\"request\":\"1000000001\",\"to\":[\"AVkT0kenCarl\"]}", run.Output);
+
+		// Past 20 friends the list adds a row a frame; the invite list, opened meanwhile, gets none of them.
+		string many = Friends("200004", f => { for (int i = 0; i < 30; i++) ((JsonArray)f["friends"]).Add(new JsonObject { ["id"] = (300000 + i).ToString(), ["name"] = "Zed " + i }); });
+		HostRun busy = Play(new HostRun(), many, FacebookLogin + "click OnNewGameClicked\nframes 3\nclick OnInviteClicked\nwait 1\nshow\nquit\n");
+		Assert.DoesNotContain("FriendRow", busy.Screens[0]);
 	}
 
 	[Fact]

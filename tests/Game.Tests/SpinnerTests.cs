@@ -81,7 +81,13 @@ public class SpinnerTests
 		HostRun owned = Player(trialOdds, ("Spins", 1), ("SpinnerManager.freeSpinCount", 1), ("SpinPrize.Nothing", 25), ("GoldBoard", 1)).Play(string.Format(Spin, "StartSpin"));
 		Assert.Contains("prizeDescription: No prize this time", owned.Output);
 
-		foreach (HostRun run in new[] { early, later, trial, owned }) Assert.DoesNotContain("Exception:", run.Output);
+		// A featured prize wins once the draw reaches it, whatever its weight; the free spin it gives cannot draw another.
+		Action<JsonObject> featured = p => { Set(p, "Nothing", "available", false); Set(p, "GoldBoard", "weight", 0); Set(p, "Bucks", "weight", 1); Set(p, "FreeSpin", "featured", true); p["meta"]["trialProb"] = 0; };
+		HostRun twice = Player(featured, ("Spins", 1)).Play(string.Format(Spin, "StartSpin").Replace("quit\n", "click StartSpin\nwait 12\nshow\nquit\n"));
+		Assert.Contains("prizeDescription: A free spin", twice.Screens[1]);
+		Assert.Contains("prizeDescription: 25 Bucks", twice.Screens[3]);
+
+		foreach (HostRun run in new[] { early, later, trial, owned, twice }) Assert.DoesNotContain("Exception:", run.Output);
 	}
 
 	[Fact]
@@ -103,6 +109,7 @@ public class SpinnerTests
 	public void FreeSpinsComeWithNetworkTimeByIntervalUpToTheCap()
 	{
 		// (hours since the last free spin, free spins held, spins then shown); none before means a first run.
+		DateTime start = DateTime.UtcNow;
 		var cases = new (int? hours, int held, string shown)[] { (null, 0, "1 SPIN LEFT"), (23, 0, "0 SPINS LEFT"), (121, 0, "3 SPINS LEFT"), (337, 1, "1 SPIN LEFT") };
 		HostRun[] runs = cases.Select(c =>
 		{
@@ -120,5 +127,10 @@ public class SpinnerTests
 		Assert.InRange(TimeSpan.Parse(left), TimeSpan.FromMinutes(58), TimeSpan.FromHours(1));
 		Assert.Contains("You've earned a Free Spin", runs[1].Output);
 		Assert.Contains("You've earned five free spins", runs[1].Output);
+		// Given the first run's spin and still under a cap of five, the reminders count from that spin.
+		HostRun capped = Player(p => p["meta"]["maxFreeSpinsAwarded"] = 5, ("SpinnerManager.lastRewarded", null)).Play("wait 20\nclick OnSpinnerClicked\nwait 2\nquit\n", "--speed", "10", "--ntp", "127.0.0.1");
+		string[] booked = System.Text.RegularExpressions.Regex.Matches(capped.Output, "scheduled for (\\S+ \\S+Z)").Select(m => m.Groups[1].Value).ToArray();
+		Assert.Equal(3, booked.Length);
+		Assert.All(booked, b => Assert.True(DateTime.Parse(b).ToUniversalTime() > start, b));
 	}
 }

@@ -41,7 +41,7 @@ public class StoreTests
 	[Fact]
 	public void TooFewOfTheItemsOwnCurrencyOpensTheInAppPanelAndChargesNothing()
 	{
-		// Gold Rush costs 1500 bucks; Extra Life costs 50 coins, and the 500 bucks do not pay for it.
+		// Gold Rush costs 1500 bucks; Extra Life costs 50 coins (also in the cloud prices), and the 500 bucks do not pay for it.
 		HostRun run = new HostRun().Play("wait 1\nclick OnBoardStoreClicked\nwait 1\nclick " + Boards + "GoldBoard/Buy\nwait 1\nshow\n" +
 			"click OnBackClicked\nwait 1\nclick OpenStorePanel\nwait 1\nclick " + Store + "ExtraLife/Buy\nwait 1\nshow\nquit\n");
 

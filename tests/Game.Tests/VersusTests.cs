@@ -167,6 +167,8 @@ public class VersusTests : IClassFixture<ShortTracks>
 	public void GameListRowsNudgeOpenAFinishedGameAndForfeitAfterAConfirm()
 	{
 		HostRun me = Device("list-me@x.com");
+		// A device that writes decimals with a comma reads the server's dot.
+		me.Locale = "de_DE.UTF-8";
 		JsonObject mine = Login("list-me@x.com");
 		(string rival, string rivalSecret) = server.NewUser("list-rival@x.com", "pw");
 		string uuid = Uuid(mine), secret = (string)mine["secret"];
@@ -175,7 +177,7 @@ public class VersusTests : IClassFixture<ShortTracks>
 		JsonObject challenge = server.Call("POST", "/users/" + rival + "/games", new { opponent = new { uuid = uuid }, data = Data(new[] { 20f }, new float[0]) }, rivalSecret);
 		JsonObject done = server.Call("POST", "/users/" + rival + "/games", new { opponent = new { uuid = uuid }, data = Data(new[] { 20f }, new float[0]) }, rivalSecret);
 		server.Call("PUT", "/users/" + uuid + "/games/" + done["game"]["uuid"],
-			new { data = Data(new[] { 20f, 21f, 22f }, new[] { 19f, 20f, 21f }), status = "Lose", shortData = "3" }, secret);
+			new { data = Data(new[] { 20f, 21f, 22f }, new[] { 19f, 20f, 21f }), status = "Lose", shortData = "3.5" }, secret);
 
 		Play(me, "wait 3\nshow\nclick Nudge\nwait 1\nclick 00010 - GameRow(Clone)\nwait 2\nshow\nclick OnBackClicked\nwait 2\n"
 			+ "click UI Root/MainMenu/ScrollList/" + FirstRow + "/Forfeit\nwait 1\nshow\nclick OnYesClicked\nwait 2\nshow\n");
@@ -185,8 +187,8 @@ public class VersusTests : IClassFixture<ShortTracks>
 		Assert.Equal(new[] { "Your Turn", "Their Turn", "Finished Games" }, tabs);
 		Assert.Equal("has challenged you to a game!", Label(screens[0], FirstRow + "/statusLabel"));
 		Assert.Equal("It's list-rival@x.com's turn to play", Label(screens[0], "00006 - GameRow(Clone)/statusLabel"));
-		// The finished game: my time is 3 s less than the rival's.
-		Assert.Equal("-3.000", Label(screens[0], "00010 - GameRow(Clone)/timeDifferenceLabel"));
+		// The finished game: the difference the server keeps, 3.5 s in my favour.
+		Assert.Equal("-3.500", Label(screens[0], "00010 - GameRow(Clone)/timeDifferenceLabel"));
 		Assert.Contains("notify " + rival + " (push token none): list-me@x.com is waiting for you to play", server.Output);
 		Assert.Equal("You Win!", Label(screens[1], "Versus/turnLabel"));
 		Assert.Equal("1:00.000", Label(screens[1], "Versus/total/player"));
