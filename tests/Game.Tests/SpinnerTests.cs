@@ -94,7 +94,7 @@ public class SpinnerTests
 	public void BuyingASpinChargesItsPriceOrOpensTheInAppStore()
 	{
 		HostRun run = Player(p => { Set(p, "Bucks", "available", false); Set(p, "FreeSpin", "available", false); }, ("Bucks", 20), ("Spins", 0))
-			.Play(string.Format(Spin, "StartNoSpin").Replace("quit\n", "click StartNoSpin\nwait 1\nshow\nquit\n"));
+			.Play(string.Format(Spin, "StartNoSpin").Replace("quit\n", "click StartNoSpin\nwait 1\nshow\nclick OnBackClicked\nwait 1\nclick StartNoSpin\nwait 1\nshow\nquit\n"));
 
 		// 15 Bucks paid, no held spin touched; with 5 left the same button opens the in-app store instead.
 		Assert.Contains("currencyCountLabel: 5\n", run.Screens[0]);
@@ -102,6 +102,8 @@ public class SpinnerTests
 		Assert.Equal("5", run.Pref("Bucks"));
 		Assert.Equal("0", Spins(run));
 		Assert.StartsWith("menu VanillaMenuHandler", run.Screens[3]);
+		// Back on the spinner, the button answers again.
+		Assert.StartsWith("menu VanillaMenuHandler", run.Screens[4]);
 		Assert.DoesNotContain("Exception:", run.Output);
 	}
 
