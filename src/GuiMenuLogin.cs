@@ -60,7 +60,7 @@ public class GuiMenuLogin : LoginMenuView
                 GameHud.GetInstance.HideLoadScreen();
             }
 
-            if (newLoading)
+            if (newLoading && !this.loading)
             {
                 GameHud.GetInstance.ShowLoadScreen();
             }

@@ -66,7 +66,7 @@ public class GuiMenuPassword : PasswordMenuView
                 GameHud.GetInstance.HideLoadScreen();
             }
 
-            if (newLoading)
+            if (newLoading && !this.loading)
             {
                 GameHud.GetInstance.ShowLoadScreen();
             }

@@ -1080,6 +1080,7 @@ public class TileGenerator : MonoBehaviour
             //This is a catch to make sure something is always added to the track
             if (createdTile == null)
             {
+                tileToSpawn = null;
                 tileList.Add(0);
                 createdTile = GetTileFromPool(buildLocation,
                                    allowTurns: false,
@@ -1352,6 +1353,7 @@ public class TileGenerator : MonoBehaviour
             //This is a catch to make sure something is always added to the track
             if (createdTile == null)
             {
+                tileToSpawn = null;
                 tileList.Add(0);
                 createdTile = GetTileFromPool(buildLocation,
                                    allowTurns: false,
