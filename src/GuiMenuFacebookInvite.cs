@@ -147,7 +147,6 @@ public class GuiMenuFacebookInvite : FacebookInviteMenuView
 		// (onAF).
 		if (currentList == CurrentList.Play)
 		{
-			StopCoroutine("ShowList");
 			StartCoroutine("ShowList", usersWithApp);
 			searchGroup.SetActive(false);
 		}
@@ -191,7 +190,6 @@ public class GuiMenuFacebookInvite : FacebookInviteMenuView
 					}
 				}
 			}
-			StopCoroutine("ShowList");
 			StartCoroutine("ShowList", searchedUsers);
 		}
 	}

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class SpinnerTests
@@ -131,7 +132,7 @@ public class SpinnerTests
 		Assert.Contains("You've earned five free spins", runs[1].Output);
 		// Given the first run's spin and still under a cap of five, the reminders count from that spin.
 		HostRun capped = Player(p => p["meta"]["maxFreeSpinsAwarded"] = 5, ("SpinnerManager.lastRewarded", null)).Play("wait 20\nclick OnSpinnerClicked\nwait 2\nquit\n", "--speed", "10", "--ntp", "127.0.0.1");
-		string[] booked = System.Text.RegularExpressions.Regex.Matches(capped.Output, "scheduled for (\\S+ \\S+Z)").Select(m => m.Groups[1].Value).ToArray();
+		string[] booked = Regex.Matches(capped.Output, "scheduled for (\\S+ \\S+Z)").Select(m => m.Groups[1].Value).ToArray();
 		Assert.Equal(3, booked.Length);
 		Assert.All(booked, b => Assert.True(DateTime.Parse(b).ToUniversalTime() > start, b));
 	}
