@@ -158,20 +158,20 @@ public class GUIMenuPowerUps : PowerUpMenuView
 			}
 		}
 		// Leading character of each price label, ahead of the cost, e.g. "<40".
-		string text = "<";
+		string bucksSymbol = "<";
 		bool showCurrencyGUI = powerUpsMenuHandler.showCurrencyGUI;
-		if ((bool)powerUp1Label)
+		if (powerUp1Label)
 		{
-			powerUp1Label.text = ((!showCurrencyGUI) ? string.Empty : (text + powerUp1Cost));
+			powerUp1Label.text = ((!showCurrencyGUI) ? string.Empty : (bucksSymbol + powerUp1Cost));
 		}
-		if ((bool)powerUp2Label)
+		if (powerUp2Label)
 		{
-			powerUp2Label.text = ((!showCurrencyGUI) ? string.Empty : (text + powerUp2Cost));
+			powerUp2Label.text = ((!showCurrencyGUI) ? string.Empty : (bucksSymbol + powerUp2Cost));
 		}
 		if (InventoryManager.instance.IsPurchased("ExtraSlot"))
 		{
 			extraSlotButton.ControlVisible = false;
-			powerUp3Label.text = ((!showCurrencyGUI) ? string.Empty : (text + powerUp3Cost));
+			powerUp3Label.text = ((!showCurrencyGUI) ? string.Empty : (bucksSymbol + powerUp3Cost));
 		}
 		else
 		{
@@ -274,8 +274,8 @@ public class GUIMenuPowerUps : PowerUpMenuView
 			return;
 		}
 		// Balance is read back from the label, so the label must always hold a plain integer.
-		int num = int.Parse(coinsLabel.text);
-		if (powerUpsPicked == 0 && num < powerUp1Cost)
+		int balance = int.Parse(coinsLabel.text);
+		if (powerUpsPicked == 0 && balance < powerUp1Cost)
 		{
 			Debug.Log("Not enough coins 0");
 			GameHud.GetInstance.dialog.ShowYesNo("Not Enough Coins", "Would you like to get more?", "yes", "no", delegate
@@ -284,7 +284,7 @@ public class GUIMenuPowerUps : PowerUpMenuView
 			}, null);
 			return;
 		}
-		if (powerUpsPicked == 1 && num < powerUp2Cost)
+		if (powerUpsPicked == 1 && balance < powerUp2Cost)
 		{
 			Debug.Log("Not enough coins 1");
 			GameHud.GetInstance.dialog.ShowYesNo("Not Enough Coins", "Would you like to get more?", "yes", "no", delegate
@@ -293,7 +293,7 @@ public class GUIMenuPowerUps : PowerUpMenuView
 			}, null);
 			return;
 		}
-		if (powerUpsPicked == 2 && num < powerUp3Cost)
+		if (powerUpsPicked == 2 && balance < powerUp3Cost)
 		{
 			GameHud.GetInstance.dialog.ShowYesNo("Not Enough Coins", "Would you like to get more?", "yes", "no", delegate
 			{
@@ -329,27 +329,27 @@ public class GUIMenuPowerUps : PowerUpMenuView
 		StartCoroutine(ShowDescription(newPowerUp));
 		if (powerUpsPicked == 0)
 		{
-			num -= powerUp1Cost;
+			balance -= powerUp1Cost;
 			Yerdy.PurchasedItem("Powerup", "Coin", powerUp1Cost, false);
 		}
 		if (powerUpsPicked == 1)
 		{
-			num -= powerUp2Cost;
+			balance -= powerUp2Cost;
 			Yerdy.PurchasedItem("Powerup", "Coin", powerUp2Cost, false);
 		}
 		if (powerUpsPicked == 2)
 		{
-			num -= powerUp3Cost;
+			balance -= powerUp3Cost;
 			Yerdy.PurchasedItem("Powerup", "Coin", powerUp3Cost, false);
 		}
-		coinsLabel.text = string.Empty + num;
+		coinsLabel.text = string.Empty + balance;
 		// Count is raised before slot assignment; slots fill in order 1, 2, 3 because ClearPowerUp
 		// compacts them.
 		powerUpsPicked++;
 		if (powerUp1 == PowerUps.None)
 		{
 			powerUp1 = newPowerUp;
-			if ((bool)powerUp1Icon)
+			if (powerUp1Icon)
 			{
 				powerUp1Icon.SetIcon(newPowerUp);
 			}
@@ -357,7 +357,7 @@ public class GUIMenuPowerUps : PowerUpMenuView
 		else if (powerUp2 == PowerUps.None)
 		{
 			powerUp2 = newPowerUp;
-			if ((bool)powerUp2Icon)
+			if (powerUp2Icon)
 			{
 				powerUp2Icon.SetIcon(newPowerUp);
 			}
@@ -365,7 +365,7 @@ public class GUIMenuPowerUps : PowerUpMenuView
 		else if (powerUp3 == PowerUps.None)
 		{
 			powerUp3 = newPowerUp;
-			if ((bool)powerUp3Icon)
+			if (powerUp3Icon)
 			{
 				powerUp3Icon.SetIcon(newPowerUp);
 			}
@@ -418,11 +418,11 @@ public class GUIMenuPowerUps : PowerUpMenuView
 	/// </summary>
 	private void ClearPowerUp(PickedPowerUps powerup, bool refund = true)
 	{
-		PowerUps powerUps = PowerUps.None;
+		PowerUps clearedPowerUp = PowerUps.None;
 		switch (powerup)
 		{
 		case PickedPowerUps.PowerUp1:
-			powerUps = powerUp1;
+			clearedPowerUp = powerUp1;
 			powerUp1 = powerUp2;
 			powerUp1Icon.SetIcon(powerUp1);
 			powerUp2 = powerUp3;
@@ -431,19 +431,19 @@ public class GUIMenuPowerUps : PowerUpMenuView
 			powerUp3Icon.SetIcon(PowerUps.None);
 			break;
 		case PickedPowerUps.PowerUp2:
-			powerUps = powerUp2;
+			clearedPowerUp = powerUp2;
 			powerUp2 = powerUp3;
 			powerUp2Icon.SetIcon(powerUp2);
 			powerUp3 = PowerUps.None;
 			powerUp3Icon.SetIcon(PowerUps.None);
 			break;
 		case PickedPowerUps.PowerUp3:
-			powerUps = powerUp3;
+			clearedPowerUp = powerUp3;
 			powerUp3 = PowerUps.None;
 			powerUp3Icon.SetIcon(PowerUps.None);
 			break;
 		}
-		switch (powerUps)
+		switch (clearedPowerUp)
 		{
 		// An empty slot returns before the count is decremented, so clicking an empty slot changes
 		// nothing.
@@ -529,8 +529,8 @@ public class GUIMenuPowerUps : PowerUpMenuView
 
 	public void OnPlayClicked()
 	{
-		// -1 is Unity's SleepTimeout.NeverSleep, keeping the screen awake during the run.
-		Screen.sleepTimeout = -1;
+		// Keeps the screen awake during the run.
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		GameHud.GetInstance.PlayButtonSound();
 		// The real charge equals the sum for the positions used, e.g. two picks at 20 and 40 spend
 		// 60.
