@@ -153,7 +153,7 @@ public class InventoryManager : MonoBehaviour
 			{
 				if(!shouldBoostCurrency)
 				{
-					int currencyCount = (int) GetConsumableCount(YerdyHandler.Instance.currencyType);
+					int currencyCount = GetConsumableCount(YerdyHandler.Instance.currencyType);
 					var gameBuckBalance = new Dictionary<string, int>()
 					{
 						{ "Coin", currencyCount },
@@ -189,10 +189,10 @@ public class InventoryManager : MonoBehaviour
 		foreach(var kv in rewards)
 		{
 			string key = kv.Key;
-			int val = kv.Value;
+			int amount = kv.Value;
 			if(key == "Coin")
 			{
-				instance.AddItemCount(YerdyHandler.Instance.currencyType, val, TransactionType.Earned);
+				instance.AddItemCount(YerdyHandler.Instance.currencyType, amount, TransactionType.Earned);
 			}
 		}
 	}
