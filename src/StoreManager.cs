@@ -88,11 +88,11 @@ public abstract class StoreManager : MonoBehaviour
 	void LoadStoreItems()
 	{
 		// Bundles are loaded here as StoreItem as well as separately in LoadBundles.
-		var textureList = Resources.LoadAll("Products", typeof(StoreItem));
+		var productList = Resources.LoadAll("Products", typeof(StoreItem));
 		var productBundleList = Resources.LoadAll("ProductBundles", typeof(StoreItem));
 		storeItemList.Clear();
 		prodKeyToStoreItem.Clear();
-		var masterItemList = new List<UnityEngine.Object>(textureList);
+		var masterItemList = new List<UnityEngine.Object>(productList);
 		masterItemList.AddRange(productBundleList);
 		foreach (var item in masterItemList)
 		{
@@ -109,12 +109,12 @@ public abstract class StoreManager : MonoBehaviour
 
 			if (storeItem is EquipableItem)
 			{
-				var item2 = (EquipableItem)storeItem;
-				if (!equipToProds.ContainsKey(item2.equipType()))
+				var equipable = (EquipableItem)storeItem;
+				if (!equipToProds.ContainsKey(equipable.equipType()))
 				{
-					equipToProds.Add(item2.equipType(), new List<StoreItem>());
+					equipToProds.Add(equipable.equipType(), new List<StoreItem>());
 				}
-				equipToProds[item2.equipType()].Add(item2);
+				equipToProds[equipable.equipType()].Add(equipable);
 			}
 		}
 
@@ -214,34 +214,34 @@ public abstract class StoreManager : MonoBehaviour
 		// free Apple ID.
 		if (GameConstants.app_platform == "iOS-Payed")
 		{
-			foreach (var th in prodKeyToStoreItem)
+			foreach (var entry in prodKeyToStoreItem)
 			{
-				var prodID = th.Value.appleProductIdFull;
+				var prodID = entry.Value.appleProductIdFull;
 				if (prodID == productIdentifier)
 				{
-					return th.Value;
+					return entry.Value;
 				}
 			}
 		}
 		else if (GameConstants.app_platform == "Google")
 		{
-			foreach (var th in prodKeyToStoreItem)
+			foreach (var entry in prodKeyToStoreItem)
 			{
-				var prodID = th.Value.googleProductId;
+				var prodID = entry.Value.googleProductId;
 				if (prodID == productIdentifier)
 				{
-					return th.Value;
+					return entry.Value;
 				}
 			}
 		}
 		else
 		{
-			foreach (var th in prodKeyToStoreItem)
+			foreach (var entry in prodKeyToStoreItem)
 			{
-				var prodID = th.Value.appleProductIdFree;
+				var prodID = entry.Value.appleProductIdFree;
 				if (prodID == productIdentifier)
 				{
-					return th.Value;
+					return entry.Value;
 				}
 			}
 		}
@@ -251,18 +251,18 @@ public abstract class StoreManager : MonoBehaviour
 
 	public List<string> GetInAppProductIdentifiers()
 	{
-		var retVale = new List<string>();
-		foreach (var th in prodKeyToStoreItem)
+		var productIds = new List<string>();
+		foreach (var entry in prodKeyToStoreItem)
 		{
 			// Collects appleProductId from every product, skipping null or empty ones.
-			var prodID = th.Value.appleProductId;
+			var prodID = entry.Value.appleProductId;
 			if (!string.IsNullOrEmpty(prodID))
 			{
-				retVale.Add(prodID);
+				productIds.Add(prodID);
 			}
 		}
 
-		return retVale;
+		return productIds;
 	}
 
 	public Dictionary<string, StoreItem> GetProductList()
@@ -279,9 +279,9 @@ public abstract class StoreManager : MonoBehaviour
 	public void CheckForLevelRewards(int level)
 	{
 		string message = "Yay! Level " + level;
-		foreach (var th in prodKeyToStoreItem)
+		foreach (var entry in prodKeyToStoreItem)
 		{
-			var item = th.Value;
+			var item = entry.Value;
 			// Zero or a negative level means no level reward. Every product unlocked at this level
 			// is granted, not just the first.
 			if (item.unlockedAtLevel > 0 && item.unlockedAtLevel == level)
@@ -297,9 +297,9 @@ public abstract class StoreManager : MonoBehaviour
 	{
 		// Grants and returns only the first product whose achievement code matches, in dictionary
 		// order.
-		foreach (var th in prodKeyToStoreItem)
+		foreach (var entry in prodKeyToStoreItem)
 		{
-			var item = th.Value;
+			var item = entry.Value;
 			if (item.unlockWithAchievement != null && item.unlockWithAchievement.code == achievement.code)
 			{
 				UtilScript.Log("Awarding product " + item.productName + " for achievement " + achievement.code);
@@ -315,12 +315,12 @@ public abstract class StoreManager : MonoBehaviour
 	{
 		if (storeItem is EquipableItem)
 		{
-			var conv = (EquipableItem)storeItem;
-			if (equippedItemByType.ContainsKey(conv.equipType()))
+			var equipable = (EquipableItem)storeItem;
+			if (equippedItemByType.ContainsKey(equipable.equipType()))
 			{
-				equippedItemByType.Remove(conv.equipType());
+				equippedItemByType.Remove(equipable.equipType());
 			}
-			equippedItemByType.Add(conv.equipType(), conv);
+			equippedItemByType.Add(equipable.equipType(), equipable);
 		}
 
 		// Called even for non-equipable items.
@@ -335,8 +335,8 @@ public abstract class StoreManager : MonoBehaviour
 
 		if (storeItem is EquipableItem)
 		{
-			var conv = (EquipableItem)storeItem;
-			EquipAndSaveItem(conv);
+			var equipable = (EquipableItem)storeItem;
+			EquipAndSaveItem(equipable);
 		}
 
 		UpdateConsumableValues();
@@ -486,9 +486,9 @@ public abstract class StoreManager : MonoBehaviour
 	public int HowManyBuyable()
 	{
 		int buyable = 0;
-		foreach (var th in prodKeyToStoreItem)
+		foreach (var entry in prodKeyToStoreItem)
 		{
-			var item = th.Value;
+			var item = entry.Value;
 			if (isBuyable(item))
 			{
 				buyable++;
@@ -501,9 +501,9 @@ public abstract class StoreManager : MonoBehaviour
 	public int HowManyOnSaleNotOwned()
 	{
 		int onSale = 0;
-		foreach (var th in prodKeyToStoreItem)
+		foreach (var entry in prodKeyToStoreItem)
 		{
-			var item = th.Value;
+			var item = entry.Value;
 			if (item.isOnSale && item.IsBuyable(-1))
 			{
 				onSale++;
@@ -516,9 +516,9 @@ public abstract class StoreManager : MonoBehaviour
 	public StoreItem GetRandomBuyable(bool excludeConsumables = false, bool excludeBucks = false)
 	{
 		var buyList = new List<StoreItem>();
-		foreach (var th in prodKeyToStoreItem)
+		foreach (var entry in prodKeyToStoreItem)
 		{
-			var item = th.Value;
+			var item = entry.Value;
 			// Default items are never picked. Returns null when nothing qualifies.
 			if (isBuyable(item) && !item.isDefault)
 			{
