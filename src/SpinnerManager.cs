@@ -89,9 +89,9 @@ public class SpinnerManager : MonoBehaviour
     {
         DateTime lastRewardDateTime = new DateTime();
 
-        if (KeychainPrefs.HasKey("SpinnerManager.lastRewarded"))
+        if (KeychainPrefs.HasKey(SpinnerConsumeables.LAST_REWARDED_KEY))
         {
-            lastRewardDateTime = DateTime.Parse(KeychainPrefs.GetString("SpinnerManager.lastRewarded"));
+            lastRewardDateTime = DateTime.Parse(KeychainPrefs.GetString(SpinnerConsumeables.LAST_REWARDED_KEY));
             // FreeSpinRate is read as hours after the last reward.
             DateTime nextFreeSpin = lastRewardDateTime.Add(new TimeSpan(SpinnerConsumeables.GetInstance.FreeSpinRate, 0, 0));
             // Drops the sub-second part so the countdown shows whole seconds. For example,
@@ -555,9 +555,9 @@ public class SpinnerManager : MonoBehaviour
         winAcceptanceButton.gameObject.GetComponentInChildren<UILabel>().text = buttonText;
 
         // The accept button is pointed at the method of whatever prize is being shown.
-        UIButtonMessage win_uibm = winAcceptanceButton.gameObject.GetComponent<UIButtonMessage>();
-        win_uibm.target = clickBehaviourScript;
-        win_uibm.functionName = clickMethodName;
+        UIButtonMessage acceptMessage = winAcceptanceButton.gameObject.GetComponent<UIButtonMessage>();
+        acceptMessage.target = clickBehaviourScript;
+        acceptMessage.functionName = clickMethodName;
         
 		if(winningPrize.valueLevel < 2)
 		{
