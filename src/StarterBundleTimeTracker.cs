@@ -113,39 +113,39 @@ public class StarterBundleTimeTracker : MonoBehaviour
 		if (tempTimeLeft == null) { return string.Empty; }
 		float timeLeft = (float)tempTimeLeft;
 		
-		string p = "Only ";
+		string timeLeftText = "Only ";
 		// For 90061 seconds this gives d=1, h=1, m=1, which reads "Only 1 day 1 hour 1 minute
 		// left!".
 		int d = Mathf.FloorToInt(timeLeft / DAY);
 		if (d > 0)
 		{
 			timeLeft -= (DAY * d);
-			p += string.Format("{0} {1} ", d, d == 1 ? "day" : "days" );
+			timeLeftText += string.Format("{0} {1} ", d, d == 1 ? "day" : "days" );
 		}
 		
 		int h = Mathf.FloorToInt(timeLeft / HOUR);
 		if (h > 0 || d > 0)
 		{
 			timeLeft -= (HOUR * h);
-			p += string.Format("{0} {1} ", h, h == 1 ? "hour" : "hours" );
+			timeLeftText += string.Format("{0} {1} ", h, h == 1 ? "hour" : "hours" );
 		}
 		
 		int m = Mathf.FloorToInt(timeLeft / MINUTE);
 		if (m > 0 || d > 0 || h > 0)
 		{
 			timeLeft -= (MINUTE * m);
-			p += string.Format("{0} {1} ", m, m == 1 ? "minute" : "minutes" );
+			timeLeftText += string.Format("{0} {1} ", m, m == 1 ? "minute" : "minutes" );
 		}
 		
 		// When under a minute remains, the whole string is replaced by "1 minute left!".
 		if (d == 0 && h == 0 && m == 0)
 		{
-			p = "1 minute left!";
+			timeLeftText = "1 minute left!";
 		}
 		else
 		{
-			p += "left!";
+			timeLeftText += "left!";
 		}
-		return p;
+		return timeLeftText;
 	}
 }
