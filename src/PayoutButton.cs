@@ -16,9 +16,9 @@ public class PayoutButton : MonoBehaviour
 		payoutDescription.text = spinPrize.description;
 	
 		//Set the sprite
-		UISprite SpriteItem = spinPrize.reelSymbol.sprite;
+		UISprite symbolSprite = spinPrize.reelSymbol.sprite;
 		
-		if (null == SpriteItem)
+		if (null == symbolSprite)
 		{
 			UtilScript.LogError("PayoutButton (" + spinPrize.name + ") null sprite");
 			// Returns before any slot is touched, so all three keep their prefab sprites.
@@ -30,7 +30,7 @@ public class PayoutButton : MonoBehaviour
 		if (spinPrize.symbolCountRequrement >= 1)
 		{
 			//More than one symbol required, replace the sprite
-			sprite1.spriteName = SpriteItem.spriteName;
+			sprite1.spriteName = symbolSprite.spriteName;
 		}
 		else
 		{
@@ -47,7 +47,7 @@ public class PayoutButton : MonoBehaviour
 		if (spinPrize.symbolCountRequrement >= 2)
 		{
 			//More than one symbol required, replace the sprite
-			sprite2.spriteName = SpriteItem.spriteName;
+			sprite2.spriteName = symbolSprite.spriteName;
 		}
 		else
 		{
@@ -61,7 +61,7 @@ public class PayoutButton : MonoBehaviour
 		if (spinPrize.symbolCountRequrement >= 3)
 		{
 			//More than one symbol required, replace the sprite
-			sprite3.spriteName = SpriteItem.spriteName;
+			sprite3.spriteName = symbolSprite.spriteName;
 		}
 		else
 		{
