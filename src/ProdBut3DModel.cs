@@ -28,7 +28,7 @@ public class ProdBut3DModel : ProductButtonBehavior
 				// happen once per model.
 				if (prodButton.product is Store3DItem && modelToShow == null) {
 						Store3DItem st3DItem = ((Store3DItem)prodButton.product);
-						modelToShow = GameObject.Find (((Store3DItem)prodButton.product).objectName);
+						modelToShow = GameObject.Find (st3DItem.objectName);
 						if (modelToShow) {
 								modelToShow.transform.parent = transform;
 								// Local scale and offset are in the button's local units, so the
