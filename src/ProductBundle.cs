@@ -29,11 +29,11 @@ public class ProductBundle : StoreItem
 		}));
 		InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Coins, this.softCurrencyAmount, InventoryManager.TransactionType.IAP);
 		InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Bucks, this.premiumCurrencyAmount, InventoryManager.TransactionType.IAP);
-		StoreItem[] array = this.productAwards;
+		StoreItem[] awards = this.productAwards;
 		// productCounts is not read here, so each award is granted once regardless of its count.
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < awards.Length; i++)
 		{
-			StoreItem storeItem = array[i];
+			StoreItem storeItem = awards[i];
 			if (storeItem == null)
 			{
 				Debug.LogError("Why the fuck is a prod null?");
