@@ -25,9 +25,9 @@ public class CensorBar : MonoBehaviour
         if (mainCamTransform == null)
             mainCamTransform = Camera.main.transform;
 
-        Vector3 up = mainCamTransform.position;     // bar and camera are at the same height, so object should be rotated towards camera's x and z components
+        Vector3 cameraPosition = mainCamTransform.position;     // bar and camera are at the same height, so object should be rotated towards camera's x and z components
         // The parent is rotated, so the bar and any siblings turn together.
-        myParentTransform.LookAt(up);           
+        myParentTransform.LookAt(cameraPosition);           
 	}
 
     int xCounter = 0;
