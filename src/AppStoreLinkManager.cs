@@ -128,13 +128,13 @@ public class AppStoreLinkManager : MonoBehaviour {
 		int numButtons = 0;
 		float totalSize = 0;
 		
-		foreach (Transform b in container.transform) {
-			MoreGamesButton moreGamesButton = b.GetComponent<MoreGamesButton>();
+		foreach (Transform child in container.transform) {
+			MoreGamesButton moreGamesButton = child.GetComponent<MoreGamesButton>();
 			if (moreGamesButton == null) {
 				continue;
 			}
 			
-			BoxCollider collider = b.GetComponent<Collider>() as BoxCollider;
+			BoxCollider collider = child.GetComponent<Collider>() as BoxCollider;
 			
 			totalSize += collider.size.x;
 			numButtons += 1;
@@ -144,20 +144,20 @@ public class AppStoreLinkManager : MonoBehaviour {
 		
 		float totalX = 0 - totalSize / 2;
 		
-		foreach (Transform c in container.transform) {
-			MoreGamesButton moreGamesButton = c.GetComponent<MoreGamesButton>();
+		foreach (Transform child in container.transform) {
+			MoreGamesButton moreGamesButton = child.GetComponent<MoreGamesButton>();
 			if (moreGamesButton == null) {
 				continue;
 			}
 			
-			BoxCollider collider = c.GetComponent<Collider>() as BoxCollider;
+			BoxCollider collider = child.GetComponent<Collider>() as BoxCollider;
 			float width = collider.size.x;
 			
 			totalX += width/2; // go to middle of first button
 			
-			float oldzValue = c.localPosition.z;
+			float oldzValue = child.localPosition.z;
 			
-			c.localPosition = new Vector3(totalX, buttonYOffset, oldzValue);
+			child.localPosition = new Vector3(totalX, buttonYOffset, oldzValue);
 			totalX += width/2 + horizontalSpacing; // go to middle of next button
 		}
 	}
