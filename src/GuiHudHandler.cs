@@ -105,33 +105,31 @@ public class GuiHudHandler : UIPanelHelper
 
 	public static string FormatDistance(float newDistance)
 	{
-		string result = $"{newDistance:0} m";
-		return result;
+		return $"{newDistance:0} m";
 	}
 
 	public static string FormatSpeed(float newValue)
 	{
-		string result = ((!isMetric) ? ((newValue * 2.237f).ToString("0.00") + "MPH") : ((newValue * 3.6f).ToString("0.00") + "KPH"));
-		return result;
+		return (!isMetric) ? ((newValue * 2.237f).ToString("0.00") + "MPH") : ((newValue * 3.6f).ToString("0.00") + "KPH");
 	}
 
 	public static string FormatTime(float newTime)
 	{
 		// Hundredths come from truncating, not rounding: 75.678 gives "1:15.67", and 9.5 gives
 		// "9.50" with no minute part.
-		long num = (long)(newTime * 100f) % 100;
-		long num2 = (long)newTime % 60;
-		long num3 = (long)newTime / 60;
-		return (num3 > 0) ? $"{num3}:{num2:00}.{num:00}" : $"{num2}.{num:00}";
+		long hundredths = (long)(newTime * 100f) % 100;
+		long seconds = (long)newTime % 60;
+		long minutes = (long)newTime / 60;
+		return (minutes > 0) ? $"{minutes}:{seconds:00}.{hundredths:00}" : $"{seconds}.{hundredths:00}";
 	}
 
 	public static string FormatTimeThousandths(float newTime)
 	{
 		// Same layout as FormatTime with three fractional digits: 75.678 gives "1:15.678".
-		long num = (long)(newTime * 1000f) % 1000;
-		long num2 = (long)newTime % 60;
-		long num3 = (long)newTime / 60;
-		return (num3 > 0) ? $"{num3}:{num2:00}.{num:000}" : $"{num2}.{num:000}";
+		long thousandths = (long)(newTime * 1000f) % 1000;
+		long seconds = (long)newTime % 60;
+		long minutes = (long)newTime / 60;
+		return (minutes > 0) ? $"{minutes}:{seconds:00}.{thousandths:000}" : $"{seconds}.{thousandths:000}";
 	}
 
 	public void ToggleAvalanche(bool toggle)
@@ -442,20 +440,20 @@ public class GuiHudHandler : UIPanelHelper
 		courseMeter.transform.localScale = currDistMeterSize;
 	}
 
-	private void ShowWidget(GameObject obj, bool show)
+	private void ShowWidget(GameObject widget, bool show)
 	{
-		if ((bool)obj)
+		if ((bool)widget)
 		{
-			UIWidgetHelper component = obj.GetComponent<UIWidgetHelper>();
-			if ((bool)component)
+			UIWidgetHelper widgetHelper = widget.GetComponent<UIWidgetHelper>();
+			if ((bool)widgetHelper)
 			{
-				if (!component.ControlVisible && show)
+				if (!widgetHelper.ControlVisible && show)
 				{
-					component.ControlVisible = true;
+					widgetHelper.ControlVisible = true;
 				}
-				else if (component.ControlVisible && !show)
+				else if (widgetHelper.ControlVisible && !show)
 				{
-					component.ControlVisible = false;
+					widgetHelper.ControlVisible = false;
 				}
 			}
 		}
@@ -464,29 +462,29 @@ public class GuiHudHandler : UIPanelHelper
 	private Vector3 TransformPlayerPosition(float newDistance)
 	{
 		// Usable track length is the meter height minus a border at each end.
-		float num = courseMeter.transform.localScale.y - courseBorder * 2f;
+		float trackLength = courseMeter.transform.localScale.y - courseBorder * 2f;
 		// curTotalDistance starts at 1 so this never divides by zero before SetTotalDistance is
 		// called.
-		float num2 = newDistance / curTotalDistance;
+		float progress = newDistance / curTotalDistance;
 		if (newDistance > curTotalDistance)
 		{
-			num2 = 1f;
+			progress = 1f;
 		}
-		num2 *= num;
+		progress *= trackLength;
 		// Zero distance maps to the bottom of the usable track and the total distance to the top.
 		// With meter y 0, height 300, border 10: track 280, half the course gives y = 0 - 280 +
 		// 140 - 10 = -150.
-		float y = courseMeter.transform.localPosition.y - num + num2 - courseBorder;
+		float y = courseMeter.transform.localPosition.y - trackLength + progress - courseBorder;
 		return new Vector3(courseMeter.transform.localPosition.x + courseXOffset, y, courseMeter.transform.localPosition.z);
 	}
 
 	private Vector3 TransformPlayerPositionCheckpoint(float newDistance)
 	{
-		float num = courseMeter.transform.localScale.y - courseBorder * 2f;
+		float trackLength = courseMeter.transform.localScale.y - courseBorder * 2f;
 		// Position wraps every 500 m, showing progress within the current 500 m segment.
-		float num2 = newDistance % 500f / 500f;
-		num2 *= num;
-		float y = courseMeter.transform.localPosition.y - num + num2 - courseBorder;
+		float progress = newDistance % 500f / 500f;
+		progress *= trackLength;
+		float y = courseMeter.transform.localPosition.y - trackLength + progress - courseBorder;
 		return new Vector3(courseMeter.transform.localPosition.x + courseXOffset, y, courseMeter.transform.localPosition.z);
 	}
 
@@ -499,10 +497,10 @@ public class GuiHudHandler : UIPanelHelper
 		if (targetNeedleSpeed != needleSpeed)
 		{
 			// Step size grows with the time since lastUpdate and is scaled by needleLag.
-			float num = (Time.time - lastUpdate) * needleLag / 10000f;
+			float step = (Time.time - lastUpdate) * needleLag / 10000f;
 			if (targetNeedleSpeed > needleSpeed)
 			{
-				needleSpeed += num;
+				needleSpeed += step;
 				if (needleSpeed > targetNeedleSpeed)
 				{
 					needleSpeed = targetNeedleSpeed;
@@ -510,7 +508,7 @@ public class GuiHudHandler : UIPanelHelper
 			}
 			else
 			{
-				needleSpeed -= num;
+				needleSpeed -= step;
 				if (needleSpeed < targetNeedleSpeed)
 				{
 					needleSpeed = targetNeedleSpeed;
@@ -542,14 +540,13 @@ public class GuiHudHandler : UIPanelHelper
 		string text = curTime.ToString("0.0");
 		if (!throbbingTime)
 		{
-			int[] array = throbTimes;
-			foreach (int num in array)
+			foreach (int throbTime in throbTimes)
 			{
 				// Throbs once as the solo clock passes each listed whole second; currentThrob
 				// stops the same second from starting it again on every update.
-				if (Mathf.FloorToInt(curTime) == num && currentThrob != num)
+				if (Mathf.FloorToInt(curTime) == throbTime && currentThrob != throbTime)
 				{
-					currentThrob = num;
+					currentThrob = throbTime;
 					StartCoroutine("ThrobTime");
 				}
 			}
