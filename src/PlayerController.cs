@@ -2121,16 +2121,16 @@ public class PlayerController : MonoBehaviour
 			// An empty animation name means a random tumble from tumble1..numTumbleAnimations.
 			if (animationToPlay.Length < 2)
 			{
-				int num = UnityEngine.Random.Range(1, numTumbleAnimations + 1);
-				animationToPlay = "tumble" + num.ToString();
+				int tumbleNumber = UnityEngine.Random.Range(1, numTumbleAnimations + 1);
+				animationToPlay = "tumble" + tumbleNumber.ToString();
 			}
 			playerStumbleData.Add((Time.time - startTime) / 1.5f);
-			float num2 = 0f;
+			float speedLoss = 0f;
 			if (largeStumble)
 			{
 				// Loss grows with the fourth power of relative speed. Example: start 15, runSpeed
 				// 30 gives 0.5 × 2^4 = 8 for a large hit and 4 for a small one.
-				num2 = LARGE_STUMBLE_SPEED_REDUCTION * Mathf.Pow(runSpeed / startSpeed, STUMBLE_FORMULA_EXPONENT);
+				speedLoss = LARGE_STUMBLE_SPEED_REDUCTION * Mathf.Pow(runSpeed / startSpeed, STUMBLE_FORMULA_EXPONENT);
 				if (Distance > 100f && gameHud.soloGame)
 				{
 					gameHud.SoloAddHealth(SOLO_BIG_STUMBLE * -1f);
@@ -2138,7 +2138,7 @@ public class PlayerController : MonoBehaviour
 			}
 			else
 			{
-				num2 = SMALL_STUMBLE_SPEED_REDUCTION * Mathf.Pow(runSpeed / startSpeed, STUMBLE_FORMULA_EXPONENT);
+				speedLoss = SMALL_STUMBLE_SPEED_REDUCTION * Mathf.Pow(runSpeed / startSpeed, STUMBLE_FORMULA_EXPONENT);
 				if (Distance > 100f && gameHud.soloGame)
 				{
 					gameHud.SoloAddHealth(SOLO_SMALL_STUMBLE * -1f);
@@ -2146,9 +2146,9 @@ public class PlayerController : MonoBehaviour
 			}
 			if (megaCoinBoost)
 			{
-				num2 *= MEGA_COIN_STUMBLE_REDUCTION;
+				speedLoss *= MEGA_COIN_STUMBLE_REDUCTION;
 			}
-			runSpeed -= num2;
+			runSpeed -= speedLoss;
 			StopTopSpeed();
 			// Speed never drops below startSpeed, and never below startSpeed + mega-coin value
 			// while that boost is active.
@@ -2208,8 +2208,7 @@ public class PlayerController : MonoBehaviour
 
 	private string GetCurrentRunAnim()
 	{
-		string text = "idle";
-		return text;
+		return "idle";
 	}
 
 	private void Running(bool start)
@@ -2239,10 +2238,10 @@ public class PlayerController : MonoBehaviour
 
 	private void PlayCarveAnimation(bool left)
 	{
-		string text = ((!left) ? "carveRight" : "carveLeft");
+		string carveAnimation = ((!left) ? "carveRight" : "carveLeft");
 		if (!jumping && sliding == 0 && !alreadySlowed && isThirdPerson)
 		{
-			if (_animation.IsPlaying(text) && _animation[text].time < _animation[text].length * 0.5f)
+			if (_animation.IsPlaying(carveAnimation) && _animation[carveAnimation].time < _animation[carveAnimation].length * 0.5f)
 			{
 				return;
 			}
@@ -2253,7 +2252,7 @@ public class PlayerController : MonoBehaviour
 			snowboardCarveParticles.Play();
 			if (isThirdPerson)
 			{
-				_animation.CrossFade(text);
+				_animation.CrossFade(carveAnimation);
 			}
 		}
 	}
@@ -2264,22 +2263,22 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	private string GetCurrentJumpAnim(bool playAnimation, bool allowTrick = false)
 	{
-		string text = "jump";
+		string jumpAnimation = "jump";
 		if (allowTrick && isThirdPerson)
 		{
-			int num = UnityEngine.Random.Range(1, numTrickAnimations + 1);
+			int trickNumber = UnityEngine.Random.Range(1, numTrickAnimations + 1);
 			if (!isThirdPerson)
 			{
-				num = UnityEngine.Random.Range(1, 4);
-				num = Mathf.Clamp(num, 1, numTrickAnimations + 1);
+				trickNumber = UnityEngine.Random.Range(1, 4);
+				trickNumber = Mathf.Clamp(trickNumber, 1, numTrickAnimations + 1);
 			}
-			text = "trick" + num.ToString();
+			jumpAnimation = "trick" + trickNumber.ToString();
 		}
 		if (playAnimation && !boosting)
 		{
-			_animation.CrossFade(text);
+			_animation.CrossFade(jumpAnimation);
 		}
-		return text;
+		return jumpAnimation;
 	}
 
 	/// <summary>
