@@ -1334,21 +1334,21 @@ public class PlayerController : MonoBehaviour
 	{
 		if (ghostLineObj != null)
 		{
-			float num = 10f;
-			float num2 = ghostLineObj.position.z - myTransform.position.z;
-			if (num2 > 4f)
+			float gapWeight = 10f;
+			float gap = ghostLineObj.position.z - myTransform.position.z;
+			if (gap > 4f)
 			{
-				num = 4f;
+				gapWeight = 4f;
 			}
-			else if (num2 < -20f)
+			else if (gap < -20f)
 			{
-				num = 20f;
+				gapWeight = 20f;
 			}
 			else
 			{
-				num = Mathf.Abs(num2);
+				gapWeight = Mathf.Abs(gap);
 			}
-			return Distance + num2 * num;
+			return Distance + gap * gapWeight;
 		}
 		return -1f;
 	}
@@ -1428,8 +1428,8 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	private float GetRandomTrackLength()
 	{
-		int num = (int)((MAX_TRACK_LENGTH - MIN_TRACK_LENGTH + 1f) / TRACK_LENGTH_INCREMENT);
-		return MIN_TRACK_LENGTH + TRACK_LENGTH_INCREMENT * (float)UnityEngine.Random.Range(0, num + 1);
+		int steps = (int)((MAX_TRACK_LENGTH - MIN_TRACK_LENGTH + 1f) / TRACK_LENGTH_INCREMENT);
+		return MIN_TRACK_LENGTH + TRACK_LENGTH_INCREMENT * UnityEngine.Random.Range(0, steps + 1);
 	}
 
 	private void FormerlyKnownAsUpdate()
@@ -1518,9 +1518,9 @@ public class PlayerController : MonoBehaviour
 		if (!gameHud.inMainMenu)
 		{
 			myTransform.rotation = Quaternion.LookRotation(moveDirection);
-			Vector3 vector = new Vector3(0f, verticalSpeed, runSpeed);
-			vector *= Time.deltaTime;
-			myTransform.Translate(vector);
+			Vector3 movement = new Vector3(0f, verticalSpeed, runSpeed);
+			movement *= Time.deltaTime;
+			myTransform.Translate(movement);
 		}
 	}
 
@@ -1553,12 +1553,12 @@ public class PlayerController : MonoBehaviour
 			{
 				dailyDistanceTracker = Distance + 1f;
 				// Bonus percentage. At 0 each step adds exactly 10.
-				float num = 0f;
+				float bonusPercent = 0f;
 				DailyDistanceTotal += 10f;
-				DailyDistanceBux += 10f + 10f * (num / 100f);
+				DailyDistanceBux += 10f + 10f * (bonusPercent / 100f);
 				if (showFreeSpins)
 				{
-					DailyDistanceSpins += 10f + 10f * (num / 100f);
+					DailyDistanceSpins += 10f + 10f * (bonusPercent / 100f);
 				}
 			}
 			// Samples the race time every 25 m, in the same time units used for splits and
@@ -1609,14 +1609,14 @@ public class PlayerController : MonoBehaviour
 						gameHud.friendNameOnTombstone = true;
 						tileGenerator.ShowTombstone(characterName);
 					}
-					else if (!lastRunShown && Distance > (float)lastRunDist && lastRunDist > 50 && lastRunDist != bestRunDist)
+					else if (!lastRunShown && Distance > lastRunDist && lastRunDist > 50 && lastRunDist != bestRunDist)
 					{
 						if (tileGenerator.ShowTombstone("Last Run"))
 						{
 							lastRunShown = true;
 						}
 					}
-					else if (!bestRunShown && Distance > (float)bestDist && bestRunDist > 50 && tileGenerator.ShowTombstone("Best Run"))
+					else if (!bestRunShown && Distance > bestDist && bestRunDist > 50 && tileGenerator.ShowTombstone("Best Run"))
 					{
 						bestRunShown = true;
 					}
@@ -1645,40 +1645,40 @@ public class PlayerController : MonoBehaviour
 			{
 				myTransform.rotation = Quaternion.LookRotation(moveDirection);
 			}
-			Vector3 vector = new Vector3(0f, verticalSpeed, runSpeed);
+			Vector3 movement = new Vector3(0f, verticalSpeed, runSpeed);
 			if (ramp)
 			{
 				// Ramp climb: Mathf.Tan takes radians, so the lift is runSpeed times tan of 32.2
 				// radians.
-				vector += new Vector3(0f, runSpeed * Mathf.Tan(32.2f), 0f);
+				movement += new Vector3(0f, runSpeed * Mathf.Tan(32.2f), 0f);
 			}
-			vector *= Time.deltaTime;
+			movement *= Time.deltaTime;
 			// On or before a turn tile each axis of the step is capped at 2.5 so a long frame
 			// cannot carry the rider past the turn.
 			if (tileGenerator.currentTile.turn || (tileGenerator.nextTile != null && tileGenerator.nextTile.turn))
 			{
-				vector = Vector3.Min(vector, maxMovement);
+				movement = Vector3.Min(movement, maxMovement);
 			}
 			lastMovement3 = lastMovement2;
 			lastMovement2 = lastMovement1;
-			lastMovement1 = vector;
+			lastMovement1 = movement;
 			if (!dying && !pauseHandler.IsPaused)
 			{
-				myTransform.Translate(vector);
+				myTransform.Translate(movement);
 			}
 			// Distance is counted along whichever world axis the rider is heading on.
-			float num2;
+			float distanceMoved;
 			if (Mathf.Abs(moveDirection.x) == 1f)
 			{
-				num2 = Mathf.Abs(myTransform.position.x - prevPosition.x);
+				distanceMoved = Mathf.Abs(myTransform.position.x - prevPosition.x);
 			}
 			else
 			{
-				num2 = Mathf.Abs(myTransform.position.z - prevPosition.z);
+				distanceMoved = Mathf.Abs(myTransform.position.z - prevPosition.z);
 			}
 			if (!gameHud.inMainMenu)
 			{
-				runDistance += num2;
+				runDistance += distanceMoved;
 			}
 			// In head-to-head races distance stops at trackLength; solo runs keep counting.
 			if (runDistance > trackLength && !gameHud.soloGame)
@@ -1748,10 +1748,10 @@ public class PlayerController : MonoBehaviour
 		{
 			tileGenerator.currentTile.playerAlreadyTurned = true;
 		}
-		Vector3 vector = turnDirection * myTransform.right;
-		if (vector != Vector3.zero)
+		Vector3 newHeading = turnDirection * myTransform.right;
+		if (newHeading != Vector3.zero)
 		{
-			moveDirection = vector.normalized;
+			moveDirection = newHeading.normalized;
 		}
 	}
 
@@ -1953,24 +1953,23 @@ public class PlayerController : MonoBehaviour
 		{
 			return;
 		}
-		float num = 0f;
-		num = Input.acceleration.x * (float)((Screen.orientation == ScreenOrientation.Portrait) ? 1 : (-1));
-		num *= tiltAccelScale;
-		if (num > maxScale)
+		float tilt = Input.acceleration.x * ((Screen.orientation == ScreenOrientation.Portrait) ? 1 : (-1));
+		tilt *= tiltAccelScale;
+		if (tilt > maxScale)
 		{
-			num -= maxScale;
+			tilt -= maxScale;
 		}
-		else if (num < 0f - maxScale)
+		else if (tilt < 0f - maxScale)
 		{
-			num += maxScale;
+			tilt += maxScale;
 		}
 		else
 		{
-			num = 0f;
+			tilt = 0f;
 		}
-		float num2 = Mathf.Lerp(prevAccel, num, tiltFilter * Time.deltaTime);
-		targetShift = num2;
-		prevAccel = num2;
+		float smoothedTilt = Mathf.Lerp(prevAccel, tilt, tiltFilter * Time.deltaTime);
+		targetShift = smoothedTilt;
+		prevAccel = smoothedTilt;
 		targetShift = Mathf.Clamp(targetShift, -2f, 2f);
 	}
 
@@ -3369,10 +3368,10 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	public void IncreaseSpeed()
 	{
-		float num = 0f;
+		float speedGain = 0f;
 		if (runSpeed > RUN_SPEED_CAP)
 		{
-			num = 0.005f;
+			speedGain = 0.005f;
 			if (!atTopSpeed)
 			{
 				HitTopSpeed();
@@ -3380,27 +3379,27 @@ public class PlayerController : MonoBehaviour
 		}
 		else
 		{
-			num = RUN_SPEED_INCREASE * Mathf.Pow(startSpeed / runSpeed, 2f);
+			speedGain = RUN_SPEED_INCREASE * Mathf.Pow(startSpeed / runSpeed, 2f);
 		}
 		if (ghostLineObj != null)
 		{
 			if (ghostLineObj.position.z - myTransform.position.z > DISTANCE_TO_RUBBER_BAND)
 			{
-				num *= RUBBER_BAND_INCREASE;
+				speedGain *= RUBBER_BAND_INCREASE;
 			}
 		}
 		if (boltBoost)
 		{
-			num *= POWERUP_BOLT_BOOST_VALUE;
+			speedGain *= POWERUP_BOLT_BOOST_VALUE;
 		}
-		runSpeed += num;
+		runSpeed += speedGain;
 		if (runSpeed > topSpeed)
 		{
 			topSpeed = runSpeed;
 		}
 		if (gameHud.soloGame)
 		{
-			gameHud.SoloAddHealth(Mathf.Max(0.5f, num * SOLO_HEALTH_PER_BOLT_MOD));
+			gameHud.SoloAddHealth(Mathf.Max(0.5f, speedGain * SOLO_HEALTH_PER_BOLT_MOD));
 		}
 	}
 
