@@ -822,11 +822,11 @@ public class PlayerController : MonoBehaviour
 		if (currentMountType != null)
 		{
 			UtilScript.Log("Unloading animations for " + currentMountType);
-			foreach (AnimationState item in currentMountAnimations)
+			foreach (AnimationState state in currentMountAnimations)
 			{
-				if ((bool)_animation.GetClip(item.clip.name))
+				if ((bool)_animation.GetClip(state.clip.name))
 				{
-					_animation.RemoveClip(item.clip);
+					_animation.RemoveClip(state.clip);
 				}
 			}
 		}
@@ -857,9 +857,9 @@ public class PlayerController : MonoBehaviour
 		if (animation != null)
 		{
 			UtilScript.Log("Loading animations for " + mountType);
-			foreach (AnimationState item in animation)
+			foreach (AnimationState state in animation)
 			{
-				_animation.AddClip(item.clip, item.name);
+				_animation.AddClip(state.clip, state.name);
 			}
 			currentMountAnimations = animation;
 		}
@@ -881,29 +881,29 @@ public class PlayerController : MonoBehaviour
 		UnityEngine.Debug.Log("Initializing animations for racer: " + currStreaker);
 		_animation = playerModel.GetComponent<Animation>();
 		Animation animation = (Animation)Resources.Load("Animations/AllAnimations", typeof(Animation));
-		foreach (AnimationState item in animation)
+		foreach (AnimationState state in animation)
 		{
-			if (_animation.GetClip(item.name) == null)
+			if (_animation.GetClip(state.name) == null)
 			{
-				_animation.AddClip(item.clip, item.name);
+				_animation.AddClip(state.clip, state.name);
 			}
 		}
 		animation = (Animation)Resources.Load("Animations/" + currStreaker + "Animations", typeof(Animation));
-		foreach (AnimationState item2 in animation)
+		foreach (AnimationState state in animation)
 		{
-			if (_animation.GetClip(item2.name) == null)
+			if (_animation.GetClip(state.name) == null)
 			{
-				_animation.AddClip(item2.clip, item2.name);
+				_animation.AddClip(state.clip, state.name);
 			}
 		}
 		// Every clip is slowed to two thirds; the stumble and carve clips are reset to normal
 		// speed just below.
-		foreach (AnimationState item3 in _animation)
+		foreach (AnimationState state in _animation)
 		{
-			item3.speed = 0.666666f;
-			if (item3.name.Contains("intro"))
+			state.speed = 0.666666f;
+			if (state.name.Contains("intro"))
 			{
-				introAnimationName = item3.name;
+				introAnimationName = state.name;
 			}
 		}
 		_animation["stumbleLeft"].speed = 1f;
@@ -980,58 +980,58 @@ public class PlayerController : MonoBehaviour
 		runAwayVO = new List<AudioClip>();
 		shadowGrabVO = new List<AudioClip>();
 		vacuumGrabVO = new List<AudioClip>();
-		string text = string.Empty;
+		string voiceFolder = string.Empty;
 		if (currStreaker.Contains("Male"))
 		{
-			text = "Male";
+			voiceFolder = "Male";
 		}
 		else if (currStreaker.Contains("Female"))
 		{
-			text = "Female";
+			voiceFolder = "Female";
 		}
 		else
 		{
-			text = "Yeti";
+			voiceFolder = "Yeti";
 		}
-		UnityEngine.Object[] array = Resources.LoadAll("Sounds/VO/Player/" + text + "/Damage", typeof(AudioClip));
-		for (int i = 0; i < array.Length; i++)
+		UnityEngine.Object[] clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/Damage", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			damageVO.Add((AudioClip)array[i]);
+			damageVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/EndSlide", typeof(AudioClip));
-		for (int j = 0; j < array.Length; j++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/EndSlide", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			endSlideVO.Add((AudioClip)array[j]);
+			endSlideVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/Jump", typeof(AudioClip));
-		for (int k = 0; k < array.Length; k++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/Jump", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			jumpVO.Add((AudioClip)array[k]);
+			jumpVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/PelicanGrab", typeof(AudioClip));
-		for (int l = 0; l < array.Length; l++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/PelicanGrab", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			pelicanGrabVO.Add((AudioClip)array[l]);
+			pelicanGrabVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/RunAway", typeof(AudioClip));
-		for (int m = 0; m < array.Length; m++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/RunAway", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			runAwayVO.Add((AudioClip)array[m]);
+			runAwayVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/ShadowGrab", typeof(AudioClip));
-		for (int n = 0; n < array.Length; n++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/ShadowGrab", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			shadowGrabVO.Add((AudioClip)array[n]);
+			shadowGrabVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/VacuumGrab", typeof(AudioClip));
-		for (int num = 0; num < array.Length; num++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/VacuumGrab", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			vacuumGrabVO.Add((AudioClip)array[num]);
+			vacuumGrabVO.Add((AudioClip)clips[i]);
 		}
-		bananaVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + text + "/Banana", typeof(AudioClip));
-		manholeVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + text + "/Manhole", typeof(AudioClip));
-		cheerVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + text + "/Cheer", typeof(AudioClip));
-		groanVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + text + "/Groan", typeof(AudioClip));
+		bananaVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + voiceFolder + "/Banana", typeof(AudioClip));
+		manholeVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + voiceFolder + "/Manhole", typeof(AudioClip));
+		cheerVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + voiceFolder + "/Cheer", typeof(AudioClip));
+		groanVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + voiceFolder + "/Groan", typeof(AudioClip));
 	}
 
 	/// <summary>
@@ -1071,8 +1071,8 @@ public class PlayerController : MonoBehaviour
 		lastRunDist = KeychainPrefs.GetInt("lastrundistance");
 		bestRunDist = KeychainPrefs.GetInt("bestDistance");
 		highScore = (int)KeychainPrefs.GetFloat("bestScore");
-		BoxCollider component = myTransform.GetComponent<BoxCollider>();
-		component.size = new Vector3(0.6f, 1.54f, 0.76f);
+		BoxCollider boxCollider = myTransform.GetComponent<BoxCollider>();
+		boxCollider.size = new Vector3(0.6f, 1.54f, 0.76f);
 		doingCarStumble = false;
 		gameMode = (GameModeItem)InventoryManager.instance.GetCurrentlyEquipped(StoreManager.EquipType.GameMode);
 		runSpeedIncrease = 0.0005f;
@@ -1188,13 +1188,13 @@ public class PlayerController : MonoBehaviour
 		numTumbleAnimations = 0;
 		// Counts clips named "trick…" and "tumble…". The counts are later used to build the names
 		// trick1..N and tumble1..N, so those clips must be numbered from 1 without gaps.
-		foreach (AnimationState item in _animation)
+		foreach (AnimationState state in _animation)
 		{
-			if (item.name.StartsWith("trick"))
+			if (state.name.StartsWith("trick"))
 			{
 				numTrickAnimations++;
 			}
-			if (item.name.StartsWith("tumble"))
+			if (state.name.StartsWith("tumble"))
 			{
 				numTumbleAnimations++;
 			}
@@ -1213,17 +1213,17 @@ public class PlayerController : MonoBehaviour
 			{
 				_animation["trick" + i.ToString()].speed = 0.666666f;
 			}
-			for (int j = 1; j <= numTumbleAnimations; j++)
+			for (int i = 1; i <= numTumbleAnimations; i++)
 			{
-				_animation["tumble" + j.ToString()].speed = 0.75f;
+				_animation["tumble" + i.ToString()].speed = 0.75f;
 			}
 			_animation["jumpLand"].speed = 0.66666f;
 		}
 		else
 		{
-			for (int k = 1; k <= numTrickAnimations; k++)
+			for (int i = 1; i <= numTrickAnimations; i++)
 			{
-				_animation["trick" + k.ToString()].speed = 1.5f;
+				_animation["trick" + i.ToString()].speed = 1.5f;
 			}
 			_animation["jumpLand"].speed = 1.2f;
 		}
@@ -1256,8 +1256,8 @@ public class PlayerController : MonoBehaviour
 			currStreaker = streakerItem.streakerName;
 			return;
 		}
-		string[] array = new string[5] { "FemaleA", "FemaleB", "MaleA", "MaleB", "Yeti" };
-		currStreaker = array[UnityEngine.Random.Range(0, array.Length)];
+		string[] streakerNames = new string[5] { "FemaleA", "FemaleB", "MaleA", "MaleB", "Yeti" };
+		currStreaker = streakerNames[UnityEngine.Random.Range(0, streakerNames.Length)];
 	}
 
 	public void Renderers(bool turnOn)
