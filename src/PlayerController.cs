@@ -2553,24 +2553,24 @@ public class PlayerController : MonoBehaviour
 	private void OnCollisionEnter(Collision hit)
 	{
 		Tile tile = tileGenerator.currentTile;
-		GameObject gameObject = hit.gameObject;
+		GameObject hitObject = hit.gameObject;
 		// After death only "StumbleCar" collisions are still handled while dying.
-		if (isPlayingDeath || dead || (dying && !gameObject.CompareTag("StumbleCar")))
+		if (isPlayingDeath || dead || (dying && !hitObject.CompareTag("StumbleCar")))
 		{
 			return;
 		}
-		if (gameObject.CompareTag("SnowTunnelTop") && Mathf.RoundToInt(myTransform.position.y * 10f) >= 12)
+		if (hitObject.CompareTag("SnowTunnelTop") && Mathf.RoundToInt(myTransform.position.y * 10f) >= 12)
 		{
 			verticalSpeed = 2f;
 		}
-		if (gameObject.CompareTag("GrindStart") && !jumping)
+		if (hitObject.CompareTag("GrindStart") && !jumping)
 		{
 			verticalSpeed = runSpeed * 0.5f;
 			grounded = false;
 			LoseTrail();
 			StartCoroutine("TransitionToRail");
 		}
-		if (gameObject.CompareTag("FinishLine"))
+		if (hitObject.CompareTag("FinishLine"))
 		{
 			isPlayingDeath = true;
 			pauseShift = true;
@@ -2579,21 +2579,21 @@ public class PlayerController : MonoBehaviour
 			string endAnimation = "finish";
 			if (tileGenerator.readTilesFromList)
 			{
-				float num = 0f;
+				float rivalTime = 0f;
 				// The rival's last run time decides the ending. If the rival has no stored times,
 				// playerOneScore is used. victory plays only when the rival's time is larger than
 				// ours.
-				Player player = ((GameState.instance.GetTurn() == 0) ? Player.Two : Player.One);
-				List<float> runTimes = GameState.instance.GetRunTimes(player);
+				Player rival = ((GameState.instance.GetTurn() == 0) ? Player.Two : Player.One);
+				List<float> runTimes = GameState.instance.GetRunTimes(rival);
 				if (runTimes.Count > 0)
 				{
-					num = runTimes[runTimes.Count - 1];
+					rivalTime = runTimes[runTimes.Count - 1];
 				}
 				else
 				{
-					num = gameHud.gameOverScript.playerOneScore;
+					rivalTime = gameHud.gameOverScript.playerOneScore;
 				}
-				if (num > raceTime)
+				if (rivalTime > raceTime)
 				{
 					endAnimation = "victory";
 				}
@@ -2606,7 +2606,7 @@ public class PlayerController : MonoBehaviour
 			// 1.5, plus 0.25 s.
 			StartCoroutine(GameOverTimeOut(Mathf.Max(gameOverSound.length, _animation[endAnimation].length) * 1.5f + 0.25f, endAnimation, true));
 		}
-		if (gameObject.CompareTag("Ramp"))
+		if (hitObject.CompareTag("Ramp"))
 		{
 			verticalSpeed = Mathf.Tan(32.2f) * (runSpeed * 0.4f);
 			if (!jumping)
@@ -2616,37 +2616,37 @@ public class PlayerController : MonoBehaviour
 			LoseTrail();
 			StartCoroutine(RampTakeoff());
 		}
-		else if (gameObject.CompareTag("Powerup"))
+		else if (hitObject.CompareTag("Powerup"))
 		{
-			PowerupControl component = gameObject.GetComponent<PowerupControl>();
-			if (component.powerupType == PowerupManager.PowerupType.BucketOCash)
+			PowerupControl powerup = hitObject.GetComponent<PowerupControl>();
+			if (powerup.powerupType == PowerupManager.PowerupType.BucketOCash)
 			{
-				component.RemoveFromScene(tileGenerator.currentTile);
+				powerup.RemoveFromScene(tileGenerator.currentTile);
 				// Reads index 1; Init makes sure the list holds at least two values.
 				bucksCollected += buckValues[1];
 				soundManager.PlaySoundNoSource(bucketOfBucksSound, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 				KeychainPrefs.SetInt("totalBucksCollected", KeychainPrefs.GetInt("totalBucksCollected", 0) + buckValues[1]);
-				StartCoroutine(PlayParticlesFollowingStreaker(component.particleOnActivate, component.gameObject.transform, component.activatedParticleOffset, component.particlesFollowJump));
+				StartCoroutine(PlayParticlesFollowingStreaker(powerup.particleOnActivate, powerup.gameObject.transform, powerup.activatedParticleOffset, powerup.particlesFollowJump));
 			}
-			else if (component.powerupType == PowerupManager.PowerupType.WadOCash)
+			else if (powerup.powerupType == PowerupManager.PowerupType.WadOCash)
 			{
-				component.RemoveFromScene(tileGenerator.currentTile);
+				powerup.RemoveFromScene(tileGenerator.currentTile);
 				bucksCollected += buckValues[0];
 				soundManager.PlaySoundNoSource(bucksSound, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 				KeychainPrefs.SetInt("totalBucksCollected", KeychainPrefs.GetInt("totalBucksCollected", 0) + buckValues[0]);
-				StartCoroutine(PlayParticlesFollowingStreaker(component.particleOnActivate, component.gameObject.transform, component.activatedParticleOffset, component.particlesFollowJump));
+				StartCoroutine(PlayParticlesFollowingStreaker(powerup.particleOnActivate, powerup.gameObject.transform, powerup.activatedParticleOffset, powerup.particlesFollowJump));
 			}
-			else if (component.powerupType == PowerupManager.PowerupType.FreeSpin)
+			else if (powerup.powerupType == PowerupManager.PowerupType.FreeSpin)
 			{
-				component.RemoveFromScene(tileGenerator.currentTile);
+				powerup.RemoveFromScene(tileGenerator.currentTile);
 				spinsCollected++;
 				soundManager.PlaySoundNoSource(freeSpinSound, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 				InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Spins, 1, InventoryManager.TransactionType.Earned);
 				KeychainPrefs.SetInt("totalSpinsCollected", KeychainPrefs.GetInt("totalSpinsCollected", 0) + 1);
-				StartCoroutine(PlayParticlesFollowingStreaker(component.particleOnActivate, component.gameObject.transform, component.activatedParticleOffset, component.particlesFollowJump));
+				StartCoroutine(PlayParticlesFollowingStreaker(powerup.particleOnActivate, powerup.gameObject.transform, powerup.activatedParticleOffset, powerup.particlesFollowJump));
 			}
 		}
-		else if (gameObject.CompareTag("MysteryBox"))
+		else if (hitObject.CompareTag("MysteryBox"))
 		{
 			soundManager.PlaySoundFromResources("Sounds/Game/SndGame_MysteryBox", SoundManager.SoundType.GameSounds);
 			gameHud.DoMysteryBox();
@@ -2656,39 +2656,39 @@ public class PlayerController : MonoBehaviour
 		{
 			return;
 		}
-		if (gameObject.CompareTag("Moveable") || gameObject.CompareTag("Barricade"))
+		if (hitObject.CompareTag("Moveable") || hitObject.CompareTag("Barricade"))
 		{
 			lastHit = hit.transform;
 			// Outside "StumbleCenter" tiles, rock, fence and log hits are large stumbles; on those
 			// tiles they are small. The parent object's name decides the obstacle.
 			if (tile.currentType != Tile.TileType.StumbleCenter)
 			{
-				if (gameObject.transform.parent.name.Contains("Rock"))
+				if (hitObject.transform.parent.name.Contains("Rock"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "Rock"));
 				}
-				else if (gameObject.transform.parent.name.Contains("Orange"))
+				else if (hitObject.transform.parent.name.Contains("Orange"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "OrangeFence"));
 				}
-				else if (gameObject.transform.parent.name.Contains("Log"))
+				else if (hitObject.transform.parent.name.Contains("Log"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "Log"));
 				}
 			}
-			else if (gameObject.transform.parent.name.Contains("Rock"))
+			else if (hitObject.transform.parent.name.Contains("Rock"))
 			{
 				StartCoroutine(StumbleAnimation(false, string.Empty, "Rock"));
 			}
-			else if (gameObject.transform.parent.name.Contains("Orange"))
+			else if (hitObject.transform.parent.name.Contains("Orange"))
 			{
 				StartCoroutine(StumbleAnimation(false, string.Empty, "OrangeFence"));
 			}
-			else if (gameObject.transform.parent.name.Contains("Log"))
+			else if (hitObject.transform.parent.name.Contains("Log"))
 			{
 				StartCoroutine(StumbleAnimation(false, string.Empty, "Log"));
 			}
-			if (gameObject.CompareTag("Barricade"))
+			if (hitObject.CompareTag("Barricade"))
 			{
 				if (!soundManager.IsPlaying(fenceImpact[0]) && !soundManager.IsPlaying(fenceImpact[1]))
 				{
@@ -2704,7 +2704,7 @@ public class PlayerController : MonoBehaviour
 				}
 			}
 		}
-		if (gameObject.CompareTag("StumbleBox") || gameObject.CompareTag("Tree") || gameObject.CompareTag("Snow") || gameObject.CompareTag("Ice") || gameObject.CompareTag("Slalom"))
+		if (hitObject.CompareTag("StumbleBox") || hitObject.CompareTag("Tree") || hitObject.CompareTag("Snow") || hitObject.CompareTag("Ice") || hitObject.CompareTag("Slalom"))
 		{
 			// While sliding on a tile with a slide collider, the obstacle's collider is disabled
 			// and no stumble happens.
@@ -2713,47 +2713,47 @@ public class PlayerController : MonoBehaviour
 				hit.collider.enabled = false;
 				return;
 			}
-			if (gameObject.CompareTag("StumbleBox") || gameObject.CompareTag("Slalom"))
+			if (hitObject.CompareTag("StumbleBox") || hitObject.CompareTag("Slalom"))
 			{
-				if (gameObject.CompareTag("Slalom"))
+				if (hitObject.CompareTag("Slalom"))
 				{
 					StartCoroutine(StumbleAnimation(false, string.Empty, "Slalom"));
 				}
 				else if (tile.currentType == Tile.TileType.StumbleSide)
 				{
-					if (gameObject.transform.parent.name.Contains("Rock"))
+					if (hitObject.transform.parent.name.Contains("Rock"))
 					{
 						StartCoroutine(StumbleAnimation(false, string.Empty, "Rock"));
 					}
-					else if (gameObject.transform.parent.name.Contains("Orange"))
+					else if (hitObject.transform.parent.name.Contains("Orange"))
 					{
 						StartCoroutine(StumbleAnimation(false, string.Empty, "OrangeFence"));
 					}
-					else if (gameObject.transform.parent.name.Contains("Log"))
+					else if (hitObject.transform.parent.name.Contains("Log"))
 					{
 						StartCoroutine(StumbleAnimation(false, string.Empty, "Log"));
 					}
 				}
-				else if (gameObject.transform.parent.name.Contains("Rock"))
+				else if (hitObject.transform.parent.name.Contains("Rock"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "Rock"));
 				}
-				else if (gameObject.transform.parent.name.Contains("Orange"))
+				else if (hitObject.transform.parent.name.Contains("Orange"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "OrangeFence"));
 				}
-				else if (gameObject.transform.parent.name.Contains("Log"))
+				else if (hitObject.transform.parent.name.Contains("Log"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "Log"));
 				}
 				if (!soundManager.IsPlaying(cardboard1) && !soundManager.IsPlaying(cardboard2) && !soundManager.IsPlaying(cardboard3))
 				{
-					float value2 = UnityEngine.Random.value;
-					if (value2 < 0.33f)
+					float value = UnityEngine.Random.value;
+					if (value < 0.33f)
 					{
 						soundManager.PlaySoundNoSource(cardboard1, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 					}
-					else if (value2 < 0.67f)
+					else if (value < 0.67f)
 					{
 						soundManager.PlaySoundNoSource(cardboard2, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 					}
@@ -2763,17 +2763,17 @@ public class PlayerController : MonoBehaviour
 					}
 				}
 			}
-			else if (gameObject.CompareTag("Tree"))
+			else if (hitObject.CompareTag("Tree"))
 			{
 				StartCoroutine(StumbleAnimation(true, string.Empty, "Tree"));
 				soundManager.PlaySoundNoSource(treeHitSounds[UnityEngine.Random.Range(0, treeHitSounds.Length)], soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 			}
-			else if (gameObject.CompareTag("Ice"))
+			else if (hitObject.CompareTag("Ice"))
 			{
 				StartCoroutine(StumbleAnimation(true, string.Empty, "Ice"));
 				soundManager.PlaySoundNoSource(iceHitSounds[UnityEngine.Random.Range(0, iceHitSounds.Length)], soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 			}
-			else if (gameObject.CompareTag("Snow"))
+			else if (hitObject.CompareTag("Snow"))
 			{
 				StartCoroutine(StumbleAnimation(false, string.Empty, "Snowman"));
 				soundManager.PlaySoundNoSource(snowHitSounds[UnityEngine.Random.Range(0, snowHitSounds.Length)], soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
@@ -2881,18 +2881,17 @@ public class PlayerController : MonoBehaviour
 		int numericRangeBottom = StatsTracking.ToNumericRangeBottom(lifeCoins, StatsTracking.coinLevelBuckets);
 		string minutesBucketAndStopPlaying = StatsTracking.GetInstance.GetMinutesBucketAndStopPlaying();
 		string keyUser = "HitCoinBucket";
-		int[] coinLevelBuckets = StatsTracking.coinLevelBuckets;
-		foreach (int num in coinLevelBuckets)
+		foreach (int coinLevel in StatsTracking.coinLevelBuckets)
 		{
-			if (num > numericRangeBottom)
+			if (coinLevel > numericRangeBottom)
 			{
 				break;
 			}
-			if (KeychainPrefs.GetInt(keyUser + num) != 1)
+			if (KeychainPrefs.GetInt(keyUser + coinLevel) != 1)
 			{
-				UtilScript.Log("Reached next gem range, report stat: " + num);
-				KeychainPrefs.SetInt(keyUser + num, 1);
-				StatsTracking.logEvent("Coin Level: " + num, "Total Time", minutesBucketAndStopPlaying);
+				UtilScript.Log("Reached next gem range, report stat: " + coinLevel);
+				KeychainPrefs.SetInt(keyUser + coinLevel, 1);
+				StatsTracking.logEvent("Coin Level: " + coinLevel, "Total Time", minutesBucketAndStopPlaying);
 			}
 		}
 	}
@@ -2935,13 +2934,13 @@ public class PlayerController : MonoBehaviour
 		tileGenerator.ResetTileMap();
 		KeychainPrefs.SetInt("totalDistance", totalDist + (int)Distance);
 		KeychainPrefs.SetInt("runDistance", (int)Distance);
-		List<int> list = new List<int>();
+		List<int> achievementsCompleted = new List<int>();
 		SetDistance();
 		Tile tile = tileGenerator.currentTile;
 		PowerupManager.instance.ToggleAllParticles(false);
 		GemParticleManager.instance.Reset();
 		gameHud.ScoreSet();
-		gameHud.GameOver(list);
+		gameHud.GameOver(achievementsCompleted);
 		if ((bool)lastHit)
 		{
 			lastHit.name = tile.name;
@@ -2956,13 +2955,13 @@ public class PlayerController : MonoBehaviour
 		}
 		// Average pace from the stored last-run distance and raceTime, truncated to an integer for
 		// the rating.
-		int num = (int)((float)lastRunDist / raceTime);
-		float num2 = (float)lastRunDist / raceTime / 2.237f;
+		int averageSpeed = (int)(lastRunDist / raceTime);
+		float averageSpeedLevel = lastRunDist / raceTime / 2.237f;
 		if (BSUserManager.Instance != null && BSUserManager.Instance.LoggedIn)
 		{
-			BSUserManager.Instance.RecordRating(num);
+			BSUserManager.Instance.RecordRating(averageSpeed);
 		}
-		StatsTracking.LogSingleRunStats(stumbleCount, boostCount, powerupCount, num, num2, usingTiltControls, !isThirdPerson, currBoard, currStreaker);
+		StatsTracking.LogSingleRunStats(stumbleCount, boostCount, powerupCount, averageSpeed, averageSpeedLevel, usingTiltControls, !isThirdPerson, currBoard, currStreaker);
 		stumbleCount = 0;
 		boostCount = 0;
 	}
@@ -3008,8 +3007,8 @@ public class PlayerController : MonoBehaviour
 			if (KeychainPrefs.HasKey("bucksTimer"))
 			{
 				string bucksTimer = KeychainPrefs.GetString("bucksTimer");
-				TimeSpan value = new TimeSpan(24, 0, 0);
-				if (ntpTime.CompareTo(DateTime.Parse(bucksTimer).Add(value)) > 0)
+				TimeSpan oneDay = new TimeSpan(24, 0, 0);
+				if (ntpTime.CompareTo(DateTime.Parse(bucksTimer).Add(oneDay)) > 0)
 				{
 					KeychainPrefs.SetInt("dailyReward", 1);
 					KeychainPrefs.SetString("bucksTimer", ntpTime.ToString());
@@ -3059,8 +3058,7 @@ public class PlayerController : MonoBehaviour
 		}
 		StopTopSpeed();
 		speedBoostParticles.Stop();
-		ParticleSystem[] array = magnetParticles;
-		foreach (ParticleSystem particleSystem in array)
+		foreach (ParticleSystem particleSystem in magnetParticles)
 		{
 			particleSystem.Stop();
 		}
@@ -3168,24 +3166,24 @@ public class PlayerController : MonoBehaviour
 
 	private bool OnRightSide()
 	{
-		bool flag = false;
+		bool onRightSide = false;
 		if (moveDirection.x == 1f)
 		{
-			flag = myTransform.position.z < tileGenerator.currentTileCenter.z;
+			onRightSide = myTransform.position.z < tileGenerator.currentTileCenter.z;
 		}
 		else if (moveDirection.x == -1f)
 		{
-			flag = myTransform.position.z > tileGenerator.currentTileCenter.z;
+			onRightSide = myTransform.position.z > tileGenerator.currentTileCenter.z;
 		}
 		else if (moveDirection.z == 1f)
 		{
-			flag = myTransform.position.x > tileGenerator.currentTileCenter.x;
+			onRightSide = myTransform.position.x > tileGenerator.currentTileCenter.x;
 		}
 		else
 		{
-			flag = myTransform.position.x < tileGenerator.currentTileCenter.x;
+			onRightSide = myTransform.position.x < tileGenerator.currentTileCenter.x;
 		}
-		return flag;
+		return onRightSide;
 	}
 
 	/// <summary>
@@ -3353,12 +3351,12 @@ public class PlayerController : MonoBehaviour
 		{
 			return 0;
 		}
-		int num = UnityEngine.Random.Range(0, arrayLength);
-		while (num == notThisOne)
+		int index = UnityEngine.Random.Range(0, arrayLength);
+		while (index == notThisOne)
 		{
-			num = UnityEngine.Random.Range(0, arrayLength);
+			index = UnityEngine.Random.Range(0, arrayLength);
 		}
-		return num;
+		return index;
 	}
 
 	/// <summary>
@@ -3405,30 +3403,30 @@ public class PlayerController : MonoBehaviour
 
 	private void GetGameSettings()
 	{
-		FetchSettings instance = FetchSettings.GetInstance;
-		startSpeed = instance.GetSetting(15f, "startSpeed");
-		MIN_TRACK_LENGTH = instance.GetSetting(1200f, "minTrackLength");
-		MAX_TRACK_LENGTH = instance.GetSetting(2200f, "maxTrackLength");
-		TRACK_LENGTH_INCREMENT = instance.GetSetting(100f, "trackLengthIncrement");
-		LARGE_STUMBLE_SPEED_REDUCTION = instance.GetSetting(0.5f, "largeStumbleVal");
-		SMALL_STUMBLE_SPEED_REDUCTION = instance.GetSetting(0.25f, "smallStumbleVal");
-		STUMBLE_FORMULA_EXPONENT = instance.GetSetting(4f, "stumbleFormulaExponent");
-		RUN_SPEED_INCREASE = instance.GetSetting(0.2f, "runSpeedIncrease");
-		RUN_SPEED_CAP = instance.GetSetting(30.2f, "runSpeedCap");
-		RUBBER_BAND_INCREASE = instance.GetSetting(1.5f, "rubberBandIncrease");
-		DISTANCE_TO_RUBBER_BAND = instance.GetSetting(100f, "rubberBandDistance") * 0.25f;
-		MEGA_COIN_BOOST_VALUE = instance.GetSetting(2.5f, "megaCoinBoostVal");
-		MEGA_COIN_BOOST_LENGTH = instance.GetSetting(3f, "megaCoinBoostTime");
-		MEGA_COIN_STUMBLE_REDUCTION = instance.GetSetting(0.5f, "megaCoinStumbleReduction");
+		FetchSettings settings = FetchSettings.GetInstance;
+		startSpeed = settings.GetSetting(15f, "startSpeed");
+		MIN_TRACK_LENGTH = settings.GetSetting(1200f, "minTrackLength");
+		MAX_TRACK_LENGTH = settings.GetSetting(2200f, "maxTrackLength");
+		TRACK_LENGTH_INCREMENT = settings.GetSetting(100f, "trackLengthIncrement");
+		LARGE_STUMBLE_SPEED_REDUCTION = settings.GetSetting(0.5f, "largeStumbleVal");
+		SMALL_STUMBLE_SPEED_REDUCTION = settings.GetSetting(0.25f, "smallStumbleVal");
+		STUMBLE_FORMULA_EXPONENT = settings.GetSetting(4f, "stumbleFormulaExponent");
+		RUN_SPEED_INCREASE = settings.GetSetting(0.2f, "runSpeedIncrease");
+		RUN_SPEED_CAP = settings.GetSetting(30.2f, "runSpeedCap");
+		RUBBER_BAND_INCREASE = settings.GetSetting(1.5f, "rubberBandIncrease");
+		DISTANCE_TO_RUBBER_BAND = settings.GetSetting(100f, "rubberBandDistance") * 0.25f;
+		MEGA_COIN_BOOST_VALUE = settings.GetSetting(2.5f, "megaCoinBoostVal");
+		MEGA_COIN_BOOST_LENGTH = settings.GetSetting(3f, "megaCoinBoostTime");
+		MEGA_COIN_STUMBLE_REDUCTION = settings.GetSetting(0.5f, "megaCoinStumbleReduction");
 		// Powerup durations are scaled by 1.5 here, matching the other timers in this class.
-		POWERUP_MAGNET_LENGTH = instance.GetSetting(10f, "powerupMagnetLength") * 1.5f;
-		POWERUP_START_BOOST = instance.GetSetting(5f, "powerupStartBoostValue");
-		POWERUP_INGAME_BOOST_LENGTH = instance.GetSetting(5f, "powerupIngameBoostLength") * 1.5f;
-		POWERUP_INGAME_BOOST_VALUE = instance.GetSetting(5f, "powerupIngameBoostValue");
-		POWERUP_BOLT_BOOST_VALUE = instance.GetSetting(1.25f, "powerupBoltBoostValue");
-		SOLO_BIG_STUMBLE = instance.GetSetting(60f, "soloBigStumble");
-		SOLO_SMALL_STUMBLE = instance.GetSetting(35f, "soloSmallStumble");
-		SOLO_HEALTH_PER_BOLT_MOD = instance.GetSetting(10f, "soloHealthPerBoltMod");
+		POWERUP_MAGNET_LENGTH = settings.GetSetting(10f, "powerupMagnetLength") * 1.5f;
+		POWERUP_START_BOOST = settings.GetSetting(5f, "powerupStartBoostValue");
+		POWERUP_INGAME_BOOST_LENGTH = settings.GetSetting(5f, "powerupIngameBoostLength") * 1.5f;
+		POWERUP_INGAME_BOOST_VALUE = settings.GetSetting(5f, "powerupIngameBoostValue");
+		POWERUP_BOLT_BOOST_VALUE = settings.GetSetting(1.25f, "powerupBoltBoostValue");
+		SOLO_BIG_STUMBLE = settings.GetSetting(60f, "soloBigStumble");
+		SOLO_SMALL_STUMBLE = settings.GetSetting(35f, "soloSmallStumble");
+		SOLO_HEALTH_PER_BOLT_MOD = settings.GetSetting(10f, "soloHealthPerBoltMod");
 	}
 
 	private bool IsPlayingTumble()
@@ -3458,8 +3456,7 @@ public class PlayerController : MonoBehaviour
 	public void SetPowerups()
 	{
 		boltBusterParticles.Stop();
-		ParticleSystem[] array = magnetParticles;
-		foreach (ParticleSystem particleSystem in array)
+		foreach (ParticleSystem particleSystem in magnetParticles)
 		{
 			particleSystem.Stop();
 		}
@@ -3637,10 +3634,10 @@ public class PlayerController : MonoBehaviour
 		yield return new WaitForSeconds(POWERUP_MAGNET_LENGTH - boltMagnetOnSound.length * 1.5f);
 		soundManager.PlaySoundNoSource(boltMagnetOffSound, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 		magnetLoop.Stop();
-		for (int j = 0; j < 2; j++)
+		for (int i = 0; i < 2; i++)
 		{
-			magnetParticles[j].Stop();
-			magnetParticles[j].transform.parent = myTransform;
+			magnetParticles[i].Stop();
+			magnetParticles[i].transform.parent = myTransform;
 		}
 		vacuuming = false;
 	}
@@ -3664,9 +3661,9 @@ public class PlayerController : MonoBehaviour
 		boltBoost = false;
 		gameHud.boltMaterial.mainTexture = ((!boltBoost) ? gameHud.regularBoltTexture : gameHud.uberBoltTexture);
 		boltSound = ((!boltBoost) ? regularBoltSound : uberBoltSound);
-		foreach (AudioSource ringAudioSource2 in soundManager.ringAudioSources)
+		foreach (AudioSource ringAudioSource in soundManager.ringAudioSources)
 		{
-			ringAudioSource2.clip = boltSound;
+			ringAudioSource.clip = boltSound;
 		}
 	}
 
