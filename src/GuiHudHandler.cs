@@ -92,7 +92,7 @@ public class GuiHudHandler : UIPanelHelper
 	{
 		pauseHandler = PauseHandler.GetInstance;
 		checkPointGroup.localPosition = new Vector3(checkPointGroup.localPosition.x, -200f, checkPointGroup.localPosition.z);
-		if ((bool)animNeedle)
+		if (animNeedle)
 		{
 			animNeedle.Play();
 		}
@@ -138,7 +138,7 @@ public class GuiHudHandler : UIPanelHelper
 		// The background stays hidden at zero scale until the first solo health update lerps it to
 		// the meter size.
 		distMeterBG.transform.localScale = Vector3.zero;
-		if ((bool)animNeedle)
+		if (animNeedle)
 		{
 			animNeedle.transform.GetChild(0).GetComponent<Animation>().Play();
 		}
@@ -177,7 +177,7 @@ public class GuiHudHandler : UIPanelHelper
 		if (newDistance != curDistance)
 		{
 			curDistance = newDistance;
-			if ((bool)distanceLabel)
+			if (distanceLabel)
 			{
 				distanceLabel.text = FormatDistance(curDistance);
 			}
@@ -224,7 +224,7 @@ public class GuiHudHandler : UIPanelHelper
 
 	public void SoloDeath()
 	{
-		if ((bool)animNeedle)
+		if (animNeedle)
 		{
 			animNeedle.transform.GetChild(0).GetComponent<Animation>().Stop();
 		}
@@ -254,7 +254,7 @@ public class GuiHudHandler : UIPanelHelper
 
 	public void SetSpeed(float newValue)
 	{
-		if ((bool)speedlabel)
+		if (speedlabel)
 		{
 			// Speed is in metres per second: times 2.237 for mph, times 3.6 for km/h.
 			speedlabel.text = ((!isMetric) ? (newValue * 2.237f).ToString("0.00") : (newValue * 3.6f).ToString("0.00"));
@@ -369,7 +369,7 @@ public class GuiHudHandler : UIPanelHelper
 
 	private void RefreshDistanceLabel()
 	{
-		if ((bool)distanceLabel)
+		if (distanceLabel)
 		{
 			// The shown remaining distance is 60 m less than the true gap to the total.
 			distanceLabel.text = FormatDistance(curTotalDistance - curDistance - 60f);
@@ -378,11 +378,11 @@ public class GuiHudHandler : UIPanelHelper
 
 	private void RefreshDistOMeter()
 	{
-		if ((bool)playerPos && (bool)courseMeter)
+		if (playerPos && courseMeter)
 		{
 			playerPos.transform.localPosition = TransformPlayerPosition(curDistance);
 		}
-		if ((bool)opponentPos && (bool)courseMeter)
+		if (opponentPos && courseMeter)
 		{
 			opponentPos.transform.localPosition = TransformPlayerPosition(curOpponentDistance);
 		}
@@ -390,7 +390,7 @@ public class GuiHudHandler : UIPanelHelper
 
 	private void RefreshDistOMeterSolo(float healthLeft)
 	{
-		if ((bool)playerPos && (bool)courseMeter)
+		if (playerPos && courseMeter)
 		{
 			playerPos.transform.localPosition = new Vector3(28f, -80f, 0f);
 			// Height tracks health plus a fixed 25 units, so at 0 health the bar keeps a visible
@@ -442,10 +442,10 @@ public class GuiHudHandler : UIPanelHelper
 
 	private void ShowWidget(GameObject widget, bool show)
 	{
-		if ((bool)widget)
+		if (widget)
 		{
 			UIWidgetHelper widgetHelper = widget.GetComponent<UIWidgetHelper>();
-			if ((bool)widgetHelper)
+			if (widgetHelper)
 			{
 				if (!widgetHelper.ControlVisible && show)
 				{
@@ -514,7 +514,7 @@ public class GuiHudHandler : UIPanelHelper
 					needleSpeed = targetNeedleSpeed;
 				}
 			}
-			if ((bool)animNeedle)
+			if (animNeedle)
 			{
 				// Samples the animation at a fixed time instead of playing it, so the needle pose
 				// follows needleSpeed exactly.
@@ -529,7 +529,7 @@ public class GuiHudHandler : UIPanelHelper
 	private void RefreshTimeLabel()
 	{
 		string text = FormatTime(curTime);
-		if ((bool)timeLabel)
+		if (timeLabel)
 		{
 			timeLabel.text = text;
 		}
@@ -551,11 +551,11 @@ public class GuiHudHandler : UIPanelHelper
 				}
 			}
 		}
-		if ((bool)timeLabel)
+		if (timeLabel)
 		{
 			timeLabel.text = text;
 		}
-		if ((bool)timeLabelSolo)
+		if (timeLabelSolo)
 		{
 			timeLabelSolo.text = text;
 		}

@@ -824,7 +824,7 @@ public class PlayerController : MonoBehaviour
 			UtilScript.Log("Unloading animations for " + currentMountType);
 			foreach (AnimationState state in currentMountAnimations)
 			{
-				if ((bool)_animation.GetClip(state.clip.name))
+				if (_animation.GetClip(state.clip.name))
 				{
 					_animation.RemoveClip(state.clip);
 				}
@@ -912,7 +912,7 @@ public class PlayerController : MonoBehaviour
 		_animation["carveRight"].speed = 1f;
 		// The landing sound is tied to an event at 75% of the intro clip. The clip is shared, so
 		// each call adds one more event to it.
-		if ((bool)_animation[introAnimationName])
+		if (_animation[introAnimationName])
 		{
 			if (playerModel.GetComponent<PlayerAnimationEvents>() == null)
 			{
@@ -932,7 +932,7 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	public void LoadStreaker(bool forActualGame, bool useRandom)
 	{
-		if ((bool)playerModel)
+		if (playerModel)
 		{
 			UnityEngine.Object.Destroy(playerModel);
 		}
@@ -1103,7 +1103,7 @@ public class PlayerController : MonoBehaviour
 		KeychainPrefs.SetInt("currentRing", 0);
 		myTransform = transform;
 		originalPosition = playerModel.transform.position.z;
-		if ((bool)_animation)
+		if (_animation)
 		{
 			_animation.Stop();
 		}
@@ -1124,7 +1124,7 @@ public class PlayerController : MonoBehaviour
 		usedTricycle = false;
 		usedPogo = false;
 		usedSkateboard = false;
-		if ((bool)chaseMeter)
+		if (chaseMeter)
 		{
 			chaseMeter.gameOver = false;
 		}
@@ -1397,7 +1397,7 @@ public class PlayerController : MonoBehaviour
 		{
 			trackLength = GetRandomTrackLength();
 		}
-		if ((bool)gameHud.guiHud)
+		if (gameHud.guiHud)
 		{
 			gameHud.guiHud.SetTotalDistance(trackLength + 60f);
 		}
@@ -1530,7 +1530,7 @@ public class PlayerController : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		if ((bool)gameHud && gameHud.inMainMenu)
+		if (gameHud && gameHud.inMainMenu)
 		{
 			LoopingUpdate();
 		}
@@ -2373,7 +2373,7 @@ public class PlayerController : MonoBehaviour
 
 	private void OnCollisionExit(Collision hit)
 	{
-		if ((bool)hit.collider && hit.collider.CompareTag("Ramp"))
+		if (hit.collider && hit.collider.CompareTag("Ramp"))
 		{
 			ramp = false;
 		}
@@ -2941,7 +2941,7 @@ public class PlayerController : MonoBehaviour
 		GemParticleManager.instance.Reset();
 		gameHud.ScoreSet();
 		gameHud.GameOver(achievementsCompleted);
-		if ((bool)lastHit)
+		if (lastHit)
 		{
 			lastHit.name = tile.name;
 		}
@@ -3191,17 +3191,17 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	private void ResetLoopingSounds()
 	{
-		if ((bool)skateboardLoop)
+		if (skateboardLoop)
 		{
 			skateboardLoop.Stop();
 		}
 		skateboardLoop = null;
-		if ((bool)airLoop)
+		if (airLoop)
 		{
 			airLoop.Stop();
 		}
 		airLoop = null;
-		if ((bool)grindLoop)
+		if (grindLoop)
 		{
 			grindLoop.Stop();
 		}
@@ -3213,7 +3213,7 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	public void PauseLoopingSounds()
 	{
-		if ((bool)skateboardLoop && skateboardLoop.isPlaying)
+		if (skateboardLoop && skateboardLoop.isPlaying)
 		{
 			skateboardLoop.Pause();
 			skateboardLoopPaused = true;
@@ -3222,7 +3222,7 @@ public class PlayerController : MonoBehaviour
 		{
 			skateboardLoopPaused = false;
 		}
-		if ((bool)airLoop && airLoop.isPlaying)
+		if (airLoop && airLoop.isPlaying)
 		{
 			airLoop.Pause();
 			airLoopPaused = true;
@@ -3231,7 +3231,7 @@ public class PlayerController : MonoBehaviour
 		{
 			airLoopPaused = false;
 		}
-		if ((bool)grindLoop && grindLoop.isPlaying)
+		if (grindLoop && grindLoop.isPlaying)
 		{
 			grindLoop.Pause();
 			grindLoopPaused = true;
@@ -3240,7 +3240,7 @@ public class PlayerController : MonoBehaviour
 		{
 			grindLoopPaused = false;
 		}
-		if ((bool)magnetLoop && magnetLoop.isPlaying)
+		if (magnetLoop && magnetLoop.isPlaying)
 		{
 			magnetLoop.Pause();
 			magnetLoopPaused = true;
@@ -3249,7 +3249,7 @@ public class PlayerController : MonoBehaviour
 		{
 			magnetLoopPaused = false;
 		}
-		if ((bool)boostLoop && boostLoop.isPlaying)
+		if (boostLoop && boostLoop.isPlaying)
 		{
 			boostLoop.Pause();
 			boostLoopPaused = true;
@@ -3258,7 +3258,7 @@ public class PlayerController : MonoBehaviour
 		{
 			boostLoopPaused = false;
 		}
-		if ((bool)shieldLoop && shieldLoop.isPlaying)
+		if (shieldLoop && shieldLoop.isPlaying)
 		{
 			shieldLoop.Pause();
 			shieldLoopPaused = true;
@@ -3684,7 +3684,7 @@ public class PlayerController : MonoBehaviour
 			text = "- " + text + " s";
 			splitLabel.color = Color.green;
 		}
-		if ((bool)splitLabel)
+		if (splitLabel)
 		{
 			splitLabel.text = text;
 		}
