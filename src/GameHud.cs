@@ -59,7 +59,7 @@ public class GameHud : MonoBehaviour
     public GameObject startArea;
     public float currScore;
 
-    private float tempVal;
+    private float ringMeterFill;
     private float bonus;
     private bool guiHidden;
     public AudioClip menuLoop;
@@ -525,7 +525,7 @@ public class GameHud : MonoBehaviour
 
         // Ring meter fill as a 0..1 fraction of each 100 rings past the offset; for example 250
         // rings with offset 0 gives 0.5.
-        tempVal = ((ringCollect.currRings - ringMeterOffset) % 100) / 100;
+        ringMeterFill = ((ringCollect.currRings - ringMeterOffset) % 100) / 100;
     }
 
     public void DisplayBucks(int bucks)
@@ -1159,12 +1159,12 @@ public class GameHud : MonoBehaviour
 			// Health drain per tick falls as speed rises: at the start speed it is 1, and it reaches 0
 			// at the speed cap, so health never grows here. If the cap equals the start speed this
 			// divides by zero.
-			float val = 1.0f - ((player.runSpeed - START_SPEED) / (RUN_SPEED_CAP - START_SPEED));
-			if (val<0){
-				val = 0;
+			float drain = 1.0f - ((player.runSpeed - START_SPEED) / (RUN_SPEED_CAP - START_SPEED));
+			if (drain<0){
+				drain = 0;
 			}
 			// Only lowers health; at 0 SoloAddHealth starts the avalanche death.
-			SoloAddHealth(-val);
+			SoloAddHealth(-drain);
 		}
 	}
 
@@ -1694,12 +1694,12 @@ public class GameHud : MonoBehaviour
             // method.
             if (powerup.GetType() == type)
             {
-                int num = 0;
+                int usesLeft = 0;
                 // A blank or non-numeric label parses as 0 and is treated as the last use, greying
                 // the button.
-                int.TryParse(powerup.label.text, out num);
-                if (num > 1)
-                    powerup.label.text = (num - 1).ToString();
+                int.TryParse(powerup.label.text, out usesLeft);
+                if (usesLeft > 1)
+                    powerup.label.text = (usesLeft - 1).ToString();
                 else
                 {
                     powerup.iconHelper.icon.color = Color.grey;
@@ -1722,10 +1722,10 @@ public class GameHud : MonoBehaviour
         {
             if (powerup.GetType() == type)
             {
-                int num = 0;
-                int.TryParse(powerup.label.text, out num);
-                if (num > 1)
-                    powerup.label.text = (num - 1).ToString();
+                int usesLeft = 0;
+                int.TryParse(powerup.label.text, out usesLeft);
+                if (usesLeft > 1)
+                    powerup.label.text = (usesLeft - 1).ToString();
                 else
                 {
                     powerup.iconHelper.icon.color = Color.grey;
@@ -1889,10 +1889,10 @@ public class GameHud : MonoBehaviour
             activePowerupButtons[slot].iconHelper.SetIcon(PowerUps.BoltMagnet);
             activePowerupButtons[slot].iconHelper.icon.color = Color.white;
             activePowerupButtons[slot].iconHelper.frame.color = Color.white;
-            int num = 0;
+            int count = 0;
             // A blank label counts as none, so the badge starts at 1; otherwise it goes up by one.
-            if (int.TryParse(activePowerupButtons[slot].label.text, out num))
-                activePowerupButtons[slot].label.text = (num + 1).ToString();
+            if (int.TryParse(activePowerupButtons[slot].label.text, out count))
+                activePowerupButtons[slot].label.text = (count + 1).ToString();
             else
                 activePowerupButtons[slot].label.text = "1";
             activePowerupButtons[slot].badgeWidgetHelper.ControlVisible = true;
@@ -1907,9 +1907,9 @@ public class GameHud : MonoBehaviour
             activePowerupButtons[slot].iconHelper.SetIcon(PowerUps.SpeedBoost);
             activePowerupButtons[slot].iconHelper.icon.color = Color.white;
             activePowerupButtons[slot].iconHelper.frame.color = Color.white;
-            int num = 0;
-            if (int.TryParse(activePowerupButtons[slot].label.text, out num))
-                activePowerupButtons[slot].label.text = (num + 1).ToString();
+            int count = 0;
+            if (int.TryParse(activePowerupButtons[slot].label.text, out count))
+                activePowerupButtons[slot].label.text = (count + 1).ToString();
             else
                 activePowerupButtons[slot].label.text = "1";
             activePowerupButtons[slot].badgeWidgetHelper.ControlVisible = true;
@@ -1924,9 +1924,9 @@ public class GameHud : MonoBehaviour
             activePowerupButtons[slot].iconHelper.SetIcon(PowerUps.BoltBuster);
             activePowerupButtons[slot].iconHelper.icon.color = Color.white;
             activePowerupButtons[slot].iconHelper.frame.color = Color.white;
-            int num = 0;
-            if (int.TryParse(activePowerupButtons[slot].label.text, out num))
-                activePowerupButtons[slot].label.text = (num + 1).ToString();
+            int count = 0;
+            if (int.TryParse(activePowerupButtons[slot].label.text, out count))
+                activePowerupButtons[slot].label.text = (count + 1).ToString();
             else
                 activePowerupButtons[slot].label.text = "1";
             activePowerupButtons[slot].badgeWidgetHelper.ControlVisible = true;
