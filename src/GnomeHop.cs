@@ -43,15 +43,15 @@ public class GnomeHop : MonoBehaviour
     {
         hopping = true;
         // Int Range excludes the max, so 10 to 14 steps of 0.04 give a peak of 0.4 to 0.56 units.
-        int randomIndex = Random.Range(10, 15);
-        for (int x = 0; x < randomIndex; ++x)
+        int hopSteps = Random.Range(10, 15);
+        for (int x = 0; x < hopSteps; ++x)
         {
             myTransform.localPosition += Vector3.Scale(new Vector3(0f, 0.04f, 0f), myTransform.up);
             // A chaser's wait is shorter than a frame, so it steps about once per frame.
             if(!chaser) yield return new WaitForSeconds(0.025f);
             else yield return new WaitForSeconds(0.0005f);
         }
-        for (int x = 0; x < randomIndex; ++x)
+        for (int x = 0; x < hopSteps; ++x)
         {
             myTransform.localPosition -= Vector3.Scale(new Vector3(0f, 0.04f, 0f), myTransform.up);
             if(!chaser) yield return new WaitForSeconds(0.025f);

@@ -116,8 +116,8 @@ public class TileAccessory : MonoBehaviour {
     /// True hides the piece and its particles and stops its sound; false shows it again and
     /// restarts them.
     /// </summary>
-    public void SetIsInPool(bool b) {
-        if (!b) {
+    public void SetIsInPool(bool inPool) {
+        if (!inPool) {
             // Colors are set before the renderers turn on, so the piece never shows its old colors
             // for a frame.
             foreach(MeshColorizer mc in meshColorizers) {
@@ -134,7 +134,7 @@ public class TileAccessory : MonoBehaviour {
                 part.gameObject.SetActive(false);
             }
         }
-        isInPool = b;
+        isInPool = inPool;
     }
 
     public bool GetIsInPool() {
