@@ -121,11 +121,11 @@ public class RingCollect: MonoBehaviour
 			for(int i=0; i < collecting.Count; i++)
 			{
 
-				Ring temp = collecting[i];
+				Ring ring = collecting[i];
 				// Each frame a ring closes a fixed fraction of its gap, clamped to 6..400 per
 				// second; at the default speed of 1 the clamp gives 6, so at 60 fps a ring covers
 				// about a tenth of the remaining gap per frame.
-				temp.transform.Translate((vacuumPosition - temp.transform.position) * (Time.deltaTime * Mathf.Clamp(ringFlyingSpeed*10,6f,400f)), Space.World);
+				ring.transform.Translate((vacuumPosition - ring.transform.position) * (Time.deltaTime * Mathf.Clamp(ringFlyingSpeed*10,6f,400f)), Space.World);
 
 
 			}
@@ -134,21 +134,21 @@ public class RingCollect: MonoBehaviour
 
 		for(int i=0; i < collectingToHud.Count; i++)
 		{
-			Ring temp = collectingToHud[i];
+			Ring ring = collectingToHud[i];
 			Vector3 hudPosition = ringDest.transform.position;
 
-			Vector3 translationVector = (hudPosition - temp.transform.position) * (Time.deltaTime * Mathf.Clamp(ringFlyingSpeedToHud*10,5f,400f));
+			Vector3 translationVector = (hudPosition - ring.transform.position) * (Time.deltaTime * Mathf.Clamp(ringFlyingSpeedToHud*10,5f,400f));
 			
-			temp.transform.Translate(translationVector, Space.World);
+			ring.transform.Translate(translationVector, Space.World);
 
 			// movedToHud is set by RingTimeout or RingCollector; until then the ring keeps flying
 			// toward the counter.
-			if(temp.movedToHud)
+			if(ring.movedToHud)
 			{
 
-				finishedCollecting.Add(temp);
+				finishedCollecting.Add(ring);
 				
-				FinalRingCollection(temp);
+				FinalRingCollection(ring);
 
 			}
 
@@ -171,42 +171,42 @@ public class RingCollect: MonoBehaviour
 	{
 		for(int i=0; i<ringGroup.rings.Count; i++)
 		{
-			Ring temp = ringGroup.rings[i];
-			if(!temp.collected)
+			Ring ring = ringGroup.rings[i];
+			if(!ring.collected)
 			{
 				// Only rings within ringDetectDistance ahead of the player along its heading and
 				// within that distance sideways are pulled; the heading is expected to be a unit
 				// axis, otherwise nothing matches.
 				if(player.moveDirection.x == 1 &&
-				   temp.transform.position.x < player.transform.position.x + ringDetectDistance)
+				   ring.transform.position.x < player.transform.position.x + ringDetectDistance)
 				{
-					if(temp.transform.position.z < player.transform.position.z + ringDetectDistance &&
-					   temp.transform.position.z > player.transform.position.z - ringDetectDistance)
-						VacuumCollectRing(temp);
+					if(ring.transform.position.z < player.transform.position.z + ringDetectDistance &&
+					   ring.transform.position.z > player.transform.position.z - ringDetectDistance)
+						VacuumCollectRing(ring);
 				}
 				
 				else if(player.moveDirection.x == -1 &&
-				        temp.transform.position.x > player.transform.position.x - ringDetectDistance)
+				        ring.transform.position.x > player.transform.position.x - ringDetectDistance)
 				{
-					if(temp.transform.position.z < player.transform.position.z + ringDetectDistance &&
-					   temp.transform.position.z > player.transform.position.z - ringDetectDistance)
-				 		VacuumCollectRing(temp);
+					if(ring.transform.position.z < player.transform.position.z + ringDetectDistance &&
+					   ring.transform.position.z > player.transform.position.z - ringDetectDistance)
+				 		VacuumCollectRing(ring);
 				}
 				
 				else if(player.moveDirection.z == 1 &&
-				        temp.transform.position.z < player.transform.position.z + ringDetectDistance)
+				        ring.transform.position.z < player.transform.position.z + ringDetectDistance)
 				{
-					if(temp.transform.position.x < player.transform.position.x + ringDetectDistance &&
-					   temp.transform.position.x > player.transform.position.x - ringDetectDistance)
-				 		VacuumCollectRing(temp);
+					if(ring.transform.position.x < player.transform.position.x + ringDetectDistance &&
+					   ring.transform.position.x > player.transform.position.x - ringDetectDistance)
+				 		VacuumCollectRing(ring);
 				}
 				
 				else if(player.moveDirection.z == -1)
 				{
-					if(temp.transform.position.z > player.transform.position.z - ringDetectDistance)
-						if(temp.transform.position.x < player.transform.position.x + ringDetectDistance &&
-						   temp.transform.position.x > player.transform.position.x - ringDetectDistance)
-				 			VacuumCollectRing(temp);
+					if(ring.transform.position.z > player.transform.position.z - ringDetectDistance)
+						if(ring.transform.position.x < player.transform.position.x + ringDetectDistance &&
+						   ring.transform.position.x > player.transform.position.x - ringDetectDistance)
+				 			VacuumCollectRing(ring);
 				}
 			}
 		}
@@ -264,27 +264,27 @@ public class RingCollect: MonoBehaviour
 
 		if(ringCollide)
 		{
-			Ring temp = collision.GetComponent<Ring>();
+			Ring ring = collision.GetComponent<Ring>();
 			
-			if(!collectingToHud.Contains(temp))
+			if(!collectingToHud.Contains(ring))
 			{
 				// The collider is disabled so the same ring cannot trigger again; the timeout
 				// starts only on the first hit.
-				if(temp.myCollider.enabled)
+				if(ring.myCollider.enabled)
 				{
-					StartCoroutine(RingTimeout(temp));
-					temp.myCollider.enabled = false;
+					StartCoroutine(RingTimeout(ring));
+					ring.myCollider.enabled = false;
 				}
 
-				if(collecting.Contains(temp))
+				if(collecting.Contains(ring))
 				{
-					collecting.Remove(temp);
+					collecting.Remove(ring);
 				}
 
 
-				if(!collectingToHud.Contains(temp))
+				if(!collectingToHud.Contains(ring))
 				{
-					collectingToHud.Add(temp);
+					collectingToHud.Add(ring);
 
 						// Pickups more than half a second apart reset the pitch to 1.0; faster
 						// ones raise it by 0.01 each up to 1.3.
