@@ -13,7 +13,7 @@ public class LookAtScript : MonoBehaviour
 	void Start ()
 	{
 		// Requires the parent to carry a Tile; otherwise parent is null and LateUpdate throws.
-		parent = transform.parent.GetComponent<Tile>() as Tile;
+		parent = transform.parent.GetComponent<Tile>();
 		mainCamera = Camera.main;
 		myTransform = gameObject.transform;
 	}
