@@ -2441,7 +2441,7 @@ public class PlayerController : MonoBehaviour
 		gameHud.ShowCheckpointText();
 		if (gameHud.soloGame)
 		{
-			float num = 0f;
+			float timeAwarded = 0f;
 			List<float> listSetting = FetchSettings.GetInstance.GetListSetting(new List<float>(), "checkpointTimeAwardedArray");
 			if (listSetting.Count == 0)
 			{
@@ -2455,13 +2455,13 @@ public class PlayerController : MonoBehaviour
 			// "checkpointTimeAwardedMinimum" setting (default 10).
 			if (checkpointNum < listSetting.Count)
 			{
-				num = listSetting[checkpointNum];
+				timeAwarded = listSetting[checkpointNum];
 			}
 			else
 			{
-				num = listSetting[listSetting.Count - 1];
+				timeAwarded = listSetting[listSetting.Count - 1];
 			}
-			gameHud.SoloAddTime(Mathf.Max(num, FetchSettings.GetInstance.GetSetting(10f, "checkpointTimeAwardedMinimum")));
+			gameHud.SoloAddTime(Mathf.Max(timeAwarded, FetchSettings.GetInstance.GetSetting(10f, "checkpointTimeAwardedMinimum")));
 			if (startedDeathAvalanche)
 			{
 				SoloCancelAvalanchDeath();
@@ -3673,20 +3673,20 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	private void SetSplitTime(float curSplit)
 	{
-		string text = Mathf.Abs(curSplit).ToString("0.000");
+		string splitText = Mathf.Abs(curSplit).ToString("0.000");
 		if (curSplit < 0f)
 		{
-			text = "+ " + text + " s";
+			splitText = "+ " + splitText + " s";
 			splitLabel.color = Color.red;
 		}
 		else
 		{
-			text = "- " + text + " s";
+			splitText = "- " + splitText + " s";
 			splitLabel.color = Color.green;
 		}
 		if (splitLabel)
 		{
-			splitLabel.text = text;
+			splitLabel.text = splitText;
 		}
 		StartCoroutine("ActivateSplitWidget");
 	}
