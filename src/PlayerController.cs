@@ -822,11 +822,11 @@ public class PlayerController : MonoBehaviour
 		if (currentMountType != null)
 		{
 			UtilScript.Log("Unloading animations for " + currentMountType);
-			foreach (AnimationState item in currentMountAnimations)
+			foreach (AnimationState state in currentMountAnimations)
 			{
-				if ((bool)_animation.GetClip(item.clip.name))
+				if (_animation.GetClip(state.clip.name))
 				{
-					_animation.RemoveClip(item.clip);
+					_animation.RemoveClip(state.clip);
 				}
 			}
 		}
@@ -857,9 +857,9 @@ public class PlayerController : MonoBehaviour
 		if (animation != null)
 		{
 			UtilScript.Log("Loading animations for " + mountType);
-			foreach (AnimationState item in animation)
+			foreach (AnimationState state in animation)
 			{
-				_animation.AddClip(item.clip, item.name);
+				_animation.AddClip(state.clip, state.name);
 			}
 			currentMountAnimations = animation;
 		}
@@ -881,29 +881,29 @@ public class PlayerController : MonoBehaviour
 		UnityEngine.Debug.Log("Initializing animations for racer: " + currStreaker);
 		_animation = playerModel.GetComponent<Animation>();
 		Animation animation = (Animation)Resources.Load("Animations/AllAnimations", typeof(Animation));
-		foreach (AnimationState item in animation)
+		foreach (AnimationState state in animation)
 		{
-			if (_animation.GetClip(item.name) == null)
+			if (_animation.GetClip(state.name) == null)
 			{
-				_animation.AddClip(item.clip, item.name);
+				_animation.AddClip(state.clip, state.name);
 			}
 		}
 		animation = (Animation)Resources.Load("Animations/" + currStreaker + "Animations", typeof(Animation));
-		foreach (AnimationState item2 in animation)
+		foreach (AnimationState state in animation)
 		{
-			if (_animation.GetClip(item2.name) == null)
+			if (_animation.GetClip(state.name) == null)
 			{
-				_animation.AddClip(item2.clip, item2.name);
+				_animation.AddClip(state.clip, state.name);
 			}
 		}
 		// Every clip is slowed to two thirds; the stumble and carve clips are reset to normal
 		// speed just below.
-		foreach (AnimationState item3 in _animation)
+		foreach (AnimationState state in _animation)
 		{
-			item3.speed = 0.666666f;
-			if (item3.name.Contains("intro"))
+			state.speed = 0.666666f;
+			if (state.name.Contains("intro"))
 			{
-				introAnimationName = item3.name;
+				introAnimationName = state.name;
 			}
 		}
 		_animation["stumbleLeft"].speed = 1f;
@@ -912,7 +912,7 @@ public class PlayerController : MonoBehaviour
 		_animation["carveRight"].speed = 1f;
 		// The landing sound is tied to an event at 75% of the intro clip. The clip is shared, so
 		// each call adds one more event to it.
-		if ((bool)_animation[introAnimationName])
+		if (_animation[introAnimationName])
 		{
 			if (playerModel.GetComponent<PlayerAnimationEvents>() == null)
 			{
@@ -932,7 +932,7 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	public void LoadStreaker(bool forActualGame, bool useRandom)
 	{
-		if ((bool)playerModel)
+		if (playerModel)
 		{
 			UnityEngine.Object.Destroy(playerModel);
 		}
@@ -980,58 +980,58 @@ public class PlayerController : MonoBehaviour
 		runAwayVO = new List<AudioClip>();
 		shadowGrabVO = new List<AudioClip>();
 		vacuumGrabVO = new List<AudioClip>();
-		string text = string.Empty;
+		string voiceFolder = string.Empty;
 		if (currStreaker.Contains("Male"))
 		{
-			text = "Male";
+			voiceFolder = "Male";
 		}
 		else if (currStreaker.Contains("Female"))
 		{
-			text = "Female";
+			voiceFolder = "Female";
 		}
 		else
 		{
-			text = "Yeti";
+			voiceFolder = "Yeti";
 		}
-		UnityEngine.Object[] array = Resources.LoadAll("Sounds/VO/Player/" + text + "/Damage", typeof(AudioClip));
-		for (int i = 0; i < array.Length; i++)
+		UnityEngine.Object[] clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/Damage", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			damageVO.Add((AudioClip)array[i]);
+			damageVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/EndSlide", typeof(AudioClip));
-		for (int j = 0; j < array.Length; j++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/EndSlide", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			endSlideVO.Add((AudioClip)array[j]);
+			endSlideVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/Jump", typeof(AudioClip));
-		for (int k = 0; k < array.Length; k++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/Jump", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			jumpVO.Add((AudioClip)array[k]);
+			jumpVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/PelicanGrab", typeof(AudioClip));
-		for (int l = 0; l < array.Length; l++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/PelicanGrab", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			pelicanGrabVO.Add((AudioClip)array[l]);
+			pelicanGrabVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/RunAway", typeof(AudioClip));
-		for (int m = 0; m < array.Length; m++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/RunAway", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			runAwayVO.Add((AudioClip)array[m]);
+			runAwayVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/ShadowGrab", typeof(AudioClip));
-		for (int n = 0; n < array.Length; n++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/ShadowGrab", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			shadowGrabVO.Add((AudioClip)array[n]);
+			shadowGrabVO.Add((AudioClip)clips[i]);
 		}
-		array = Resources.LoadAll("Sounds/VO/Player/" + text + "/VacuumGrab", typeof(AudioClip));
-		for (int num = 0; num < array.Length; num++)
+		clips = Resources.LoadAll("Sounds/VO/Player/" + voiceFolder + "/VacuumGrab", typeof(AudioClip));
+		for (int i = 0; i < clips.Length; i++)
 		{
-			vacuumGrabVO.Add((AudioClip)array[num]);
+			vacuumGrabVO.Add((AudioClip)clips[i]);
 		}
-		bananaVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + text + "/Banana", typeof(AudioClip));
-		manholeVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + text + "/Manhole", typeof(AudioClip));
-		cheerVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + text + "/Cheer", typeof(AudioClip));
-		groanVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + text + "/Groan", typeof(AudioClip));
+		bananaVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + voiceFolder + "/Banana", typeof(AudioClip));
+		manholeVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + voiceFolder + "/Manhole", typeof(AudioClip));
+		cheerVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + voiceFolder + "/Cheer", typeof(AudioClip));
+		groanVO = (AudioClip)Resources.Load("Sounds/VO/Player/" + voiceFolder + "/Groan", typeof(AudioClip));
 	}
 
 	/// <summary>
@@ -1071,8 +1071,8 @@ public class PlayerController : MonoBehaviour
 		lastRunDist = KeychainPrefs.GetInt("lastrundistance");
 		bestRunDist = KeychainPrefs.GetInt("bestDistance");
 		highScore = (int)KeychainPrefs.GetFloat("bestScore");
-		BoxCollider component = myTransform.GetComponent<BoxCollider>();
-		component.size = new Vector3(0.6f, 1.54f, 0.76f);
+		BoxCollider boxCollider = myTransform.GetComponent<BoxCollider>();
+		boxCollider.size = new Vector3(0.6f, 1.54f, 0.76f);
 		doingCarStumble = false;
 		gameMode = (GameModeItem)InventoryManager.instance.GetCurrentlyEquipped(StoreManager.EquipType.GameMode);
 		runSpeedIncrease = 0.0005f;
@@ -1103,7 +1103,7 @@ public class PlayerController : MonoBehaviour
 		KeychainPrefs.SetInt("currentRing", 0);
 		myTransform = transform;
 		originalPosition = playerModel.transform.position.z;
-		if ((bool)_animation)
+		if (_animation)
 		{
 			_animation.Stop();
 		}
@@ -1124,7 +1124,7 @@ public class PlayerController : MonoBehaviour
 		usedTricycle = false;
 		usedPogo = false;
 		usedSkateboard = false;
-		if ((bool)chaseMeter)
+		if (chaseMeter)
 		{
 			chaseMeter.gameOver = false;
 		}
@@ -1188,13 +1188,13 @@ public class PlayerController : MonoBehaviour
 		numTumbleAnimations = 0;
 		// Counts clips named "trick…" and "tumble…". The counts are later used to build the names
 		// trick1..N and tumble1..N, so those clips must be numbered from 1 without gaps.
-		foreach (AnimationState item in _animation)
+		foreach (AnimationState state in _animation)
 		{
-			if (item.name.StartsWith("trick"))
+			if (state.name.StartsWith("trick"))
 			{
 				numTrickAnimations++;
 			}
-			if (item.name.StartsWith("tumble"))
+			if (state.name.StartsWith("tumble"))
 			{
 				numTumbleAnimations++;
 			}
@@ -1213,17 +1213,17 @@ public class PlayerController : MonoBehaviour
 			{
 				_animation["trick" + i.ToString()].speed = 0.666666f;
 			}
-			for (int j = 1; j <= numTumbleAnimations; j++)
+			for (int i = 1; i <= numTumbleAnimations; i++)
 			{
-				_animation["tumble" + j.ToString()].speed = 0.75f;
+				_animation["tumble" + i.ToString()].speed = 0.75f;
 			}
 			_animation["jumpLand"].speed = 0.66666f;
 		}
 		else
 		{
-			for (int k = 1; k <= numTrickAnimations; k++)
+			for (int i = 1; i <= numTrickAnimations; i++)
 			{
-				_animation["trick" + k.ToString()].speed = 1.5f;
+				_animation["trick" + i.ToString()].speed = 1.5f;
 			}
 			_animation["jumpLand"].speed = 1.2f;
 		}
@@ -1256,8 +1256,8 @@ public class PlayerController : MonoBehaviour
 			currStreaker = streakerItem.streakerName;
 			return;
 		}
-		string[] array = new string[5] { "FemaleA", "FemaleB", "MaleA", "MaleB", "Yeti" };
-		currStreaker = array[UnityEngine.Random.Range(0, array.Length)];
+		string[] streakerNames = new string[5] { "FemaleA", "FemaleB", "MaleA", "MaleB", "Yeti" };
+		currStreaker = streakerNames[UnityEngine.Random.Range(0, streakerNames.Length)];
 	}
 
 	public void Renderers(bool turnOn)
@@ -1334,21 +1334,21 @@ public class PlayerController : MonoBehaviour
 	{
 		if (ghostLineObj != null)
 		{
-			float num = 10f;
-			float num2 = ghostLineObj.position.z - myTransform.position.z;
-			if (num2 > 4f)
+			float gapWeight = 10f;
+			float gap = ghostLineObj.position.z - myTransform.position.z;
+			if (gap > 4f)
 			{
-				num = 4f;
+				gapWeight = 4f;
 			}
-			else if (num2 < -20f)
+			else if (gap < -20f)
 			{
-				num = 20f;
+				gapWeight = 20f;
 			}
 			else
 			{
-				num = Mathf.Abs(num2);
+				gapWeight = Mathf.Abs(gap);
 			}
-			return Distance + num2 * num;
+			return Distance + gap * gapWeight;
 		}
 		return -1f;
 	}
@@ -1397,7 +1397,7 @@ public class PlayerController : MonoBehaviour
 		{
 			trackLength = GetRandomTrackLength();
 		}
-		if ((bool)gameHud.guiHud)
+		if (gameHud.guiHud)
 		{
 			gameHud.guiHud.SetTotalDistance(trackLength + 60f);
 		}
@@ -1428,8 +1428,8 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	private float GetRandomTrackLength()
 	{
-		int num = (int)((MAX_TRACK_LENGTH - MIN_TRACK_LENGTH + 1f) / TRACK_LENGTH_INCREMENT);
-		return MIN_TRACK_LENGTH + TRACK_LENGTH_INCREMENT * (float)UnityEngine.Random.Range(0, num + 1);
+		int steps = (int)((MAX_TRACK_LENGTH - MIN_TRACK_LENGTH + 1f) / TRACK_LENGTH_INCREMENT);
+		return MIN_TRACK_LENGTH + TRACK_LENGTH_INCREMENT * UnityEngine.Random.Range(0, steps + 1);
 	}
 
 	private void FormerlyKnownAsUpdate()
@@ -1518,9 +1518,9 @@ public class PlayerController : MonoBehaviour
 		if (!gameHud.inMainMenu)
 		{
 			myTransform.rotation = Quaternion.LookRotation(moveDirection);
-			Vector3 vector = new Vector3(0f, verticalSpeed, runSpeed);
-			vector *= Time.deltaTime;
-			myTransform.Translate(vector);
+			Vector3 movement = new Vector3(0f, verticalSpeed, runSpeed);
+			movement *= Time.deltaTime;
+			myTransform.Translate(movement);
 		}
 	}
 
@@ -1530,7 +1530,7 @@ public class PlayerController : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		if ((bool)gameHud && gameHud.inMainMenu)
+		if (gameHud && gameHud.inMainMenu)
 		{
 			LoopingUpdate();
 		}
@@ -1553,12 +1553,12 @@ public class PlayerController : MonoBehaviour
 			{
 				dailyDistanceTracker = Distance + 1f;
 				// Bonus percentage. At 0 each step adds exactly 10.
-				float num = 0f;
+				float bonusPercent = 0f;
 				DailyDistanceTotal += 10f;
-				DailyDistanceBux += 10f + 10f * (num / 100f);
+				DailyDistanceBux += 10f + 10f * (bonusPercent / 100f);
 				if (showFreeSpins)
 				{
-					DailyDistanceSpins += 10f + 10f * (num / 100f);
+					DailyDistanceSpins += 10f + 10f * (bonusPercent / 100f);
 				}
 			}
 			// Samples the race time every 25 m, in the same time units used for splits and
@@ -1609,14 +1609,14 @@ public class PlayerController : MonoBehaviour
 						gameHud.friendNameOnTombstone = true;
 						tileGenerator.ShowTombstone(characterName);
 					}
-					else if (!lastRunShown && Distance > (float)lastRunDist && lastRunDist > 50 && lastRunDist != bestRunDist)
+					else if (!lastRunShown && Distance > lastRunDist && lastRunDist > 50 && lastRunDist != bestRunDist)
 					{
 						if (tileGenerator.ShowTombstone("Last Run"))
 						{
 							lastRunShown = true;
 						}
 					}
-					else if (!bestRunShown && Distance > (float)bestDist && bestRunDist > 50 && tileGenerator.ShowTombstone("Best Run"))
+					else if (!bestRunShown && Distance > bestDist && bestRunDist > 50 && tileGenerator.ShowTombstone("Best Run"))
 					{
 						bestRunShown = true;
 					}
@@ -1645,40 +1645,40 @@ public class PlayerController : MonoBehaviour
 			{
 				myTransform.rotation = Quaternion.LookRotation(moveDirection);
 			}
-			Vector3 vector = new Vector3(0f, verticalSpeed, runSpeed);
+			Vector3 movement = new Vector3(0f, verticalSpeed, runSpeed);
 			if (ramp)
 			{
 				// Ramp climb: Mathf.Tan takes radians, so the lift is runSpeed times tan of 32.2
 				// radians.
-				vector += new Vector3(0f, runSpeed * Mathf.Tan(32.2f), 0f);
+				movement += new Vector3(0f, runSpeed * Mathf.Tan(32.2f), 0f);
 			}
-			vector *= Time.deltaTime;
+			movement *= Time.deltaTime;
 			// On or before a turn tile each axis of the step is capped at 2.5 so a long frame
 			// cannot carry the rider past the turn.
 			if (tileGenerator.currentTile.turn || (tileGenerator.nextTile != null && tileGenerator.nextTile.turn))
 			{
-				vector = Vector3.Min(vector, maxMovement);
+				movement = Vector3.Min(movement, maxMovement);
 			}
 			lastMovement3 = lastMovement2;
 			lastMovement2 = lastMovement1;
-			lastMovement1 = vector;
+			lastMovement1 = movement;
 			if (!dying && !pauseHandler.IsPaused)
 			{
-				myTransform.Translate(vector);
+				myTransform.Translate(movement);
 			}
 			// Distance is counted along whichever world axis the rider is heading on.
-			float num2;
+			float distanceMoved;
 			if (Mathf.Abs(moveDirection.x) == 1f)
 			{
-				num2 = Mathf.Abs(myTransform.position.x - prevPosition.x);
+				distanceMoved = Mathf.Abs(myTransform.position.x - prevPosition.x);
 			}
 			else
 			{
-				num2 = Mathf.Abs(myTransform.position.z - prevPosition.z);
+				distanceMoved = Mathf.Abs(myTransform.position.z - prevPosition.z);
 			}
 			if (!gameHud.inMainMenu)
 			{
-				runDistance += num2;
+				runDistance += distanceMoved;
 			}
 			// In head-to-head races distance stops at trackLength; solo runs keep counting.
 			if (runDistance > trackLength && !gameHud.soloGame)
@@ -1748,10 +1748,10 @@ public class PlayerController : MonoBehaviour
 		{
 			tileGenerator.currentTile.playerAlreadyTurned = true;
 		}
-		Vector3 vector = turnDirection * myTransform.right;
-		if (vector != Vector3.zero)
+		Vector3 newHeading = turnDirection * myTransform.right;
+		if (newHeading != Vector3.zero)
 		{
-			moveDirection = vector.normalized;
+			moveDirection = newHeading.normalized;
 		}
 	}
 
@@ -1953,24 +1953,23 @@ public class PlayerController : MonoBehaviour
 		{
 			return;
 		}
-		float num = 0f;
-		num = Input.acceleration.x * (float)((Screen.orientation == ScreenOrientation.Portrait) ? 1 : (-1));
-		num *= tiltAccelScale;
-		if (num > maxScale)
+		float tilt = Input.acceleration.x * ((Screen.orientation == ScreenOrientation.Portrait) ? 1 : (-1));
+		tilt *= tiltAccelScale;
+		if (tilt > maxScale)
 		{
-			num -= maxScale;
+			tilt -= maxScale;
 		}
-		else if (num < 0f - maxScale)
+		else if (tilt < 0f - maxScale)
 		{
-			num += maxScale;
+			tilt += maxScale;
 		}
 		else
 		{
-			num = 0f;
+			tilt = 0f;
 		}
-		float num2 = Mathf.Lerp(prevAccel, num, tiltFilter * Time.deltaTime);
-		targetShift = num2;
-		prevAccel = num2;
+		float smoothedTilt = Mathf.Lerp(prevAccel, tilt, tiltFilter * Time.deltaTime);
+		targetShift = smoothedTilt;
+		prevAccel = smoothedTilt;
 		targetShift = Mathf.Clamp(targetShift, -2f, 2f);
 	}
 
@@ -2121,16 +2120,16 @@ public class PlayerController : MonoBehaviour
 			// An empty animation name means a random tumble from tumble1..numTumbleAnimations.
 			if (animationToPlay.Length < 2)
 			{
-				int num = UnityEngine.Random.Range(1, numTumbleAnimations + 1);
-				animationToPlay = "tumble" + num.ToString();
+				int tumbleNumber = UnityEngine.Random.Range(1, numTumbleAnimations + 1);
+				animationToPlay = "tumble" + tumbleNumber.ToString();
 			}
 			playerStumbleData.Add((Time.time - startTime) / 1.5f);
-			float num2 = 0f;
+			float speedLoss = 0f;
 			if (largeStumble)
 			{
 				// Loss grows with the fourth power of relative speed. Example: start 15, runSpeed
 				// 30 gives 0.5 × 2^4 = 8 for a large hit and 4 for a small one.
-				num2 = LARGE_STUMBLE_SPEED_REDUCTION * Mathf.Pow(runSpeed / startSpeed, STUMBLE_FORMULA_EXPONENT);
+				speedLoss = LARGE_STUMBLE_SPEED_REDUCTION * Mathf.Pow(runSpeed / startSpeed, STUMBLE_FORMULA_EXPONENT);
 				if (Distance > 100f && gameHud.soloGame)
 				{
 					gameHud.SoloAddHealth(SOLO_BIG_STUMBLE * -1f);
@@ -2138,7 +2137,7 @@ public class PlayerController : MonoBehaviour
 			}
 			else
 			{
-				num2 = SMALL_STUMBLE_SPEED_REDUCTION * Mathf.Pow(runSpeed / startSpeed, STUMBLE_FORMULA_EXPONENT);
+				speedLoss = SMALL_STUMBLE_SPEED_REDUCTION * Mathf.Pow(runSpeed / startSpeed, STUMBLE_FORMULA_EXPONENT);
 				if (Distance > 100f && gameHud.soloGame)
 				{
 					gameHud.SoloAddHealth(SOLO_SMALL_STUMBLE * -1f);
@@ -2146,9 +2145,9 @@ public class PlayerController : MonoBehaviour
 			}
 			if (megaCoinBoost)
 			{
-				num2 *= MEGA_COIN_STUMBLE_REDUCTION;
+				speedLoss *= MEGA_COIN_STUMBLE_REDUCTION;
 			}
-			runSpeed -= num2;
+			runSpeed -= speedLoss;
 			StopTopSpeed();
 			// Speed never drops below startSpeed, and never below startSpeed + mega-coin value
 			// while that boost is active.
@@ -2208,8 +2207,7 @@ public class PlayerController : MonoBehaviour
 
 	private string GetCurrentRunAnim()
 	{
-		string text = "idle";
-		return text;
+		return "idle";
 	}
 
 	private void Running(bool start)
@@ -2239,10 +2237,10 @@ public class PlayerController : MonoBehaviour
 
 	private void PlayCarveAnimation(bool left)
 	{
-		string text = ((!left) ? "carveRight" : "carveLeft");
+		string carveAnimation = ((!left) ? "carveRight" : "carveLeft");
 		if (!jumping && sliding == 0 && !alreadySlowed && isThirdPerson)
 		{
-			if (_animation.IsPlaying(text) && _animation[text].time < _animation[text].length * 0.5f)
+			if (_animation.IsPlaying(carveAnimation) && _animation[carveAnimation].time < _animation[carveAnimation].length * 0.5f)
 			{
 				return;
 			}
@@ -2253,7 +2251,7 @@ public class PlayerController : MonoBehaviour
 			snowboardCarveParticles.Play();
 			if (isThirdPerson)
 			{
-				_animation.CrossFade(text);
+				_animation.CrossFade(carveAnimation);
 			}
 		}
 	}
@@ -2264,22 +2262,22 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	private string GetCurrentJumpAnim(bool playAnimation, bool allowTrick = false)
 	{
-		string text = "jump";
+		string jumpAnimation = "jump";
 		if (allowTrick && isThirdPerson)
 		{
-			int num = UnityEngine.Random.Range(1, numTrickAnimations + 1);
+			int trickNumber = UnityEngine.Random.Range(1, numTrickAnimations + 1);
 			if (!isThirdPerson)
 			{
-				num = UnityEngine.Random.Range(1, 4);
-				num = Mathf.Clamp(num, 1, numTrickAnimations + 1);
+				trickNumber = UnityEngine.Random.Range(1, 4);
+				trickNumber = Mathf.Clamp(trickNumber, 1, numTrickAnimations + 1);
 			}
-			text = "trick" + num.ToString();
+			jumpAnimation = "trick" + trickNumber.ToString();
 		}
 		if (playAnimation && !boosting)
 		{
-			_animation.CrossFade(text);
+			_animation.CrossFade(jumpAnimation);
 		}
-		return text;
+		return jumpAnimation;
 	}
 
 	/// <summary>
@@ -2375,7 +2373,7 @@ public class PlayerController : MonoBehaviour
 
 	private void OnCollisionExit(Collision hit)
 	{
-		if ((bool)hit.collider && hit.collider.CompareTag("Ramp"))
+		if (hit.collider && hit.collider.CompareTag("Ramp"))
 		{
 			ramp = false;
 		}
@@ -2443,7 +2441,7 @@ public class PlayerController : MonoBehaviour
 		gameHud.ShowCheckpointText();
 		if (gameHud.soloGame)
 		{
-			float num = 0f;
+			float timeAwarded = 0f;
 			List<float> listSetting = FetchSettings.GetInstance.GetListSetting(new List<float>(), "checkpointTimeAwardedArray");
 			if (listSetting.Count == 0)
 			{
@@ -2457,13 +2455,13 @@ public class PlayerController : MonoBehaviour
 			// "checkpointTimeAwardedMinimum" setting (default 10).
 			if (checkpointNum < listSetting.Count)
 			{
-				num = listSetting[checkpointNum];
+				timeAwarded = listSetting[checkpointNum];
 			}
 			else
 			{
-				num = listSetting[listSetting.Count - 1];
+				timeAwarded = listSetting[listSetting.Count - 1];
 			}
-			gameHud.SoloAddTime(Mathf.Max(num, FetchSettings.GetInstance.GetSetting(10f, "checkpointTimeAwardedMinimum")));
+			gameHud.SoloAddTime(Mathf.Max(timeAwarded, FetchSettings.GetInstance.GetSetting(10f, "checkpointTimeAwardedMinimum")));
 			if (startedDeathAvalanche)
 			{
 				SoloCancelAvalanchDeath();
@@ -2555,24 +2553,24 @@ public class PlayerController : MonoBehaviour
 	private void OnCollisionEnter(Collision hit)
 	{
 		Tile tile = tileGenerator.currentTile;
-		GameObject gameObject = hit.gameObject;
+		GameObject hitObject = hit.gameObject;
 		// After death only "StumbleCar" collisions are still handled while dying.
-		if (isPlayingDeath || dead || (dying && !gameObject.CompareTag("StumbleCar")))
+		if (isPlayingDeath || dead || (dying && !hitObject.CompareTag("StumbleCar")))
 		{
 			return;
 		}
-		if (gameObject.CompareTag("SnowTunnelTop") && Mathf.RoundToInt(myTransform.position.y * 10f) >= 12)
+		if (hitObject.CompareTag("SnowTunnelTop") && Mathf.RoundToInt(myTransform.position.y * 10f) >= 12)
 		{
 			verticalSpeed = 2f;
 		}
-		if (gameObject.CompareTag("GrindStart") && !jumping)
+		if (hitObject.CompareTag("GrindStart") && !jumping)
 		{
 			verticalSpeed = runSpeed * 0.5f;
 			grounded = false;
 			LoseTrail();
 			StartCoroutine("TransitionToRail");
 		}
-		if (gameObject.CompareTag("FinishLine"))
+		if (hitObject.CompareTag("FinishLine"))
 		{
 			isPlayingDeath = true;
 			pauseShift = true;
@@ -2581,21 +2579,21 @@ public class PlayerController : MonoBehaviour
 			string endAnimation = "finish";
 			if (tileGenerator.readTilesFromList)
 			{
-				float num = 0f;
+				float rivalTime = 0f;
 				// The rival's last run time decides the ending. If the rival has no stored times,
 				// playerOneScore is used. victory plays only when the rival's time is larger than
 				// ours.
-				Player player = ((GameState.instance.GetTurn() == 0) ? Player.Two : Player.One);
-				List<float> runTimes = GameState.instance.GetRunTimes(player);
+				Player rival = ((GameState.instance.GetTurn() == 0) ? Player.Two : Player.One);
+				List<float> runTimes = GameState.instance.GetRunTimes(rival);
 				if (runTimes.Count > 0)
 				{
-					num = runTimes[runTimes.Count - 1];
+					rivalTime = runTimes[runTimes.Count - 1];
 				}
 				else
 				{
-					num = gameHud.gameOverScript.playerOneScore;
+					rivalTime = gameHud.gameOverScript.playerOneScore;
 				}
-				if (num > raceTime)
+				if (rivalTime > raceTime)
 				{
 					endAnimation = "victory";
 				}
@@ -2608,7 +2606,7 @@ public class PlayerController : MonoBehaviour
 			// 1.5, plus 0.25 s.
 			StartCoroutine(GameOverTimeOut(Mathf.Max(gameOverSound.length, _animation[endAnimation].length) * 1.5f + 0.25f, endAnimation, true));
 		}
-		if (gameObject.CompareTag("Ramp"))
+		if (hitObject.CompareTag("Ramp"))
 		{
 			verticalSpeed = Mathf.Tan(32.2f) * (runSpeed * 0.4f);
 			if (!jumping)
@@ -2618,37 +2616,37 @@ public class PlayerController : MonoBehaviour
 			LoseTrail();
 			StartCoroutine(RampTakeoff());
 		}
-		else if (gameObject.CompareTag("Powerup"))
+		else if (hitObject.CompareTag("Powerup"))
 		{
-			PowerupControl component = gameObject.GetComponent<PowerupControl>();
-			if (component.powerupType == PowerupManager.PowerupType.BucketOCash)
+			PowerupControl powerup = hitObject.GetComponent<PowerupControl>();
+			if (powerup.powerupType == PowerupManager.PowerupType.BucketOCash)
 			{
-				component.RemoveFromScene(tileGenerator.currentTile);
+				powerup.RemoveFromScene(tileGenerator.currentTile);
 				// Reads index 1; Init makes sure the list holds at least two values.
 				bucksCollected += buckValues[1];
 				soundManager.PlaySoundNoSource(bucketOfBucksSound, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 				KeychainPrefs.SetInt("totalBucksCollected", KeychainPrefs.GetInt("totalBucksCollected", 0) + buckValues[1]);
-				StartCoroutine(PlayParticlesFollowingStreaker(component.particleOnActivate, component.gameObject.transform, component.activatedParticleOffset, component.particlesFollowJump));
+				StartCoroutine(PlayParticlesFollowingStreaker(powerup.particleOnActivate, powerup.gameObject.transform, powerup.activatedParticleOffset, powerup.particlesFollowJump));
 			}
-			else if (component.powerupType == PowerupManager.PowerupType.WadOCash)
+			else if (powerup.powerupType == PowerupManager.PowerupType.WadOCash)
 			{
-				component.RemoveFromScene(tileGenerator.currentTile);
+				powerup.RemoveFromScene(tileGenerator.currentTile);
 				bucksCollected += buckValues[0];
 				soundManager.PlaySoundNoSource(bucksSound, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 				KeychainPrefs.SetInt("totalBucksCollected", KeychainPrefs.GetInt("totalBucksCollected", 0) + buckValues[0]);
-				StartCoroutine(PlayParticlesFollowingStreaker(component.particleOnActivate, component.gameObject.transform, component.activatedParticleOffset, component.particlesFollowJump));
+				StartCoroutine(PlayParticlesFollowingStreaker(powerup.particleOnActivate, powerup.gameObject.transform, powerup.activatedParticleOffset, powerup.particlesFollowJump));
 			}
-			else if (component.powerupType == PowerupManager.PowerupType.FreeSpin)
+			else if (powerup.powerupType == PowerupManager.PowerupType.FreeSpin)
 			{
-				component.RemoveFromScene(tileGenerator.currentTile);
+				powerup.RemoveFromScene(tileGenerator.currentTile);
 				spinsCollected++;
 				soundManager.PlaySoundNoSource(freeSpinSound, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 				InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Spins, 1, InventoryManager.TransactionType.Earned);
 				KeychainPrefs.SetInt("totalSpinsCollected", KeychainPrefs.GetInt("totalSpinsCollected", 0) + 1);
-				StartCoroutine(PlayParticlesFollowingStreaker(component.particleOnActivate, component.gameObject.transform, component.activatedParticleOffset, component.particlesFollowJump));
+				StartCoroutine(PlayParticlesFollowingStreaker(powerup.particleOnActivate, powerup.gameObject.transform, powerup.activatedParticleOffset, powerup.particlesFollowJump));
 			}
 		}
-		else if (gameObject.CompareTag("MysteryBox"))
+		else if (hitObject.CompareTag("MysteryBox"))
 		{
 			soundManager.PlaySoundFromResources("Sounds/Game/SndGame_MysteryBox", SoundManager.SoundType.GameSounds);
 			gameHud.DoMysteryBox();
@@ -2658,39 +2656,39 @@ public class PlayerController : MonoBehaviour
 		{
 			return;
 		}
-		if (gameObject.CompareTag("Moveable") || gameObject.CompareTag("Barricade"))
+		if (hitObject.CompareTag("Moveable") || hitObject.CompareTag("Barricade"))
 		{
 			lastHit = hit.transform;
 			// Outside "StumbleCenter" tiles, rock, fence and log hits are large stumbles; on those
 			// tiles they are small. The parent object's name decides the obstacle.
 			if (tile.currentType != Tile.TileType.StumbleCenter)
 			{
-				if (gameObject.transform.parent.name.Contains("Rock"))
+				if (hitObject.transform.parent.name.Contains("Rock"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "Rock"));
 				}
-				else if (gameObject.transform.parent.name.Contains("Orange"))
+				else if (hitObject.transform.parent.name.Contains("Orange"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "OrangeFence"));
 				}
-				else if (gameObject.transform.parent.name.Contains("Log"))
+				else if (hitObject.transform.parent.name.Contains("Log"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "Log"));
 				}
 			}
-			else if (gameObject.transform.parent.name.Contains("Rock"))
+			else if (hitObject.transform.parent.name.Contains("Rock"))
 			{
 				StartCoroutine(StumbleAnimation(false, string.Empty, "Rock"));
 			}
-			else if (gameObject.transform.parent.name.Contains("Orange"))
+			else if (hitObject.transform.parent.name.Contains("Orange"))
 			{
 				StartCoroutine(StumbleAnimation(false, string.Empty, "OrangeFence"));
 			}
-			else if (gameObject.transform.parent.name.Contains("Log"))
+			else if (hitObject.transform.parent.name.Contains("Log"))
 			{
 				StartCoroutine(StumbleAnimation(false, string.Empty, "Log"));
 			}
-			if (gameObject.CompareTag("Barricade"))
+			if (hitObject.CompareTag("Barricade"))
 			{
 				if (!soundManager.IsPlaying(fenceImpact[0]) && !soundManager.IsPlaying(fenceImpact[1]))
 				{
@@ -2706,7 +2704,7 @@ public class PlayerController : MonoBehaviour
 				}
 			}
 		}
-		if (gameObject.CompareTag("StumbleBox") || gameObject.CompareTag("Tree") || gameObject.CompareTag("Snow") || gameObject.CompareTag("Ice") || gameObject.CompareTag("Slalom"))
+		if (hitObject.CompareTag("StumbleBox") || hitObject.CompareTag("Tree") || hitObject.CompareTag("Snow") || hitObject.CompareTag("Ice") || hitObject.CompareTag("Slalom"))
 		{
 			// While sliding on a tile with a slide collider, the obstacle's collider is disabled
 			// and no stumble happens.
@@ -2715,47 +2713,47 @@ public class PlayerController : MonoBehaviour
 				hit.collider.enabled = false;
 				return;
 			}
-			if (gameObject.CompareTag("StumbleBox") || gameObject.CompareTag("Slalom"))
+			if (hitObject.CompareTag("StumbleBox") || hitObject.CompareTag("Slalom"))
 			{
-				if (gameObject.CompareTag("Slalom"))
+				if (hitObject.CompareTag("Slalom"))
 				{
 					StartCoroutine(StumbleAnimation(false, string.Empty, "Slalom"));
 				}
 				else if (tile.currentType == Tile.TileType.StumbleSide)
 				{
-					if (gameObject.transform.parent.name.Contains("Rock"))
+					if (hitObject.transform.parent.name.Contains("Rock"))
 					{
 						StartCoroutine(StumbleAnimation(false, string.Empty, "Rock"));
 					}
-					else if (gameObject.transform.parent.name.Contains("Orange"))
+					else if (hitObject.transform.parent.name.Contains("Orange"))
 					{
 						StartCoroutine(StumbleAnimation(false, string.Empty, "OrangeFence"));
 					}
-					else if (gameObject.transform.parent.name.Contains("Log"))
+					else if (hitObject.transform.parent.name.Contains("Log"))
 					{
 						StartCoroutine(StumbleAnimation(false, string.Empty, "Log"));
 					}
 				}
-				else if (gameObject.transform.parent.name.Contains("Rock"))
+				else if (hitObject.transform.parent.name.Contains("Rock"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "Rock"));
 				}
-				else if (gameObject.transform.parent.name.Contains("Orange"))
+				else if (hitObject.transform.parent.name.Contains("Orange"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "OrangeFence"));
 				}
-				else if (gameObject.transform.parent.name.Contains("Log"))
+				else if (hitObject.transform.parent.name.Contains("Log"))
 				{
 					StartCoroutine(StumbleAnimation(true, string.Empty, "Log"));
 				}
 				if (!soundManager.IsPlaying(cardboard1) && !soundManager.IsPlaying(cardboard2) && !soundManager.IsPlaying(cardboard3))
 				{
-					float value2 = UnityEngine.Random.value;
-					if (value2 < 0.33f)
+					float value = UnityEngine.Random.value;
+					if (value < 0.33f)
 					{
 						soundManager.PlaySoundNoSource(cardboard1, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 					}
-					else if (value2 < 0.67f)
+					else if (value < 0.67f)
 					{
 						soundManager.PlaySoundNoSource(cardboard2, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 					}
@@ -2765,17 +2763,17 @@ public class PlayerController : MonoBehaviour
 					}
 				}
 			}
-			else if (gameObject.CompareTag("Tree"))
+			else if (hitObject.CompareTag("Tree"))
 			{
 				StartCoroutine(StumbleAnimation(true, string.Empty, "Tree"));
 				soundManager.PlaySoundNoSource(treeHitSounds[UnityEngine.Random.Range(0, treeHitSounds.Length)], soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 			}
-			else if (gameObject.CompareTag("Ice"))
+			else if (hitObject.CompareTag("Ice"))
 			{
 				StartCoroutine(StumbleAnimation(true, string.Empty, "Ice"));
 				soundManager.PlaySoundNoSource(iceHitSounds[UnityEngine.Random.Range(0, iceHitSounds.Length)], soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 			}
-			else if (gameObject.CompareTag("Snow"))
+			else if (hitObject.CompareTag("Snow"))
 			{
 				StartCoroutine(StumbleAnimation(false, string.Empty, "Snowman"));
 				soundManager.PlaySoundNoSource(snowHitSounds[UnityEngine.Random.Range(0, snowHitSounds.Length)], soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
@@ -2883,18 +2881,17 @@ public class PlayerController : MonoBehaviour
 		int numericRangeBottom = StatsTracking.ToNumericRangeBottom(lifeCoins, StatsTracking.coinLevelBuckets);
 		string minutesBucketAndStopPlaying = StatsTracking.GetInstance.GetMinutesBucketAndStopPlaying();
 		string keyUser = "HitCoinBucket";
-		int[] coinLevelBuckets = StatsTracking.coinLevelBuckets;
-		foreach (int num in coinLevelBuckets)
+		foreach (int coinLevel in StatsTracking.coinLevelBuckets)
 		{
-			if (num > numericRangeBottom)
+			if (coinLevel > numericRangeBottom)
 			{
 				break;
 			}
-			if (KeychainPrefs.GetInt(keyUser + num) != 1)
+			if (KeychainPrefs.GetInt(keyUser + coinLevel) != 1)
 			{
-				UtilScript.Log("Reached next gem range, report stat: " + num);
-				KeychainPrefs.SetInt(keyUser + num, 1);
-				StatsTracking.logEvent("Coin Level: " + num, "Total Time", minutesBucketAndStopPlaying);
+				UtilScript.Log("Reached next gem range, report stat: " + coinLevel);
+				KeychainPrefs.SetInt(keyUser + coinLevel, 1);
+				StatsTracking.logEvent("Coin Level: " + coinLevel, "Total Time", minutesBucketAndStopPlaying);
 			}
 		}
 	}
@@ -2937,14 +2934,14 @@ public class PlayerController : MonoBehaviour
 		tileGenerator.ResetTileMap();
 		KeychainPrefs.SetInt("totalDistance", totalDist + (int)Distance);
 		KeychainPrefs.SetInt("runDistance", (int)Distance);
-		List<int> list = new List<int>();
+		List<int> achievementsCompleted = new List<int>();
 		SetDistance();
 		Tile tile = tileGenerator.currentTile;
 		PowerupManager.instance.ToggleAllParticles(false);
 		GemParticleManager.instance.Reset();
 		gameHud.ScoreSet();
-		gameHud.GameOver(list);
-		if ((bool)lastHit)
+		gameHud.GameOver(achievementsCompleted);
+		if (lastHit)
 		{
 			lastHit.name = tile.name;
 		}
@@ -2958,13 +2955,13 @@ public class PlayerController : MonoBehaviour
 		}
 		// Average pace from the stored last-run distance and raceTime, truncated to an integer for
 		// the rating.
-		int num = (int)((float)lastRunDist / raceTime);
-		float num2 = (float)lastRunDist / raceTime / 2.237f;
+		int averageSpeed = (int)(lastRunDist / raceTime);
+		float averageSpeedLevel = lastRunDist / raceTime / 2.237f;
 		if (BSUserManager.Instance != null && BSUserManager.Instance.LoggedIn)
 		{
-			BSUserManager.Instance.RecordRating(num);
+			BSUserManager.Instance.RecordRating(averageSpeed);
 		}
-		StatsTracking.LogSingleRunStats(stumbleCount, boostCount, powerupCount, num, num2, usingTiltControls, !isThirdPerson, currBoard, currStreaker);
+		StatsTracking.LogSingleRunStats(stumbleCount, boostCount, powerupCount, averageSpeed, averageSpeedLevel, usingTiltControls, !isThirdPerson, currBoard, currStreaker);
 		stumbleCount = 0;
 		boostCount = 0;
 	}
@@ -3010,8 +3007,8 @@ public class PlayerController : MonoBehaviour
 			if (KeychainPrefs.HasKey("bucksTimer"))
 			{
 				string bucksTimer = KeychainPrefs.GetString("bucksTimer");
-				TimeSpan value = new TimeSpan(24, 0, 0);
-				if (ntpTime.CompareTo(DateTime.Parse(bucksTimer).Add(value)) > 0)
+				TimeSpan oneDay = new TimeSpan(24, 0, 0);
+				if (ntpTime.CompareTo(DateTime.Parse(bucksTimer).Add(oneDay)) > 0)
 				{
 					KeychainPrefs.SetInt("dailyReward", 1);
 					KeychainPrefs.SetString("bucksTimer", ntpTime.ToString());
@@ -3061,8 +3058,7 @@ public class PlayerController : MonoBehaviour
 		}
 		StopTopSpeed();
 		speedBoostParticles.Stop();
-		ParticleSystem[] array = magnetParticles;
-		foreach (ParticleSystem particleSystem in array)
+		foreach (ParticleSystem particleSystem in magnetParticles)
 		{
 			particleSystem.Stop();
 		}
@@ -3170,24 +3166,24 @@ public class PlayerController : MonoBehaviour
 
 	private bool OnRightSide()
 	{
-		bool flag = false;
+		bool onRightSide = false;
 		if (moveDirection.x == 1f)
 		{
-			flag = myTransform.position.z < tileGenerator.currentTileCenter.z;
+			onRightSide = myTransform.position.z < tileGenerator.currentTileCenter.z;
 		}
 		else if (moveDirection.x == -1f)
 		{
-			flag = myTransform.position.z > tileGenerator.currentTileCenter.z;
+			onRightSide = myTransform.position.z > tileGenerator.currentTileCenter.z;
 		}
 		else if (moveDirection.z == 1f)
 		{
-			flag = myTransform.position.x > tileGenerator.currentTileCenter.x;
+			onRightSide = myTransform.position.x > tileGenerator.currentTileCenter.x;
 		}
 		else
 		{
-			flag = myTransform.position.x < tileGenerator.currentTileCenter.x;
+			onRightSide = myTransform.position.x < tileGenerator.currentTileCenter.x;
 		}
-		return flag;
+		return onRightSide;
 	}
 
 	/// <summary>
@@ -3195,17 +3191,17 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	private void ResetLoopingSounds()
 	{
-		if ((bool)skateboardLoop)
+		if (skateboardLoop)
 		{
 			skateboardLoop.Stop();
 		}
 		skateboardLoop = null;
-		if ((bool)airLoop)
+		if (airLoop)
 		{
 			airLoop.Stop();
 		}
 		airLoop = null;
-		if ((bool)grindLoop)
+		if (grindLoop)
 		{
 			grindLoop.Stop();
 		}
@@ -3217,7 +3213,7 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	public void PauseLoopingSounds()
 	{
-		if ((bool)skateboardLoop && skateboardLoop.isPlaying)
+		if (skateboardLoop && skateboardLoop.isPlaying)
 		{
 			skateboardLoop.Pause();
 			skateboardLoopPaused = true;
@@ -3226,7 +3222,7 @@ public class PlayerController : MonoBehaviour
 		{
 			skateboardLoopPaused = false;
 		}
-		if ((bool)airLoop && airLoop.isPlaying)
+		if (airLoop && airLoop.isPlaying)
 		{
 			airLoop.Pause();
 			airLoopPaused = true;
@@ -3235,7 +3231,7 @@ public class PlayerController : MonoBehaviour
 		{
 			airLoopPaused = false;
 		}
-		if ((bool)grindLoop && grindLoop.isPlaying)
+		if (grindLoop && grindLoop.isPlaying)
 		{
 			grindLoop.Pause();
 			grindLoopPaused = true;
@@ -3244,7 +3240,7 @@ public class PlayerController : MonoBehaviour
 		{
 			grindLoopPaused = false;
 		}
-		if ((bool)magnetLoop && magnetLoop.isPlaying)
+		if (magnetLoop && magnetLoop.isPlaying)
 		{
 			magnetLoop.Pause();
 			magnetLoopPaused = true;
@@ -3253,7 +3249,7 @@ public class PlayerController : MonoBehaviour
 		{
 			magnetLoopPaused = false;
 		}
-		if ((bool)boostLoop && boostLoop.isPlaying)
+		if (boostLoop && boostLoop.isPlaying)
 		{
 			boostLoop.Pause();
 			boostLoopPaused = true;
@@ -3262,7 +3258,7 @@ public class PlayerController : MonoBehaviour
 		{
 			boostLoopPaused = false;
 		}
-		if ((bool)shieldLoop && shieldLoop.isPlaying)
+		if (shieldLoop && shieldLoop.isPlaying)
 		{
 			shieldLoop.Pause();
 			shieldLoopPaused = true;
@@ -3355,12 +3351,12 @@ public class PlayerController : MonoBehaviour
 		{
 			return 0;
 		}
-		int num = UnityEngine.Random.Range(0, arrayLength);
-		while (num == notThisOne)
+		int index = UnityEngine.Random.Range(0, arrayLength);
+		while (index == notThisOne)
 		{
-			num = UnityEngine.Random.Range(0, arrayLength);
+			index = UnityEngine.Random.Range(0, arrayLength);
 		}
-		return num;
+		return index;
 	}
 
 	/// <summary>
@@ -3370,10 +3366,10 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	public void IncreaseSpeed()
 	{
-		float num = 0f;
+		float speedGain = 0f;
 		if (runSpeed > RUN_SPEED_CAP)
 		{
-			num = 0.005f;
+			speedGain = 0.005f;
 			if (!atTopSpeed)
 			{
 				HitTopSpeed();
@@ -3381,56 +3377,56 @@ public class PlayerController : MonoBehaviour
 		}
 		else
 		{
-			num = RUN_SPEED_INCREASE * Mathf.Pow(startSpeed / runSpeed, 2f);
+			speedGain = RUN_SPEED_INCREASE * Mathf.Pow(startSpeed / runSpeed, 2f);
 		}
 		if (ghostLineObj != null)
 		{
 			if (ghostLineObj.position.z - myTransform.position.z > DISTANCE_TO_RUBBER_BAND)
 			{
-				num *= RUBBER_BAND_INCREASE;
+				speedGain *= RUBBER_BAND_INCREASE;
 			}
 		}
 		if (boltBoost)
 		{
-			num *= POWERUP_BOLT_BOOST_VALUE;
+			speedGain *= POWERUP_BOLT_BOOST_VALUE;
 		}
-		runSpeed += num;
+		runSpeed += speedGain;
 		if (runSpeed > topSpeed)
 		{
 			topSpeed = runSpeed;
 		}
 		if (gameHud.soloGame)
 		{
-			gameHud.SoloAddHealth(Mathf.Max(0.5f, num * SOLO_HEALTH_PER_BOLT_MOD));
+			gameHud.SoloAddHealth(Mathf.Max(0.5f, speedGain * SOLO_HEALTH_PER_BOLT_MOD));
 		}
 	}
 
 	private void GetGameSettings()
 	{
-		FetchSettings instance = FetchSettings.GetInstance;
-		startSpeed = instance.GetSetting(15f, "startSpeed");
-		MIN_TRACK_LENGTH = instance.GetSetting(1200f, "minTrackLength");
-		MAX_TRACK_LENGTH = instance.GetSetting(2200f, "maxTrackLength");
-		TRACK_LENGTH_INCREMENT = instance.GetSetting(100f, "trackLengthIncrement");
-		LARGE_STUMBLE_SPEED_REDUCTION = instance.GetSetting(0.5f, "largeStumbleVal");
-		SMALL_STUMBLE_SPEED_REDUCTION = instance.GetSetting(0.25f, "smallStumbleVal");
-		STUMBLE_FORMULA_EXPONENT = instance.GetSetting(4f, "stumbleFormulaExponent");
-		RUN_SPEED_INCREASE = instance.GetSetting(0.2f, "runSpeedIncrease");
-		RUN_SPEED_CAP = instance.GetSetting(30.2f, "runSpeedCap");
-		RUBBER_BAND_INCREASE = instance.GetSetting(1.5f, "rubberBandIncrease");
-		DISTANCE_TO_RUBBER_BAND = instance.GetSetting(100f, "rubberBandDistance") * 0.25f;
-		MEGA_COIN_BOOST_VALUE = instance.GetSetting(2.5f, "megaCoinBoostVal");
-		MEGA_COIN_BOOST_LENGTH = instance.GetSetting(3f, "megaCoinBoostTime");
-		MEGA_COIN_STUMBLE_REDUCTION = instance.GetSetting(0.5f, "megaCoinStumbleReduction");
+		FetchSettings settings = FetchSettings.GetInstance;
+		startSpeed = settings.GetSetting(15f, "startSpeed");
+		MIN_TRACK_LENGTH = settings.GetSetting(1200f, "minTrackLength");
+		MAX_TRACK_LENGTH = settings.GetSetting(2200f, "maxTrackLength");
+		TRACK_LENGTH_INCREMENT = settings.GetSetting(100f, "trackLengthIncrement");
+		LARGE_STUMBLE_SPEED_REDUCTION = settings.GetSetting(0.5f, "largeStumbleVal");
+		SMALL_STUMBLE_SPEED_REDUCTION = settings.GetSetting(0.25f, "smallStumbleVal");
+		STUMBLE_FORMULA_EXPONENT = settings.GetSetting(4f, "stumbleFormulaExponent");
+		RUN_SPEED_INCREASE = settings.GetSetting(0.2f, "runSpeedIncrease");
+		RUN_SPEED_CAP = settings.GetSetting(30.2f, "runSpeedCap");
+		RUBBER_BAND_INCREASE = settings.GetSetting(1.5f, "rubberBandIncrease");
+		DISTANCE_TO_RUBBER_BAND = settings.GetSetting(100f, "rubberBandDistance") * 0.25f;
+		MEGA_COIN_BOOST_VALUE = settings.GetSetting(2.5f, "megaCoinBoostVal");
+		MEGA_COIN_BOOST_LENGTH = settings.GetSetting(3f, "megaCoinBoostTime");
+		MEGA_COIN_STUMBLE_REDUCTION = settings.GetSetting(0.5f, "megaCoinStumbleReduction");
 		// Powerup durations are scaled by 1.5 here, matching the other timers in this class.
-		POWERUP_MAGNET_LENGTH = instance.GetSetting(10f, "powerupMagnetLength") * 1.5f;
-		POWERUP_START_BOOST = instance.GetSetting(5f, "powerupStartBoostValue");
-		POWERUP_INGAME_BOOST_LENGTH = instance.GetSetting(5f, "powerupIngameBoostLength") * 1.5f;
-		POWERUP_INGAME_BOOST_VALUE = instance.GetSetting(5f, "powerupIngameBoostValue");
-		POWERUP_BOLT_BOOST_VALUE = instance.GetSetting(1.25f, "powerupBoltBoostValue");
-		SOLO_BIG_STUMBLE = instance.GetSetting(60f, "soloBigStumble");
-		SOLO_SMALL_STUMBLE = instance.GetSetting(35f, "soloSmallStumble");
-		SOLO_HEALTH_PER_BOLT_MOD = instance.GetSetting(10f, "soloHealthPerBoltMod");
+		POWERUP_MAGNET_LENGTH = settings.GetSetting(10f, "powerupMagnetLength") * 1.5f;
+		POWERUP_START_BOOST = settings.GetSetting(5f, "powerupStartBoostValue");
+		POWERUP_INGAME_BOOST_LENGTH = settings.GetSetting(5f, "powerupIngameBoostLength") * 1.5f;
+		POWERUP_INGAME_BOOST_VALUE = settings.GetSetting(5f, "powerupIngameBoostValue");
+		POWERUP_BOLT_BOOST_VALUE = settings.GetSetting(1.25f, "powerupBoltBoostValue");
+		SOLO_BIG_STUMBLE = settings.GetSetting(60f, "soloBigStumble");
+		SOLO_SMALL_STUMBLE = settings.GetSetting(35f, "soloSmallStumble");
+		SOLO_HEALTH_PER_BOLT_MOD = settings.GetSetting(10f, "soloHealthPerBoltMod");
 	}
 
 	private bool IsPlayingTumble()
@@ -3460,8 +3456,7 @@ public class PlayerController : MonoBehaviour
 	public void SetPowerups()
 	{
 		boltBusterParticles.Stop();
-		ParticleSystem[] array = magnetParticles;
-		foreach (ParticleSystem particleSystem in array)
+		foreach (ParticleSystem particleSystem in magnetParticles)
 		{
 			particleSystem.Stop();
 		}
@@ -3639,10 +3634,10 @@ public class PlayerController : MonoBehaviour
 		yield return new WaitForSeconds(POWERUP_MAGNET_LENGTH - boltMagnetOnSound.length * 1.5f);
 		soundManager.PlaySoundNoSource(boltMagnetOffSound, soundManager.GetSoundVol(), SoundManager.SoundType.GameSounds, 1f, 0f);
 		magnetLoop.Stop();
-		for (int j = 0; j < 2; j++)
+		for (int i = 0; i < 2; i++)
 		{
-			magnetParticles[j].Stop();
-			magnetParticles[j].transform.parent = myTransform;
+			magnetParticles[i].Stop();
+			magnetParticles[i].transform.parent = myTransform;
 		}
 		vacuuming = false;
 	}
@@ -3666,9 +3661,9 @@ public class PlayerController : MonoBehaviour
 		boltBoost = false;
 		gameHud.boltMaterial.mainTexture = ((!boltBoost) ? gameHud.regularBoltTexture : gameHud.uberBoltTexture);
 		boltSound = ((!boltBoost) ? regularBoltSound : uberBoltSound);
-		foreach (AudioSource ringAudioSource2 in soundManager.ringAudioSources)
+		foreach (AudioSource ringAudioSource in soundManager.ringAudioSources)
 		{
-			ringAudioSource2.clip = boltSound;
+			ringAudioSource.clip = boltSound;
 		}
 	}
 
@@ -3678,20 +3673,20 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	private void SetSplitTime(float curSplit)
 	{
-		string text = Mathf.Abs(curSplit).ToString("0.000");
+		string splitText = Mathf.Abs(curSplit).ToString("0.000");
 		if (curSplit < 0f)
 		{
-			text = "+ " + text + " s";
+			splitText = "+ " + splitText + " s";
 			splitLabel.color = Color.red;
 		}
 		else
 		{
-			text = "- " + text + " s";
+			splitText = "- " + splitText + " s";
 			splitLabel.color = Color.green;
 		}
-		if ((bool)splitLabel)
+		if (splitLabel)
 		{
-			splitLabel.text = text;
+			splitLabel.text = splitText;
 		}
 		StartCoroutine("ActivateSplitWidget");
 	}
