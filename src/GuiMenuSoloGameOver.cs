@@ -64,35 +64,33 @@ public class GuiMenuSoloGameOver : SoloGameOverMenuView
 		GUIMenuPowerUps.Instance.ClearPowerUps();
 		winnerGroup.ActivateChildren(myHandler.isGameOver);
 		base.Show();
-		int num = 0;
 		highscoreLabel.text = string.Empty;
 		distanceTitleLabel.text = FetchSettings.GetInstance.GetSetting("You made it", "soloDistanceTitleLabel");
-		num = Mathf.FloorToInt(myHandler.distance);
-		if (num > KeychainPrefs.GetInt(GuiMenuStats.LONGEST_SOLO_KEY, 0))
+		int metres = Mathf.FloorToInt(myHandler.distance);
+		if (metres > KeychainPrefs.GetInt(GuiMenuStats.LONGEST_SOLO_KEY, 0))
 		{
 			highscoreLabel.text = "NEW HIGHSCORE!";
-			KeychainPrefs.SetInt(GuiMenuStats.LONGEST_SOLO_KEY, num);
+			KeychainPrefs.SetInt(GuiMenuStats.LONGEST_SOLO_KEY, metres);
 		}
-		distanceLabel.text = num + " m";
+		distanceLabel.text = metres + " m";
 		stumblesLabel.text = myHandler.stumbleCount.ToString();
 		// Converts top speed by 2.237, e.g. 10 gives "22.37".
 		topSpeedLabel.text = (2.237f * myHandler.topSpeed).ToString("0.00");
 		// One checkpoint per full 500 m, e.g. 1234.9 m gives 2.
-		int num3 = Mathf.FloorToInt(myHandler.distance / 500f);
-		checkPointsLabel.text = num3.ToString();
-		int num4 = 0;
+		int checkpoints = Mathf.FloorToInt(myHandler.distance / 500f);
+		checkPointsLabel.text = checkpoints.ToString();
 		// One coin per full 100 m of floored distance, e.g. 1234 m gives 12.
-		num4 = (int)((float)num / 100f);
-		InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Bucks, num4, InventoryManager.TransactionType.Earned);
-		KeychainPrefs.SetInt(GuiMenuStats.LIFE_COINS_KEY, KeychainPrefs.GetInt(GuiMenuStats.LIFE_COINS_KEY) + num4);
-		coinsEarnedLabel.text = num4.ToString();
+		int earnedBucks = (int)(metres / 100f);
+		InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Bucks, earnedBucks, InventoryManager.TransactionType.Earned);
+		KeychainPrefs.SetInt(GuiMenuStats.LIFE_COINS_KEY, KeychainPrefs.GetInt(GuiMenuStats.LIFE_COINS_KEY) + earnedBucks);
+		coinsEarnedLabel.text = earnedBucks.ToString();
 		// The flag is cleared before crediting, so the reward is granted once per flag set.
 		if (KeychainPrefs.GetInt("dailyReward") == 1)
 		{
 			KeychainPrefs.SetInt("dailyReward", 0);
-			int setting = FetchSettings.GetInstance.GetSetting(500, "dailyRewardVal");
-			InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Bucks, setting, InventoryManager.TransactionType.Earned);
-			KeychainPrefs.SetInt(GuiMenuStats.LIFE_COINS_KEY, KeychainPrefs.GetInt(GuiMenuStats.LIFE_COINS_KEY) + setting);
+			int dailyReward = FetchSettings.GetInstance.GetSetting(500, "dailyRewardVal");
+			InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Bucks, dailyReward, InventoryManager.TransactionType.Earned);
+			KeychainPrefs.SetInt(GuiMenuStats.LIFE_COINS_KEY, KeychainPrefs.GetInt(GuiMenuStats.LIFE_COINS_KEY) + dailyReward);
 			dailyRewardPopup.ControlVisible = true;
 			dailyRewardPopup.ActivateChildren(true);
 		}
@@ -106,8 +104,8 @@ public class GuiMenuSoloGameOver : SoloGameOverMenuView
 		}
 		if (BSUserManager.Instance.CurrentUser != null && BSUserManager.Instance.CurrentUser.UserId.HasValue)
 		{
-			string text = string.Format("https://graph.facebook.com/{0}/picture?type=large", BSUserManager.Instance.CurrentUser.UserId.Value);
-			playerPortrait.LoadImageFromWeb(text);
+			string url = string.Format("https://graph.facebook.com/{0}/picture?type=large", BSUserManager.Instance.CurrentUser.UserId.Value);
+			playerPortrait.LoadImageFromWeb(url);
 		}
 		else
 		{
