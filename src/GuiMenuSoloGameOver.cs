@@ -118,15 +118,15 @@ public class GuiMenuSoloGameOver : SoloGameOverMenuView
 	private void SetUpStorePreview()
 	{
 		// Sentinel above any expected price; if nothing beats it, no item is previewed.
-		int num = 10000000;
+		int cheapestPrice = 10000000;
 		cheapeastAvailableItem = null;
-		StoreManager instance = StoreManager.instance;
-		Dictionary<string, StoreItem> productList = instance.GetProductList();
+		StoreManager storeManager = StoreManager.instance;
+		Dictionary<string, StoreItem> productList = storeManager.GetProductList();
 		foreach (string key in productList.Keys)
 		{
 			StoreItem storeItem = productList[key];
 			// Cloud prices are refreshed before comparing, so sale state and prices are current.
-			instance.UpdateCloudPrices(storeItem);
+			storeManager.UpdateCloudPrices(storeItem);
 			if (storeItem == null)
 			{
 				continue;
@@ -137,14 +137,14 @@ public class GuiMenuSoloGameOver : SoloGameOverMenuView
 			}
 			if (!storeItem.isOwned() && !storeItem.isDefault)
 			{
-				if (storeItem.isOnSale && storeItem.salePrice < num)
+				if (storeItem.isOnSale && storeItem.salePrice < cheapestPrice)
 				{
-					num = storeItem.salePrice;
+					cheapestPrice = storeItem.salePrice;
 					cheapeastAvailableItem = storeItem;
 				}
-				else if (!storeItem.isOnSale && storeItem.regularPrice > 0 && storeItem.regularPrice < num)
+				else if (!storeItem.isOnSale && storeItem.regularPrice > 0 && storeItem.regularPrice < cheapestPrice)
 				{
-					num = storeItem.regularPrice;
+					cheapestPrice = storeItem.regularPrice;
 					cheapeastAvailableItem = storeItem;
 				}
 			}
@@ -188,15 +188,15 @@ public class GuiMenuSoloGameOver : SoloGameOverMenuView
 		storePreviewObj.transform.localRotation = Quaternion.Euler(new Vector3(0f, 270f, 0f));
 		storePreviewObj.transform.parent = parent;
 		int itemCount = InventoryManager.instance.GetItemCount(InventoryManager.ComsumableType.Bucks);
-		if (num <= itemCount)
+		if (cheapestPrice <= itemCount)
 		{
 			storePreviewPriceBG.ControlVisible = true;
-			storePreviewLabel.text = cheapeastAvailableItem.productName + "\n\n\n<[000000]" + num + " [FFFFFF]\n\n\nBuy it now!";
+			storePreviewLabel.text = cheapeastAvailableItem.productName + "\n\n\n<[000000]" + cheapestPrice + " [FFFFFF]\n\n\nBuy it now!";
 		}
 		else
 		{
 			// Shortfall shown as price minus balance, e.g. 300 versus 120 gives "180 to go!".
-			storePreviewLabel.text = string.Concat(cheapeastAvailableItem.productName, "\n\n\n<[000000]", num, " [FFFFFF]\n\n\nOnly ", (num - itemCount).ToString(), " to go!");
+			storePreviewLabel.text = string.Concat(cheapeastAvailableItem.productName, "\n\n\n<[000000]", cheapestPrice, " [FFFFFF]\n\n\nOnly ", (cheapestPrice - itemCount).ToString(), " to go!");
 		}
 	}
 
@@ -205,9 +205,9 @@ public class GuiMenuSoloGameOver : SoloGameOverMenuView
 		if (!(obj == null))
 		{
 			obj.layer = newLayer;
-			foreach (Transform item in obj.transform)
+			foreach (Transform child in obj.transform)
 			{
-				SetLayerRecursively(item.gameObject, newLayer);
+				SetLayerRecursively(child.gameObject, newLayer);
 			}
 		}
 	}
