@@ -109,7 +109,7 @@ public class GameOverScript : MonoBehaviour {
 		}
 		gemTextColor = new Color(49f/255f, 168f/255f, 255f/255f);
 		// The fourth argument is the alpha value and lies outside the usual 0 to 1 range.
-		buckTextColor = new Color((float)170/255f, (float)255/255f, (float)85/255f, 12f);
+		buckTextColor = new Color(170f/255f, 255f/255f, 85f/255f, 12f);
 	}
 	
 	// Use this for initialization
@@ -376,8 +376,8 @@ public class GameOverScript : MonoBehaviour {
 				pogoGemBonus = (int) (earnedRings * defaultTricyleBoost / 100f);
 			}
 		}
-		roundScore = (float)KeychainPrefs.GetFloat("currentScore");
-		bestScore = (float)KeychainPrefs.GetFloat("bestScore", 0);
+		roundScore = KeychainPrefs.GetFloat("currentScore");
+		bestScore = KeychainPrefs.GetFloat("bestScore", 0);
 		
 		GameHud.GetInstance.SaveGameQuitData(true);
 
