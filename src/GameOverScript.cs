@@ -364,12 +364,12 @@ public class GameOverScript : MonoBehaviour {
 			pogoGemBonus = (int)(earnedRings * InventoryManager.instance.GetUpgradeValue(InventoryManager.UpgradeableType.TricycleUpgrade)/100f);
 			if (pogoGemBonus == 0) {
 				float defaultTricyleBoost = 0;
-				foreach (var i in StoreManager.instance.GetProductList().Values)
+				foreach (var product in StoreManager.instance.GetProductList().Values)
 				{
-					if (i.productKey.Contains("TricycleUpgrade")){
-						if (i is UpgradeItem)
+					if (product.productKey.Contains("TricycleUpgrade")){
+						if (product is UpgradeItem)
 						{
-							defaultTricyleBoost = ((UpgradeItem)i).defaultBoost;
+							defaultTricyleBoost = ((UpgradeItem)product).defaultBoost;
 						}
 					}
 				}
@@ -674,11 +674,11 @@ public class GameOverScript : MonoBehaviour {
 						});
 					});
 				} else {
-					Player player = currentPlayerIsPlayerOne ? Player.One : Player.Two;
+					Player currentPlayer = currentPlayerIsPlayerOne ? Player.One : Player.Two;
 					// Opponent's turn. GetRunTimes may return null, so an empty list stands in for
 					// it. Three or more stored times mean this user has done all three rounds,
 					// which counts toward the cross-app round-3 counter.
-					List<float> runTimes = GameState.instance.GetRunTimes(player) ?? new List<float>();
+					List<float> runTimes = GameState.instance.GetRunTimes(currentPlayer) ?? new List<float>();
 					if(runTimes.Count >= 3) {
 						IncrementCrossAppEvent();
 					}
