@@ -99,14 +99,14 @@ public class GuiMenuVersus : VersusMenuView
 		if (earnedMoney > 0 && KeychainPrefs.GetInt("dailyReward") == 1)
 		{
 			KeychainPrefs.SetInt("dailyReward", 0);
-			int setting = FetchSettings.GetInstance.GetSetting<int>(500, new string[]
+			int dailyReward = FetchSettings.GetInstance.GetSetting<int>(500, new string[]
 			{
 				"dailyRewardVal"
 			});
-			InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Bucks, setting, InventoryManager.TransactionType.Earned);
+			InventoryManager.instance.AddItemCount(InventoryManager.ComsumableType.Bucks, dailyReward, InventoryManager.TransactionType.Earned);
 			// The granted coins are also added to the lifetime coin total that the stats screen
 			// reads.
-			KeychainPrefs.SetInt(GuiMenuStats.LIFE_COINS_KEY, KeychainPrefs.GetInt(GuiMenuStats.LIFE_COINS_KEY) + setting);
+			KeychainPrefs.SetInt(GuiMenuStats.LIFE_COINS_KEY, KeychainPrefs.GetInt(GuiMenuStats.LIFE_COINS_KEY) + dailyReward);
 			this.dailyRewardPopup.ControlVisible = true;
 			this.dailyRewardPopup.ActivateChildren(true);
 		}
@@ -268,7 +268,7 @@ public class GuiMenuVersus : VersusMenuView
 			if (this.oppName.Length > 12)
 			{
 				int extraChars = this.oppName.Length - 12;
-				this.turnLabel.transform.localScale = new Vector3((float)(39 - 2 * extraChars), (float)(39 - 2 * extraChars), 1f);
+				this.turnLabel.transform.localScale = new Vector3(39 - 2 * extraChars, 39 - 2 * extraChars, 1f);
 			}
 			else
 			{
