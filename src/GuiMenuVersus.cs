@@ -287,10 +287,9 @@ public class GuiMenuVersus : VersusMenuView
 				string moneyEarned = string.Empty;
 				if (earnedMoney > 0)
 				{
-					string prefix = moneyEarned;
 					moneyEarned = string.Concat(new object[]
 					{
-						prefix,
+						moneyEarned,
 						"[FFFFFF]<[-] + ",
 						earnedMoney,
 						" Coins"
@@ -411,21 +410,20 @@ public class GuiMenuVersus : VersusMenuView
 			// one run, and it reads index 0 without checking.
 			List<float> playerTimes = gameState.GetRunTimes(Player.One);
 			this.AddRoundPlayersTurn("Round 1", playerTimes[0], 1);
-			string turnDescript2 = string.Empty;
-			string moneyEarned2 = string.Empty;
+			string turnDescript = string.Empty;
+			string moneyEarned = string.Empty;
 			if (earnedMoney > 0)
 			{
-				string prefix2 = moneyEarned2;
-				moneyEarned2 = string.Concat(new object[]
+				moneyEarned = string.Concat(new object[]
 				{
-					prefix2,
+					moneyEarned,
 					"[FFFFFF]<[-] + ",
 					earnedMoney,
 					" Coins"
 				});
 			}
-			turnDescript2 = turnDescript2 + "It's " + this.oppName + "'s turn!";
-			this.AddNextTurn(turnDescript2, moneyEarned2);
+			turnDescript = turnDescript + "It's " + this.oppName + "'s turn!";
+			this.AddNextTurn(turnDescript, moneyEarned);
 			myTurn = false;
 		}
 		this.AddNextButtons(winState, myTurn, isForfeit);
@@ -467,10 +465,9 @@ public class GuiMenuVersus : VersusMenuView
 		}
 		if (earned > 0)
 		{
-			string prefix = moneyText;
 			moneyText = string.Concat(new object[]
 			{
-				prefix,
+				moneyText,
 				"[FFFFFF]<[-] + ",
 				earned,
 				" Coins"
