@@ -512,21 +512,20 @@ public class GuiMenuVersus : VersusMenuView
 
 	private GameObject AddItem(GameObject prefab)
 	{
-		GameObject gameObject = NGUITools.AddChild(this.ScrollListPanel, prefab);
+		GameObject item = NGUITools.AddChild(this.ScrollListPanel, prefab);
 		// The zero-padded index keeps child names sorting in insertion order, for example "00003 -
 		// Tab".
-		gameObject.name = string.Format("{0:00000} - {1}", this.rowIndex, gameObject.name);
+		item.name = string.Format("{0:00000} - {1}", this.rowIndex, item.name);
 		this.rowIndex++;
-		this.scrollListItems.Add(gameObject);
-		global::UIGridOffset component = this.ScrollListPanel.gameObject.GetComponent<global::UIGridOffset>();
-		component.repositionNow = true;
-		return gameObject;
+		this.scrollListItems.Add(item);
+		global::UIGridOffset grid = this.ScrollListPanel.gameObject.GetComponent<global::UIGridOffset>();
+		grid.repositionNow = true;
+		return item;
 	}
 
 	private void AddNextButtons(GameState.WinState winState, bool myTurn, bool forceRematch = false)
 	{
 		string playButtonText = "PLAY";
-		GameObject gameObject = this.nextButtonObject;
 		// A finished or forfeited game always offers REMATCH. Pass-and-play otherwise always shows
 		// PLAY, because both players share the device.
 		if (winState == GameState.WinState.Won || winState == GameState.WinState.Lost || winState == GameState.WinState.Tied || forceRematch)
@@ -541,8 +540,8 @@ public class GuiMenuVersus : VersusMenuView
 		{
 			playButtonText = "PLAY";
 		}
-		GUIButtonGroupData component = gameObject.GetComponent<GUIButtonGroupData>();
-		component.SetPlayButtonText(playButtonText);
+		GUIButtonGroupData buttonGroup = this.nextButtonObject.GetComponent<GUIButtonGroupData>();
+		buttonGroup.SetPlayButtonText(playButtonText);
 	}
 
 	private void AddNextTurn(string turnDescript, string moneyEarned)
@@ -560,9 +559,9 @@ public class GuiMenuVersus : VersusMenuView
 		// separately through AddRoundTotal.
 		for (int i = 0; i < this.roundTimeObjects.Length - 1; i++)
 		{
-			GameObject gameObject = this.roundTimeObjects[i];
-			GUIRoundDescription component = gameObject.GetComponent<GUIRoundDescription>();
-			component.SetRound("Round " + (i + 1), 0f, 0f, GameState.WinState.Incomplete, null);
+			GameObject roundRow = this.roundTimeObjects[i];
+			GUIRoundDescription round = roundRow.GetComponent<GUIRoundDescription>();
+			round.SetRound("Round " + (i + 1), 0f, 0f, GameState.WinState.Incomplete, null);
 		}
 		this.AddRoundTotal("Total", 0f, 0f);
 	}
@@ -570,54 +569,54 @@ public class GuiMenuVersus : VersusMenuView
 	private void AddRound(string roundString, int roundNum)
 	{
 		// roundNum is 1-based and must not exceed the number of round rows.
-		GameObject gameObject = this.roundTimeObjects[roundNum - 1];
-		GUIRoundDescription component = gameObject.GetComponent<GUIRoundDescription>();
-		component.SetRound(roundString, 0f, 0f, GameState.WinState.Incomplete, null);
+		GameObject roundRow = this.roundTimeObjects[roundNum - 1];
+		GUIRoundDescription round = roundRow.GetComponent<GUIRoundDescription>();
+		round.SetRound(roundString, 0f, 0f, GameState.WinState.Incomplete, null);
 	}
 
 	private void AddRoundPlayersTurn(string roundString, float newPlayerTime, int roundNum)
 	{
-		GameObject gameObject = this.roundTimeObjects[roundNum - 1];
-		GUIRoundDescription component = gameObject.GetComponent<GUIRoundDescription>();
-		component.SetRound(roundString, newPlayerTime, 0f, GameState.WinState.Incomplete, null);
+		GameObject roundRow = this.roundTimeObjects[roundNum - 1];
+		GUIRoundDescription round = roundRow.GetComponent<GUIRoundDescription>();
+		round.SetRound(roundString, newPlayerTime, 0f, GameState.WinState.Incomplete, null);
 	}
 
 	private void AddRoundOppsTurn(string roundString, float newOppTime, int roundNum)
 	{
-		GameObject gameObject = this.roundTimeObjects[roundNum - 1];
-		GUIRoundDescription component = gameObject.GetComponent<GUIRoundDescription>();
-		component.SetRound(roundString, 0f, newOppTime, GameState.WinState.Incomplete, null);
+		GameObject roundRow = this.roundTimeObjects[roundNum - 1];
+		GUIRoundDescription round = roundRow.GetComponent<GUIRoundDescription>();
+		round.SetRound(roundString, 0f, newOppTime, GameState.WinState.Incomplete, null);
 	}
 
 	private void AddRound(string roundString, float newPlayerTime, float newOppTime, int roundNum)
 	{
-		GameObject gameObject = this.roundTimeObjects[roundNum - 1];
-		GUIRoundDescription component = gameObject.GetComponent<GUIRoundDescription>();
+		GameObject roundRow = this.roundTimeObjects[roundNum - 1];
+		GUIRoundDescription round = roundRow.GetComponent<GUIRoundDescription>();
 		// A tie goes to the player, because the opponent needs a strictly lower time to win the
 		// round.
 		if (newPlayerTime <= newOppTime)
 		{
-			component.SetRound(roundString, newPlayerTime, newOppTime, GameState.WinState.Won, this.playerPortrait);
+			round.SetRound(roundString, newPlayerTime, newOppTime, GameState.WinState.Won, this.playerPortrait);
 		}
 		else
 		{
-			component.SetRound(roundString, newPlayerTime, newOppTime, GameState.WinState.Lost, this.opponentPortrait);
+			round.SetRound(roundString, newPlayerTime, newOppTime, GameState.WinState.Lost, this.opponentPortrait);
 		}
 	}
 
 	private void AddRoundTotal(string roundString, float newPlayerTime, float newOppTime)
 	{
-		GameObject gameObject = this.roundTimeObjects[this.roundTimeObjects.Length - 1];
-		GUIRoundDescription component = gameObject.GetComponent<GUIRoundDescription>();
-		component.SetRound(roundString, newPlayerTime, newOppTime, GameState.WinState.Incomplete, null);
+		GameObject roundRow = this.roundTimeObjects[this.roundTimeObjects.Length - 1];
+		GUIRoundDescription round = roundRow.GetComponent<GUIRoundDescription>();
+		round.SetRound(roundString, newPlayerTime, newOppTime, GameState.WinState.Incomplete, null);
 	}
 
 	private void ClearList()
 	{
 		this.rowIndex = 0;
-		foreach (GameObject gameObject in this.scrollListItems)
+		foreach (GameObject item in this.scrollListItems)
 		{
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(item);
 		}
 		this.scrollListItems = new List<GameObject>();
 	}
