@@ -19,7 +19,7 @@ public class GuiMenuChooseGameType : ChooseGameView
 	private const string FACEBOOK_SPRITENAME = "fbicon";	
 	private const string EMAIL_SPRITENAME = "gui_email_icon";		
 	
-	private ChooseGameHandler loginMenuHandler;
+	private ChooseGameHandler chooseGameHandler;
 		
 	private string errorMessage;
 	private bool loading;
@@ -70,7 +70,7 @@ public class GuiMenuChooseGameType : ChooseGameView
 	}
 	
 	public override void SetHandler(ChooseGameHandler handler ) {
-		loginMenuHandler = handler;
+		chooseGameHandler = handler;
 	}
 	
 	public override void UpdateState(bool newLoading, string newErrorMessage) {		

@@ -22,7 +22,7 @@ public class GuiMenuContactsInvite : ContactsInviteMenuView
 	public GameObject searchGroup;
 	public GuiMenuOKCancel dialog;
 
-	private ContactsInviteMenuHandler facebookInviteMenuHandler;
+	private ContactsInviteMenuHandler contactsInviteMenuHandler;
 	private string errorMessage = string.Empty;
 	private bool loading = false;
 
@@ -101,7 +101,7 @@ public class GuiMenuContactsInvite : ContactsInviteMenuView
 
 	public override void SetHandler (ContactsInviteMenuHandler handler)
 	{
-		facebookInviteMenuHandler = handler;
+		contactsInviteMenuHandler = handler;
 	}
 
 	public override void UpdateState (bool refreshingFriends, string errorMessage)
