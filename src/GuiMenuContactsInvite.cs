@@ -172,9 +172,9 @@ public class GuiMenuContactsInvite : ContactsInviteMenuView
 			// Every second row swaps the depths of its dark and light backgrounds, which gives
 			// alternating row shading.
 			if (i % 2 == 0 && gd != null) {
-				int tempIndex = gd.backgroundDark.depth;
+				int depth = gd.backgroundDark.depth;
 				gd.backgroundDark.depth = gd.backgroundLight.depth;
-				gd.backgroundLight.depth = tempIndex;
+				gd.backgroundLight.depth = depth;
 			}
 			
 			// After 20 rows the loop yields once per row, so long lists are spread across frames

@@ -108,9 +108,9 @@ public class GuiMenuFBLeaderboard : FBLeaderboardMenuView
 				i++;
 				if (i % 2 == 0 && gd != null)
 				{
-					int tempIndex = gd.backgroundDark.depth;
+					int depth = gd.backgroundDark.depth;
 					gd.backgroundDark.depth = gd.backgroundLight.depth;
-					gd.backgroundLight.depth = tempIndex;
+					gd.backgroundLight.depth = depth;
 				}
 				
 				// Yields one frame per row after the 20th, so large boards build over several

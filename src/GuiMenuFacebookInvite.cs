@@ -225,9 +225,9 @@ public class GuiMenuFacebookInvite : FacebookInviteMenuView
 				i++;
 				if (i % 2 == 0 && gd != null)
 				{
-					int tempIndex = gd.backgroundDark.depth;
+					int depth = gd.backgroundDark.depth;
 					gd.backgroundDark.depth = gd.backgroundLight.depth;
-					gd.backgroundLight.depth = tempIndex;
+					gd.backgroundLight.depth = depth;
 				}
 				
 				// Past 20 rows, the loop yields one frame per row to spread the instantiation
