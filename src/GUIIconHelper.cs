@@ -23,7 +23,7 @@ public class GUIIconHelper : MonoBehaviour
 	/// </summary>
 	public void SetIcon(string iconName)
 	{
-		if ((bool)icon)
+		if (icon)
 		{
 			icon.spriteName = iconName;
 		}

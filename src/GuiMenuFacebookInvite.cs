@@ -288,7 +288,7 @@ public class GuiMenuFacebookInvite : FacebookInviteMenuView
 	{
 		// Children are parented to the scroll panel, so ScrollListPanel.ResetPosition applies to
 		// them.
-		GameObject go = NGUITools.AddChild(((Component) ScrollListPanel).gameObject, prefab);
+		GameObject go = NGUITools.AddChild(ScrollListPanel.gameObject, prefab);
 		RepositionOnList(go, height);
 		go.name = string.Format("{0:00000} - {1}", rowIndex, go.name);
 		rowIndex++;
