@@ -161,8 +161,7 @@ public class GuiMenuContactsInvite : ContactsInviteMenuView
 		int i = 0;
 		portraitsDrawn = 0;
 
-		GameObject tab = null;
-		tab = AddTab (viewingFullContactList ? "Contact List" : "Info");
+		GameObject tab = AddTab (viewingFullContactList ? "Contact List" : "Info");
 
 		foreach (string contactName in contactNames) {
 			FacebookUser user = new FacebookUser(0, contactName, string.Empty);

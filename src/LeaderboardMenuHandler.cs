@@ -7,14 +7,12 @@ public class LeaderboardMenuHandler : MonoBehaviour, IMenuHandler
 {
     public void Activate()
     {
-        LeaderboardManager instance = LeaderboardManager.GetInstance;
-        instance.Activate();
+        LeaderboardManager.GetInstance.Activate();
     }
 
     public void Deactivate()
     {
-        LeaderboardManager instance = LeaderboardManager.GetInstance;
-        instance.Deactivate();
+        LeaderboardManager.GetInstance.Deactivate();
     }
 
     #region IMenuHandler implementation
