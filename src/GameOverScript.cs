@@ -37,7 +37,7 @@ public class GameOverScript : MonoBehaviour {
 	static int[] rndCounts = {1,2,3,4,5,10,15,20,30,40,50};
 	static int[] friendCounts = {1,2,3,4,5,10,15,20,30,40,50};
 
-	private int pogoGemBonus;
+	private int tricycleBonus;
 
 	private float roundScore;
 	private float bestScore;
@@ -246,7 +246,7 @@ public class GameOverScript : MonoBehaviour {
 	/// </summary>
 	public void OnCollectionWonClosed() {
 		if (ringer && (int)earnedRings != 0) {
-			ringer.RingUpConsumable((int)earnedRings + pogoGemBonus,InventoryManager.ComsumableType.Coins, null);
+			ringer.RingUpConsumable((int)earnedRings + tricycleBonus,InventoryManager.ComsumableType.Coins, null);
 			DoThisRightAsGameOverDisplays();
 		} else {
 			DoThisRightAsGameOverDisplays();
@@ -354,15 +354,15 @@ public class GameOverScript : MonoBehaviour {
 		distance = KeychainPrefs.GetInt("runDistance");
 
 		earnedRings = ringCollect.currRings;
-		pogoGemBonus = 0;
+		tricycleBonus = 0;
 
 		// Tricycle bonus is a percentage of the coins earned this run. For example, 40 coins at a
 		// 25 upgrade value gives (int)(40*25/100) = 10. If the upgrade rounds down to 0, the
 		// defaultBoost of any store product whose key contains "TricycleUpgrade" is used instead;
 		// the last match found wins.
 		if (player.usedTricycle) {
-			pogoGemBonus = (int)(earnedRings * InventoryManager.instance.GetUpgradeValue(InventoryManager.UpgradeableType.TricycleUpgrade)/100f);
-			if (pogoGemBonus == 0) {
+			tricycleBonus = (int)(earnedRings * InventoryManager.instance.GetUpgradeValue(InventoryManager.UpgradeableType.TricycleUpgrade)/100f);
+			if (tricycleBonus == 0) {
 				float defaultTricyleBoost = 0;
 				foreach (var product in StoreManager.instance.GetProductList().Values)
 				{
@@ -373,7 +373,7 @@ public class GameOverScript : MonoBehaviour {
 						}
 					}
 				}
-				pogoGemBonus = (int) (earnedRings * defaultTricyleBoost / 100f);
+				tricycleBonus = (int) (earnedRings * defaultTricyleBoost / 100f);
 			}
 		}
 		roundScore = KeychainPrefs.GetFloat("currentScore");
@@ -385,7 +385,7 @@ public class GameOverScript : MonoBehaviour {
 		// OnCollectionWonClosed. The bonus is paid only when at least one whole coin was earned.
 		if (!ShowCollectable()) {
 			if (ringer && (int)earnedRings != 0) {
-				ringer.RingUpConsumable((int)earnedRings + pogoGemBonus,InventoryManager.ComsumableType.Coins, null);
+				ringer.RingUpConsumable((int)earnedRings + tricycleBonus,InventoryManager.ComsumableType.Coins, null);
 			}
 			DoThisRightAsGameOverDisplays();
 		}
@@ -393,7 +393,7 @@ public class GameOverScript : MonoBehaviour {
 
 	private void OnCloseAchievements() {
 		if (ringer && (int)earnedRings != 0) {
-			ringer.RingUpConsumable((int)earnedRings + pogoGemBonus,InventoryManager.ComsumableType.Coins, null);
+			ringer.RingUpConsumable((int)earnedRings + tricycleBonus,InventoryManager.ComsumableType.Coins, null);
 		}
 		DoThisRightAsGameOverDisplays();
 	}
@@ -843,7 +843,7 @@ public class GameOverScript : MonoBehaviour {
 		if (distance < 0)
 			distance = 0;
 
-		if (pogoGemBonus > 0) {
+		if (tricycleBonus > 0) {
 		} else {
 			PlayerPrefs.SetString(LAST_BONUS_GEMS_KEY, string.Empty);
 		}
