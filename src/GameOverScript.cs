@@ -37,7 +37,7 @@ public class GameOverScript : MonoBehaviour {
 	static int[] rndCounts = {1,2,3,4,5,10,15,20,30,40,50};
 	static int[] friendCounts = {1,2,3,4,5,10,15,20,30,40,50};
 
-	private int pogoGemBonus;
+	private int tricycleBonus;
 
 	private float roundScore;
 	private float bestScore;
@@ -109,7 +109,7 @@ public class GameOverScript : MonoBehaviour {
 		}
 		gemTextColor = new Color(49f/255f, 168f/255f, 255f/255f);
 		// The fourth argument is the alpha value and lies outside the usual 0 to 1 range.
-		buckTextColor = new Color((float)170/255f, (float)255/255f, (float)85/255f, 12f);
+		buckTextColor = new Color(170f/255f, 255f/255f, 85f/255f, 12f);
 	}
 	
 	// Use this for initialization
@@ -246,7 +246,7 @@ public class GameOverScript : MonoBehaviour {
 	/// </summary>
 	public void OnCollectionWonClosed() {
 		if (ringer && (int)earnedRings != 0) {
-			ringer.RingUpConsumable((int)earnedRings + pogoGemBonus,InventoryManager.ComsumableType.Coins, null);
+			ringer.RingUpConsumable((int)earnedRings + tricycleBonus,InventoryManager.ComsumableType.Coins, null);
 			DoThisRightAsGameOverDisplays();
 		} else {
 			DoThisRightAsGameOverDisplays();
@@ -354,30 +354,30 @@ public class GameOverScript : MonoBehaviour {
 		distance = KeychainPrefs.GetInt("runDistance");
 
 		earnedRings = ringCollect.currRings;
-		pogoGemBonus = 0;
+		tricycleBonus = 0;
 
 		// Tricycle bonus is a percentage of the coins earned this run. For example, 40 coins at a
 		// 25 upgrade value gives (int)(40*25/100) = 10. If the upgrade rounds down to 0, the
 		// defaultBoost of any store product whose key contains "TricycleUpgrade" is used instead;
 		// the last match found wins.
 		if (player.usedTricycle) {
-			pogoGemBonus = (int)(earnedRings * InventoryManager.instance.GetUpgradeValue(InventoryManager.UpgradeableType.TricycleUpgrade)/100f);
-			if (pogoGemBonus == 0) {
+			tricycleBonus = (int)(earnedRings * InventoryManager.instance.GetUpgradeValue(InventoryManager.UpgradeableType.TricycleUpgrade)/100f);
+			if (tricycleBonus == 0) {
 				float defaultTricyleBoost = 0;
-				foreach (var i in StoreManager.instance.GetProductList().Values)
+				foreach (var product in StoreManager.instance.GetProductList().Values)
 				{
-					if (i.productKey.Contains("TricycleUpgrade")){
-						if (i is UpgradeItem)
+					if (product.productKey.Contains("TricycleUpgrade")){
+						if (product is UpgradeItem)
 						{
-							defaultTricyleBoost = ((UpgradeItem)i).defaultBoost;
+							defaultTricyleBoost = ((UpgradeItem)product).defaultBoost;
 						}
 					}
 				}
-				pogoGemBonus = (int) (earnedRings * defaultTricyleBoost / 100f);
+				tricycleBonus = (int) (earnedRings * defaultTricyleBoost / 100f);
 			}
 		}
-		roundScore = (float)KeychainPrefs.GetFloat("currentScore");
-		bestScore = (float)KeychainPrefs.GetFloat("bestScore", 0);
+		roundScore = KeychainPrefs.GetFloat("currentScore");
+		bestScore = KeychainPrefs.GetFloat("bestScore", 0);
 		
 		GameHud.GetInstance.SaveGameQuitData(true);
 
@@ -385,7 +385,7 @@ public class GameOverScript : MonoBehaviour {
 		// OnCollectionWonClosed. The bonus is paid only when at least one whole coin was earned.
 		if (!ShowCollectable()) {
 			if (ringer && (int)earnedRings != 0) {
-				ringer.RingUpConsumable((int)earnedRings + pogoGemBonus,InventoryManager.ComsumableType.Coins, null);
+				ringer.RingUpConsumable((int)earnedRings + tricycleBonus,InventoryManager.ComsumableType.Coins, null);
 			}
 			DoThisRightAsGameOverDisplays();
 		}
@@ -393,7 +393,7 @@ public class GameOverScript : MonoBehaviour {
 
 	private void OnCloseAchievements() {
 		if (ringer && (int)earnedRings != 0) {
-			ringer.RingUpConsumable((int)earnedRings + pogoGemBonus,InventoryManager.ComsumableType.Coins, null);
+			ringer.RingUpConsumable((int)earnedRings + tricycleBonus,InventoryManager.ComsumableType.Coins, null);
 		}
 		DoThisRightAsGameOverDisplays();
 	}
@@ -674,11 +674,11 @@ public class GameOverScript : MonoBehaviour {
 						});
 					});
 				} else {
-					Player player = currentPlayerIsPlayerOne ? Player.One : Player.Two;
+					Player currentPlayer = currentPlayerIsPlayerOne ? Player.One : Player.Two;
 					// Opponent's turn. GetRunTimes may return null, so an empty list stands in for
 					// it. Three or more stored times mean this user has done all three rounds,
 					// which counts toward the cross-app round-3 counter.
-					List<float> runTimes = GameState.instance.GetRunTimes(player) ?? new List<float>();
+					List<float> runTimes = GameState.instance.GetRunTimes(currentPlayer) ?? new List<float>();
 					if(runTimes.Count >= 3) {
 						IncrementCrossAppEvent();
 					}
@@ -843,7 +843,7 @@ public class GameOverScript : MonoBehaviour {
 		if (distance < 0)
 			distance = 0;
 
-		if (pogoGemBonus > 0) {
+		if (tricycleBonus > 0) {
 		} else {
 			PlayerPrefs.SetString(LAST_BONUS_GEMS_KEY, string.Empty);
 		}

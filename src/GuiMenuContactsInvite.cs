@@ -22,7 +22,7 @@ public class GuiMenuContactsInvite : ContactsInviteMenuView
 	public GameObject searchGroup;
 	public GuiMenuOKCancel dialog;
 
-	private ContactsInviteMenuHandler facebookInviteMenuHandler;
+	private ContactsInviteMenuHandler contactsInviteMenuHandler;
 	private string errorMessage = string.Empty;
 	private bool loading = false;
 
@@ -101,7 +101,7 @@ public class GuiMenuContactsInvite : ContactsInviteMenuView
 
 	public override void SetHandler (ContactsInviteMenuHandler handler)
 	{
-		facebookInviteMenuHandler = handler;
+		contactsInviteMenuHandler = handler;
 	}
 
 	public override void UpdateState (bool refreshingFriends, string errorMessage)
@@ -161,8 +161,7 @@ public class GuiMenuContactsInvite : ContactsInviteMenuView
 		int i = 0;
 		portraitsDrawn = 0;
 
-		GameObject tab = null;
-		tab = AddTab (viewingFullContactList ? "Contact List" : "Info");
+		GameObject tab = AddTab (viewingFullContactList ? "Contact List" : "Info");
 
 		foreach (string contactName in contactNames) {
 			FacebookUser user = new FacebookUser(0, contactName, string.Empty);
@@ -172,9 +171,9 @@ public class GuiMenuContactsInvite : ContactsInviteMenuView
 			// Every second row swaps the depths of its dark and light backgrounds, which gives
 			// alternating row shading.
 			if (i % 2 == 0 && gd != null) {
-				int tempIndex = gd.backgroundDark.depth;
+				int depth = gd.backgroundDark.depth;
 				gd.backgroundDark.depth = gd.backgroundLight.depth;
-				gd.backgroundLight.depth = tempIndex;
+				gd.backgroundLight.depth = depth;
 			}
 			
 			// After 20 rows the loop yields once per row, so long lists are spread across frames

@@ -225,9 +225,9 @@ public class GuiMenuFacebookInvite : FacebookInviteMenuView
 				i++;
 				if (i % 2 == 0 && gd != null)
 				{
-					int tempIndex = gd.backgroundDark.depth;
+					int depth = gd.backgroundDark.depth;
 					gd.backgroundDark.depth = gd.backgroundLight.depth;
-					gd.backgroundLight.depth = tempIndex;
+					gd.backgroundLight.depth = depth;
 				}
 				
 				// Past 20 rows, the loop yields one frame per row to spread the instantiation
@@ -288,7 +288,7 @@ public class GuiMenuFacebookInvite : FacebookInviteMenuView
 	{
 		// Children are parented to the scroll panel, so ScrollListPanel.ResetPosition applies to
 		// them.
-		GameObject go = NGUITools.AddChild(((Component) ScrollListPanel).gameObject, prefab);
+		GameObject go = NGUITools.AddChild(ScrollListPanel.gameObject, prefab);
 		RepositionOnList(go, height);
 		go.name = string.Format("{0:00000} - {1}", rowIndex, go.name);
 		rowIndex++;
