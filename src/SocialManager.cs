@@ -124,7 +124,7 @@ public class SocialManager : MonoBehaviour
 		// The graph request waits two seconds after login before it is sent.
 		yield return new WaitForSeconds(2f);
 		UtilScript.Log("Performing facebook graph request...");
-		FB.API("/me?fields=id,first_name,friends.limit(100).fields(first_name,id)", HttpMethod.GET, new FacebookDelegate<IGraphResult>(this.fetchFbDataHandler), null);
+		FB.API("/me?fields=id,first_name,friends.limit(100).fields(first_name,id)", HttpMethod.GET, this.fetchFbDataHandler, null);
 		yield break;
 	}
 
@@ -135,9 +135,9 @@ public class SocialManager : MonoBehaviour
 			this.onFbLogout();
 		}
 		// Observers are notified after the delegate; the set must not change during this loop.
-		foreach (ISocialManagerObserver current in this.observers)
+		foreach (ISocialManagerObserver observer in this.observers)
 		{
-			current.LoggedOutOfFacebook();
+			observer.LoggedOutOfFacebook();
 		}
 	}
 
@@ -150,7 +150,6 @@ public class SocialManager : MonoBehaviour
 			return;
 		}
 		ResultLogger.logObject(result.RawResult);
-		IDictionary<string, object> resultDictionary = result.ResultDictionary;
 	}
 
 	private void facebookDialogCompleted(string url)
@@ -185,38 +184,36 @@ public class SocialManager : MonoBehaviour
 
 	private string GetPostMessage()
 	{
-		string str;
-		string postMessage = this.GetPostMessage(out str);
-		string text = postMessage;
+		string url;
+		string postMessage = this.GetPostMessage(out url);
 		return string.Concat(new string[]
 		{
-			text,
+			postMessage,
 			" Check it out at ",
-			str
+			url
 		});
 	}
 
 	private string GetPostMessage(out string url)
 	{
-		FetchSettings instance = FetchSettings.GetInstance;
-		string setting = instance.GetSetting<string>(GameConstants.STREAKER_URL, new string[]
+		FetchSettings settings = FetchSettings.GetInstance;
+		url = settings.GetSetting<string>(GameConstants.STREAKER_URL, new string[]
 		{
 			"socialDetails",
 			"streakerUrl"
 		});
-		url = setting;
-		string text = PlayerPrefs.GetString("lastScoreGO");
-		if (string.IsNullOrEmpty(text))
+		string lastScore = PlayerPrefs.GetString("lastScoreGO");
+		if (string.IsNullOrEmpty(lastScore))
 		{
-			text = "0";
+			lastScore = "0";
 		}
-		return "I got " + text + " points while streaking in Streaker!";
+		return "I got " + lastScore + " points while streaking in Streaker!";
 	}
 
 	private string GetPostImageUrl()
 	{
-		FetchSettings instance = FetchSettings.GetInstance;
-		return instance.GetSetting<string>(GameConstants.STREAKER_FB_ICON_URL, new string[]
+		FetchSettings settings = FetchSettings.GetInstance;
+		return settings.GetSetting<string>(GameConstants.STREAKER_FB_ICON_URL, new string[]
 		{
 			"socialDetails",
 			"streakerFbIconUrl"
@@ -245,19 +242,19 @@ public class SocialManager : MonoBehaviour
 			return;
 		}
 		// This default text is used only when the InviteMessage setting is absent.
-		string text = "You've been challenged to a race in Word Meister Friends!";
-		string setting = FetchSettings.GetInstance.GetSetting<string>(text, new string[]
+		string defaultMessage = "You've been challenged to a race in Word Meister Friends!";
+		string message = FetchSettings.GetInstance.GetSetting<string>(defaultMessage, new string[]
 		{
 			"InviteMessage"
 		});
-		List<object> list = new List<object>();
-		list.Add("app_non_users");
+		List<object> filters = new List<object>();
+		filters.Add("app_non_users");
 		// One recipient entry (the token, possibly null), filtered to people without the app, with
 		// a max of 1.
-		FB.AppRequest(setting, new string[]
+		FB.AppRequest(message, new string[]
 		{
 			inviteToken
-		}, list, new string[0], new int?(1), string.Empty, "Invite Friends", new FacebookDelegate<IAppRequestResult>(this.OnAppRequest));
+		}, filters, new string[0], 1, string.Empty, "Invite Friends", this.OnAppRequest);
 	}
 
 	private void OnAppRequest(IResult response)
@@ -290,9 +287,9 @@ public class SocialManager : MonoBehaviour
 			{
 				this.onFbConnect();
 			}
-			foreach (ISocialManagerObserver current in this.observers)
+			foreach (ISocialManagerObserver observer in this.observers)
 			{
-				current.LoggedIntoFacebook();
+				observer.LoggedIntoFacebook();
 			}
 		}
 		else
@@ -308,9 +305,9 @@ public class SocialManager : MonoBehaviour
 				// Unused assets are released and memory collected before the login UI opens.
 				Resources.UnloadUnusedAssets();
 				GC.Collect();
-				List<string> list = new List<string>();
-				list.Add("user_friends");
-				FB.LogInWithReadPermissions(list, new FacebookDelegate<ILoginResult>(this.onLoginAttempt));
+				List<string> permissions = new List<string>();
+				permissions.Add("user_friends");
+				FB.LogInWithReadPermissions(permissions, this.onLoginAttempt);
 			}
 		}
 	}
@@ -329,9 +326,9 @@ public class SocialManager : MonoBehaviour
 			{
 				this.onFbConnect();
 			}
-			foreach (ISocialManagerObserver current in this.observers)
+			foreach (ISocialManagerObserver observer in this.observers)
 			{
-				current.LoggedIntoFacebook();
+				observer.LoggedIntoFacebook();
 			}
 			// The connect reward is given only on the first ever successful login; the keychain
 			// flag is saved right after so it is not paid again.
@@ -344,8 +341,6 @@ public class SocialManager : MonoBehaviour
 				KeychainPrefs.SetInt(GameConstants.EVER_FB_CONNECT_PARAM, 1);
 				KeychainPrefs.Save();
 			}
-			AccessToken accessToken = null;
-			accessToken = result.AccessToken;
 			UtilScript.Log("Got token, wait to call graph");
 			base.StartCoroutine(this.GetGraphData());
 			this.scoreManager.ConnectedToFacebook();
