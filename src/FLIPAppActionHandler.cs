@@ -73,13 +73,13 @@ public class FLIPAppActionHandler : MonoBehaviour {
 		
 		string key = null;
 		string val = null;
-		int i = action.IndexOf(':');
-		if (i < 0) {
+		int colon = action.IndexOf(':');
+		if (colon < 0) {
 			key = action;
 		} else {
-			key = action.Substring(0, i);
-			if (i < action.Length-1){
-				val = action.Substring(i+1);
+			key = action.Substring(0, colon);
+			if (colon < action.Length-1){
+				val = action.Substring(colon+1);
 			}
 		}
 		
@@ -89,9 +89,9 @@ public class FLIPAppActionHandler : MonoBehaviour {
 			FLIPUnityBinding.ReportMessageActionOutcome(true);
 		}
 		
-		HandleActionDelegate d = null;
-		if (handlers.TryGetValue(key, out d)){
-			d(val);
+		HandleActionDelegate handler = null;
+		if (handlers.TryGetValue(key, out handler)){
+			handler(val);
 		}
 	}
 	
@@ -100,9 +100,9 @@ public class FLIPAppActionHandler : MonoBehaviour {
 	/// 3) runs HandleSpins("3").
 	/// </summary>
 	void HandlePHReward(string name, int quantity){
-		HandleActionDelegate d = null;
-		if (handlers.TryGetValue(name, out d)){
-			d(quantity.ToString());
+		HandleActionDelegate handler = null;
+		if (handlers.TryGetValue(name, out handler)){
+			handler(quantity.ToString());
 		}
 	}
 	/// <summary>
@@ -147,9 +147,9 @@ public class FLIPAppActionHandler : MonoBehaviour {
 	/// The "coins" action key is mapped to this handler, so it grants Bucks.
 	/// </summary>
 	void HandleBucks (string val) {
-		int Bucks=0;
-		if ( int.TryParse(val, out Bucks) ) {
-			InventoryManager.instance.AddItemCount( InventoryManager.ComsumableType.Bucks, Bucks, InventoryManager.TransactionType.Earned );
+		int bucks=0;
+		if ( int.TryParse(val, out bucks) ) {
+			InventoryManager.instance.AddItemCount( InventoryManager.ComsumableType.Bucks, bucks, InventoryManager.TransactionType.Earned );
 		}
         if(GameHud.GetInstance)
         	GameHud.GetInstance.UpdateBadgeCounts();
