@@ -135,10 +135,10 @@ public class FBScoresParser
 				FBPlayer player = new FBPlayer();
 				player.facebookId = playerId;
 				player.name = playerName;
-				FBScore fs = new FBScore();
-				fs.score = score;
-				fs.player = player;
-				parsedValues.Add(playerId, fs);
+				FBScore fbScore = new FBScore();
+				fbScore.score = score;
+				fbScore.player = player;
+				parsedValues.Add(playerId, fbScore);
 			}
 		}
 	}

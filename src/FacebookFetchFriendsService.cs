@@ -180,11 +180,9 @@ public class FacebookFetchFriendsService : MonoBehaviour {
 	
 	List<FacebookUser> ParseUsers(IList rawUsers, string type) {
 		List<FacebookUser> users = new List<FacebookUser>();
-		int i = 0;
         // Entries that are not dictionaries, or that ParseUser rejects, are dropped silently.
         foreach (object rawUser in rawUsers)
         {
-			i ++;
             if (rawUser is IDictionary)
             {
                 FacebookUser user = this.ParseUser((IDictionary)rawUser);
@@ -225,9 +223,9 @@ public class FacebookFetchFriendsService : MonoBehaviour {
 		{
 			inviteToken = (string)rawId;
 
-			long tryId = 0;
-			if (long.TryParse(inviteToken, out tryId)) {
-				id = tryId;
+			long parsedId = 0;
+			if (long.TryParse(inviteToken, out parsedId)) {
+				id = parsedId;
 				inviteToken = null;
 			}
 		}

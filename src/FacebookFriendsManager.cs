@@ -205,8 +205,8 @@ public class FacebookFriendsManager : MonoBehaviour {
 
 			// Resends the cached list until a submit has succeeded once, since a failure leaves
 			// the flag at 0.
-			bool valueFriendsSubmitted = (KeychainPrefs.GetInt(FRIENDS_SUBMITTED_KEY, 0) == 1);
-			if (!valueFriendsSubmitted) {
+			bool friendsSubmitted = (KeychainPrefs.GetInt(FRIENDS_SUBMITTED_KEY, 0) == 1);
+			if (!friendsSubmitted) {
 				SubmitFriends(cachedFriendIdsList);
 			}
 

@@ -62,9 +62,8 @@ public class FacebookUser : System.IComparable {
 
 	public static char GetLetter() {
 		// Random.value can reach 1.0, which gives 25, so letters range from 'a' to 'z'.
-		int num = (int) (UnityEngine.Random.value * 25);
-		char let = (char) (97 + num);
-		return let;
+		int letterIndex = (int) (UnityEngine.Random.value * 25);
+		return (char) (97 + letterIndex);
 	}
 
 	public int CompareTo(object otherObj) {
