@@ -30,10 +30,10 @@ public class GameOverAdRunner : MonoBehaviour {
 	}
 
 	void Start() {
-		Object[] ps = GetComponents<GameOverAdProvider>();
+		GameOverAdProvider[] components = GetComponents<GameOverAdProvider>();
 		providers = new List<GameOverAdProvider>();
-		foreach (Object o in ps) {
-			providers.Add((GameOverAdProvider)o);
+		foreach (GameOverAdProvider component in components) {
+			providers.Add(component);
 		}
 		// Removing before adding keeps a repeated Start from subscribing UpdateOrder twice.
 		FetchSettings.SettingsChangedEvent -= UpdateOrder;
@@ -57,9 +57,8 @@ public class GameOverAdRunner : MonoBehaviour {
 	/// </summary>
 	List<GameOverAdProvider> BuildOrder(List<string> stringOrder) {
 		List<GameOverAdProvider> correctOrder = new List<GameOverAdProvider>();
-		foreach (string s in stringOrder) {
-			string tag = s;
-			GameOverAdProvider settingProvider = providers.Find(obj => obj.GetAdTag() == tag);
+		foreach (string tag in stringOrder) {
+			GameOverAdProvider settingProvider = providers.Find(provider => provider.GetAdTag() == tag);
 			if (settingProvider != null) {
 				correctOrder.Add(settingProvider);
 			}

@@ -115,7 +115,6 @@ public class NativeiOSAdProvider : GameOverAdProvider {
 		Dictionary<string, InterstitialManager.ProviderSettings> unorderedProviders = new Dictionary<string, InterstitialManager.ProviderSettings>();
 		foreach (KeyValuePair<string, object> kvp in providers) {
 			UtilScript.Log(kvp.Key);
-			string keyName = kvp.Key;
 			if (kvp.Value is Dictionary<string, object>) {
 				InterstitialManager.ProviderSettings settings  = BuildProviderSetting((Dictionary<string, object>)kvp.Value);
 				if (settings != null) {
@@ -136,13 +135,13 @@ public class NativeiOSAdProvider : GameOverAdProvider {
 	}
 
 	InterstitialManager.ProviderSettings BuildProviderSetting(Dictionary<string, object> dict) {
-		object obj = null;
+		object className = null;
 		// A missing, null or non-string class gives no settings. Every key, class included, is
 		// copied as a parameter.
-		if (!dict.TryGetValue("class", out obj) || obj == null || !(obj is string)) {
+		if (!dict.TryGetValue("class", out className) || className == null || !(className is string)) {
 			return null;
 		}
-		InterstitialManager.ProviderSettings result = new InterstitialManager.ProviderSettings((string)obj);
+		InterstitialManager.ProviderSettings result = new InterstitialManager.ProviderSettings((string)className);
 		foreach (KeyValuePair<string, object> kvp in dict) {
 			result.SetParameter(kvp.Key, kvp.Value);
 		}
