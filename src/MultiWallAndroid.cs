@@ -29,8 +29,8 @@ public class MultiWallAndroid : OfferwallProvider {
 		"aarki"
 	};
 
-	AndroidJavaClass jccxt;
-	AndroidJavaObject jocxt;
+	AndroidJavaClass unityPlayerClass;
+	AndroidJavaObject currentActivity;
 	AndroidJavaObject currencyManager;
 
 	public override bool SupportsPlatform(RuntimePlatform platform) {
@@ -39,13 +39,13 @@ public class MultiWallAndroid : OfferwallProvider {
 	}
 
 	public override void Initialize() {
-		jccxt = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		jocxt = jccxt.GetStatic<AndroidJavaObject>("currentActivity");
+		unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
 		// The four true flags enable, in order, Sponsorpay, Aarki, Tapjoy and Flurry.
 		currencyManager = 
 			new AndroidJavaObject("com.brinerex.currency.CurrencyManager",
          	// Selects context
-			jocxt,
+			currentActivity,
 			// Object name, method to fire
 			GAMEOBJECT_NAME, GAMEOBJECT_METHOD,
 			// Sponsorpay
@@ -75,7 +75,7 @@ public class MultiWallAndroid : OfferwallProvider {
 		string paidRewardString = fs.GetSetting<int>(10, "AndroidAds", "FlurryOfferRewardPaid").ToString();
 		AndroidJavaObject wallManager = new AndroidJavaObject("com.brinerex.unityplugin.multiwall.WallManager",
 			prefString, udid,
-			jocxt,
+			currentActivity,
 			freeRewardString,
 			paidRewardString,
 			"Bucks",
