@@ -60,9 +60,9 @@ public class FlurryRewardsService : FLU.Service {
             }
             // multiple values, will be a list<object>.
             else if(rewardData.GetType() == typeof(List<object>)) {
-                foreach(var data2 in (List<object>)rewardData) {
-                    var dict2 = (Dictionary<string, object>)data2;
-                    var reward = new Reward(dict2);
+                foreach(var entry in (List<object>)rewardData) {
+                    var entryDict = (Dictionary<string, object>)entry;
+                    var reward = new Reward(entryDict);
                     if(reward.isValid) rewards.Add(reward);
                 }
             }
@@ -75,9 +75,9 @@ public class FlurryRewardsService : FLU.Service {
 
             foreach(var reward in rewards) {
                 if(reward.installTimestamp > currentTimestamp && reward.cookies.ContainsKey("currency")) {
-                    var num = 0;
-                    if(int.TryParse(reward.cookies["currency"], out num)) {
-                        total += num;
+                    var amount = 0;
+                    if(int.TryParse(reward.cookies["currency"], out amount)) {
+                        total += amount;
 
                         if(reward.installTimestamp > latestTimestamp) {
                             latestTimestamp = reward.installTimestamp;
