@@ -8,10 +8,10 @@ public static class GameStateDeserializer {
 			return new GameStateDeserializerInvalid();
 		}
 
-		byte v0 = file[0];
-		byte v1 = file[1];
+		byte major = file[0];
+		byte minor = file[1];
 
-		if (v0 == 1 && (v1 >= 1 && v1 <= 3)) {
+		if (major == 1 && (minor >= 1 && minor <= 3)) {
 			return new GameStateDeserializerV1();
 		} else {
 			return new GameStateDeserializerInvalid();

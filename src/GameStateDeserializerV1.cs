@@ -39,8 +39,8 @@ public class GameStateDeserializerV1 : IGameStateDeserializer
 
 	private GameState ReadGameState(BinaryReader reader) {
 		// version
-		byte v0 = reader.ReadByte();
-		byte v1 = reader.ReadByte();
+		byte major = reader.ReadByte();
+		byte minor = reader.ReadByte();
 
 		// tile list
 		uint tileLength = reader.ReadUInt32();
@@ -69,7 +69,7 @@ public class GameStateDeserializerV1 : IGameStateDeserializer
 		List<float> stumbleDataTwo = new List<float>();
 		// Minor version 2 added three fixed slots per player; a zero slot means empty and is
 		// skipped.
-		if (v1 >= 2) {
+		if (minor >= 2) {
 			for (int i = 0; i < 3; i++) {
 				ushort t = reader.ReadUInt16();
 				if (t != 0) {
@@ -87,7 +87,7 @@ public class GameStateDeserializerV1 : IGameStateDeserializer
 		// stumble list
 		float[] stumbleList = new float[0];
 		// Minor version 3 added a length-prefixed stumble list; older files get an empty array.
-		if (v1 >= 3) {
+		if (minor >= 3) {
 			uint stumbleListLength = reader.ReadUInt32();
 			stumbleList = new float[stumbleListLength];
 			for (int i = 0; i < stumbleListLength; i++) {
