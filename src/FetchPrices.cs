@@ -183,10 +183,9 @@ public class FetchPrices : FetchService {
 	/// </summary>
 	protected override void Parse(string contents){
 		try {
-			string s = contents;
 			prodNameToPrice = new Dictionary<string, CloudProduct>();
 			sectionsWithSales = new List<string> ();
-			Dictionary<string, object> dict = FLIP.MiniJSON.Json.Deserialize(s) as Dictionary<string, object>;
+			Dictionary<string, object> dict = FLIP.MiniJSON.Json.Deserialize(contents) as Dictionary<string, object>;
 			if (dict == null) {
 				UtilScript.LogError("Possible error parsing cloud prices file");
 				return;
@@ -216,13 +215,13 @@ public class FetchPrices : FetchService {
 			}
 
 			if (dict.ContainsKey ("Resurrects")) {
-				Dictionary<string, object> dict2 = dict["Resurrects"] as Dictionary<string, object>;
+				Dictionary<string, object> resurrects = dict["Resurrects"] as Dictionary<string, object>;
 				// A missing maxCost gives 1, and missing float fields give -1, not the field
 				// initialisers.
-				resurrectMaxCost = ParseJsonInt (dict2, "maxCost", 1);
-				resurrectMultiplier = ParseJsonFloat (dict2, "multiplier");
-				resurrectInitDist = ParseJsonFloat (dict2, "initialDistance");
-				resurrectInGameCost = ParseJsonFloat (dict2, "inGameCost");
+				resurrectMaxCost = ParseJsonInt (resurrects, "maxCost", 1);
+				resurrectMultiplier = ParseJsonFloat (resurrects, "multiplier");
+				resurrectInitDist = ParseJsonFloat (resurrects, "initialDistance");
+				resurrectInGameCost = ParseJsonFloat (resurrects, "inGameCost");
 			}
 
 		    if (dict.ContainsKey ("GameModes"))
@@ -230,11 +229,11 @@ public class FetchPrices : FetchService {
 		        // Cleared only when the file has a GameModes section, so modes left out of that
 		        // section fall back to inspector values.
 		        gameModeDetails.Clear();
-                Dictionary<string, object> dict2 = dict["GameModes"] as Dictionary<string, object>;
-		        ParseGameMode(dict2, GameModeItem.GameMode.Experienced);
-		        ParseGameMode(dict2, GameModeItem.GameMode.Normal);
-		        ParseGameMode(dict2, GameModeItem.GameMode.Hard);
-		        ParseGameMode(dict2, GameModeItem.GameMode.Insane);
+                Dictionary<string, object> gameModes = dict["GameModes"] as Dictionary<string, object>;
+		        ParseGameMode(gameModes, GameModeItem.GameMode.Experienced);
+		        ParseGameMode(gameModes, GameModeItem.GameMode.Normal);
+		        ParseGameMode(gameModes, GameModeItem.GameMode.Hard);
+		        ParseGameMode(gameModes, GameModeItem.GameMode.Insane);
 		    } 
 		} catch {
 			UtilScript.LogError("Error occured while parsing price file");
@@ -245,22 +244,22 @@ public class FetchPrices : FetchService {
     {
         if (gameModesDict.ContainsKey(mode.ToString()))
         {
-            Dictionary<string, object> dict2 = gameModesDict[mode.ToString()] as Dictionary<string, object>;
-            GameModeDetails details = new GameModeDetails(ParseJsonInt(dict2, "startDistance"),
-                                                          ParseJsonFloat(dict2, "multiplier"),
-                                                          ParseJsonFloat(dict2, "startSpeed"),
-                                                          ParseJsonFloat(dict2, "speedIncrease"),
-                                                          ParseJsonFloat(dict2, "speedMax"),
-                                                          ParseJsonFloat(dict2, "stumbleReduction"),
-                                                          ParseJsonFloat(dict2, "stumbleRecovery"),
-                                                          ParseJsonInt(dict2, "yardMin"),
-                                                          ParseJsonInt(dict2, "yardMax"),
-                                                          ParseJsonInt(dict2, "roofMin"),
-                                                          ParseJsonInt(dict2, "roofMax"),
-                                                          ParseJsonInt(dict2, "carMin"),
-                                                          ParseJsonInt(dict2, "carMax"),
-                                                          ParseJsonInt(dict2, "trenchMin"),
-                                                          ParseJsonInt(dict2, "trenchMax"));
+            Dictionary<string, object> modeDict = gameModesDict[mode.ToString()] as Dictionary<string, object>;
+            GameModeDetails details = new GameModeDetails(ParseJsonInt(modeDict, "startDistance"),
+                                                          ParseJsonFloat(modeDict, "multiplier"),
+                                                          ParseJsonFloat(modeDict, "startSpeed"),
+                                                          ParseJsonFloat(modeDict, "speedIncrease"),
+                                                          ParseJsonFloat(modeDict, "speedMax"),
+                                                          ParseJsonFloat(modeDict, "stumbleReduction"),
+                                                          ParseJsonFloat(modeDict, "stumbleRecovery"),
+                                                          ParseJsonInt(modeDict, "yardMin"),
+                                                          ParseJsonInt(modeDict, "yardMax"),
+                                                          ParseJsonInt(modeDict, "roofMin"),
+                                                          ParseJsonInt(modeDict, "roofMax"),
+                                                          ParseJsonInt(modeDict, "carMin"),
+                                                          ParseJsonInt(modeDict, "carMax"),
+                                                          ParseJsonInt(modeDict, "trenchMin"),
+                                                          ParseJsonInt(modeDict, "trenchMax"));
             gameModeDetails.Add(mode, details);
         }
     }
@@ -270,43 +269,43 @@ public class FetchPrices : FetchService {
 	/// are left at their defaults.
 	/// </summary>
 	private void ParseAndAddProduct(string prodTypeKey, Dictionary<string, object> dict){
-		Dictionary<string, object> bundlesDict = dict[prodTypeKey] as Dictionary<string, object>;
-		foreach (string key in bundlesDict.Keys) {
-			Dictionary<string, object> bundleDict = bundlesDict[key] as Dictionary<string, object>;
+		Dictionary<string, object> productsDict = dict[prodTypeKey] as Dictionary<string, object>;
+		foreach (string key in productsDict.Keys) {
+			Dictionary<string, object> productDict = productsDict[key] as Dictionary<string, object>;
 			CloudProduct cp = new CloudProduct ();
-            if (bundleDict.ContainsKey("regPriceArray"))
+            if (productDict.ContainsKey("regPriceArray"))
             {  // Multi level coin store iems
-                cp.levelAmounts = ParseJsonFloatArray(bundleDict, "amountArray");
-                cp.defaultAmount = ParseJsonFloat(bundleDict, "defaultAmount");
-                cp.levelPrices = ParseJsonIntArray(bundleDict, "regPriceArray");
-                cp.levelCurrencies = ParseJsonCurrencyArray(bundleDict, "currencyArray");
-                cp.levelSalePrices = ParseJsonIntArray(bundleDict, "salePriceArray");
-                cp.maxDescription = ParseJsonString(bundleDict, "maxdescription");
-                cp.levelDescriptions = ParseJsonStringArray(bundleDict, "descriptionArray");
+                cp.levelAmounts = ParseJsonFloatArray(productDict, "amountArray");
+                cp.defaultAmount = ParseJsonFloat(productDict, "defaultAmount");
+                cp.levelPrices = ParseJsonIntArray(productDict, "regPriceArray");
+                cp.levelCurrencies = ParseJsonCurrencyArray(productDict, "currencyArray");
+                cp.levelSalePrices = ParseJsonIntArray(productDict, "salePriceArray");
+                cp.maxDescription = ParseJsonString(productDict, "maxdescription");
+                cp.levelDescriptions = ParseJsonStringArray(productDict, "descriptionArray");
             }
             else
             {  // Single level store items
-                cp.regPrice = ParseJsonInt(bundleDict, "regPrice");
-                cp.currency = ParseJsonCurrency(bundleDict, "currency");
-                cp.salePrice = ParseJsonInt(bundleDict, "salePrice");
-                cp.lockedDescription = ParseJsonString(bundleDict, "lockedDescription");
-                cp.description = ParseJsonString(bundleDict, "description");
-                cp.totalAmount = ParseJsonInt(bundleDict, "totalAmount");
+                cp.regPrice = ParseJsonInt(productDict, "regPrice");
+                cp.currency = ParseJsonCurrency(productDict, "currency");
+                cp.salePrice = ParseJsonInt(productDict, "salePrice");
+                cp.lockedDescription = ParseJsonString(productDict, "lockedDescription");
+                cp.description = ParseJsonString(productDict, "description");
+                cp.totalAmount = ParseJsonInt(productDict, "totalAmount");
             } 
-			cp.productName = ParseJsonString(bundleDict, "name");
-			cp.isSaleActive = ParseJsonBool(bundleDict, "saleActive");
-			cp.isFeatured = ParseJsonBool(bundleDict, "isFeatured");
-			cp.priceString = ParseJsonString(bundleDict, "priceText");
-			cp.saleDesc = ParseJsonString(bundleDict, "saleDesc");
-			cp.appleProdId = ParseJsonString(bundleDict, "appleProdId");
-            cp.googleProdId = ParseJsonString(bundleDict, "googleProdId");
-			cp.isVisible = ParseJsonBool(bundleDict, "isVisible", true);
+			cp.productName = ParseJsonString(productDict, "name");
+			cp.isSaleActive = ParseJsonBool(productDict, "saleActive");
+			cp.isFeatured = ParseJsonBool(productDict, "isFeatured");
+			cp.priceString = ParseJsonString(productDict, "priceText");
+			cp.saleDesc = ParseJsonString(productDict, "saleDesc");
+			cp.appleProdId = ParseJsonString(productDict, "appleProdId");
+            cp.googleProdId = ParseJsonString(productDict, "googleProdId");
+			cp.isVisible = ParseJsonBool(productDict, "isVisible", true);
 
-			if (bundleDict.ContainsKey("productsArray")) {
-				cp.gems = ParseJsonInt (bundleDict, "Gems");
-				cp.bucks = ParseJsonInt (bundleDict, "Bucks");
-				cp.awardCount = ParseJsonIntArray(bundleDict, "productsCount");
-				cp.awardKey = ParseJsonStringArray(bundleDict, "productsArray");
+			if (productDict.ContainsKey("productsArray")) {
+				cp.gems = ParseJsonInt (productDict, "Gems");
+				cp.bucks = ParseJsonInt (productDict, "Bucks");
+				cp.awardCount = ParseJsonIntArray(productDict, "productsCount");
+				cp.awardKey = ParseJsonStringArray(productDict, "productsArray");
 			}	
 
 			// Keyed by the JSON object key, not by the name field; a key already in the table
@@ -321,8 +320,8 @@ public class FetchPrices : FetchService {
 	/// </summary>
 	private InventoryManager.ComsumableType ParseJsonCurrency(Dictionary<string, object> dict, string key, InventoryManager.ComsumableType dflt = InventoryManager.ComsumableType.Bucks){
 		if (dict.ContainsKey (key)) {
-			string tmp = Convert.ToString(dict[key]);
-			if(tmp.ToLower() == "bucks")
+			string currencyName = Convert.ToString(dict[key]);
+			if(currencyName.ToLower() == "bucks")
 				return InventoryManager.ComsumableType.Bucks;
 			return InventoryManager.ComsumableType.Coins;
 		}
@@ -336,11 +335,11 @@ public class FetchPrices : FetchService {
 	private InventoryManager.ComsumableType[] ParseJsonCurrencyArray(Dictionary<string, object> dict, string key, InventoryManager.ComsumableType[] dflt = null){
 		if (dict.ContainsKey(key)) {
 			List<InventoryManager.ComsumableType> list = new List<InventoryManager.ComsumableType>();
-			List<object> list1 = dict[key] as List<object>;
-			if (list1 == null)
+			List<object> values = dict[key] as List<object>;
+			if (values == null)
 				return dflt;
-			for (int i=0; i<list1.Count; i++) {
-				string s = list1[i] as string;
+			for (int i=0; i<values.Count; i++) {
+				string s = values[i] as string;
 				if (s != null){
 					if(s.ToLower() == "bucks")
 						list.Add(InventoryManager.ComsumableType.Bucks);
@@ -394,11 +393,11 @@ public class FetchPrices : FetchService {
 	private string[] ParseJsonStringArray(Dictionary<string, object> dict, string key, string[] dflt = null){
 		if (dict.ContainsKey(key)) {
 			List<string> list = new List<string>();
-			List<object> list1 = dict[key] as List<object>;
-			if (list1 == null)
+			List<object> values = dict[key] as List<object>;
+			if (values == null)
 				return dflt;
-			for (int i=0; i<list1.Count; i++) {
-				string s = list1[i] as string;
+			for (int i=0; i<values.Count; i++) {
+				string s = values[i] as string;
 				if (s != null)
 					list.Add (s);
 			}
@@ -411,13 +410,13 @@ public class FetchPrices : FetchService {
 	private float[] ParseJsonFloatArray(Dictionary<string, object> dict, string key, float[] dflt = null){
 		if (dict.ContainsKey(key)) {
 			List<float> list = new List<float>();
-			List<object> list1 = dict[key] as List<object>;
-			if (list1 == null)
+			List<object> values = dict[key] as List<object>;
+			if (values == null)
 				return dflt;
-			for (int i=0; i<list1.Count; i++) {
-				object tmp = NumberConverter.Convert(list1[i], typeof(float));
-				if (tmp != null)
-					list.Add ((float)tmp);
+			for (int i=0; i<values.Count; i++) {
+				object converted = NumberConverter.Convert(values[i], typeof(float));
+				if (converted != null)
+					list.Add ((float)converted);
 			}
 			return list.ToArray ();
 		} else {
@@ -428,13 +427,13 @@ public class FetchPrices : FetchService {
 	private int[] ParseJsonIntArray(Dictionary<string, object> dict, string key, int[] dflt = null){
 		if (dict.ContainsKey(key)) {
 			List<int> list = new List<int>();
-			List<object> list1 = dict[key] as List<object>;
-			if (list1 == null)
+			List<object> values = dict[key] as List<object>;
+			if (values == null)
 				return dflt;
-			for (int i=0; i<list1.Count; i++) {
-				object tmp = NumberConverter.Convert(list1[i], typeof(int));
-				if (tmp != null)
-					list.Add ((int)tmp);
+			for (int i=0; i<values.Count; i++) {
+				object converted = NumberConverter.Convert(values[i], typeof(int));
+				if (converted != null)
+					list.Add ((int)converted);
 			}
 			return list.ToArray ();
 		} else {
