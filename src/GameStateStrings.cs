@@ -33,33 +33,33 @@ public static class GameStateStrings
     {
         // Maps the current user onto Player.One or Player.Two by matching UuidOne, so messages
         // always read from the user's side.
-        bool is_user = (BSUserManager.Instance.CurrentUser.Uuid == GameState.multiplayerSession.Game.UuidOne ? true : false);
-        Player playerOne = (is_user ? Player.One : Player.Two);
-        Player playerTwo = (is_user ? Player.Two : Player.One);
-        List<float> p1Times = gameState.GetRunTimes(playerOne);
-        List<float> p2Times = gameState.GetRunTimes(playerTwo);
+        bool userIsPlayerOne = BSUserManager.Instance.CurrentUser.Uuid == GameState.multiplayerSession.Game.UuidOne;
+        Player userPlayer = (userIsPlayerOne ? Player.One : Player.Two);
+        Player opponentPlayer = (userIsPlayerOne ? Player.Two : Player.One);
+        List<float> userTimes = gameState.GetRunTimes(userPlayer);
+        List<float> opponentTimes = gameState.GetRunTimes(opponentPlayer);
 
         // Both players need at least one run here; an empty list throws on index -1.
-        float p1LastRunTime = p1Times[p1Times.Count - 1];
-        float p2LastRunTime = p2Times[p2Times.Count - 1];
+        float userLastRunTime = userTimes[userTimes.Count - 1];
+        float opponentLastRunTime = opponentTimes[opponentTimes.Count - 1];
         string otherPlayerName = GameState.multiplayerSession.Game.OtherName;
         
         // A tie counts as too slow, since only a strictly lower time wins.
-        if (p1LastRunTime < p2LastRunTime) {
+        if (userLastRunTime < opponentLastRunTime) {
             message = string.Format("Your time of {0} was faster than {2}'s time of {1}! ",
-                                    FloatFormatter.FormatTime(p1LastRunTime),
-                                    FloatFormatter.FormatTime(p2LastRunTime),
+                                    FloatFormatter.FormatTime(userLastRunTime),
+                                    FloatFormatter.FormatTime(opponentLastRunTime),
                                     otherPlayerName);
         } else {
             message = string.Format("Your time of {0} was too slow to beat {2}'s time of {1}. ",
-                                    FloatFormatter.FormatTime(p1LastRunTime),
-                                    FloatFormatter.FormatTime(p2LastRunTime),
+                                    FloatFormatter.FormatTime(userLastRunTime),
+                                    FloatFormatter.FormatTime(opponentLastRunTime),
                                     otherPlayerName);
         }
         // A negative difference means Player.One is ahead; it is flipped when the user is
         // Player.Two, so negative always means the user leads.
         float timeDiff = gameState.GetRunTimeDifference();
-        if (playerOne == Player.Two) {
+        if (userPlayer == Player.Two) {
             timeDiff *= -1;
         }
         if (timeDiff < 0) {
@@ -98,9 +98,9 @@ public static class GameStateStrings
     /// </summary>
     public static void BuildGameOverStrings(BSGame game, float timeDiff, out string title, out string message)
     {
-        bool is_user = (BSUserManager.Instance.CurrentUser.Uuid == game.UuidOne ? true : false);
-        Player playerOne = (is_user ? Player.One : Player.Two);
-        if (playerOne == Player.Two) {
+        bool userIsPlayerOne = BSUserManager.Instance.CurrentUser.Uuid == game.UuidOne;
+        Player userPlayer = (userIsPlayerOne ? Player.One : Player.Two);
+        if (userPlayer == Player.Two) {
             timeDiff *= -1;
         }
         string otherPlayerName = game.OtherName;
