@@ -15,8 +15,7 @@ public static class FloatPacker
 		// 12.5 becomes whole 12 and frac round(127.5)=128, giving 0x0C80; unpacking yields about
 		// 12.502.
 		byte bFrac = (byte) Mathf.Round(frac * 255);
-		ushort combined = (ushort) (bWhole << 8 | bFrac);
-		return combined;
+		return (ushort) (bWhole << 8 | bFrac);
 	}
 	
 	public static float UnpackTime(ushort time)
