@@ -174,10 +174,9 @@ public class StatsTracking : MonoBehaviour {
 
 		string payload = "[";
 		int idx = 0;
-		foreach (object i in androidEventBatch) {
+		foreach (object loggedEvent in androidEventBatch) {
 			if( idx != 0 ) payload += ",";
-			string json = FLIP.MiniJSON.Json.Serialize(i);
-			payload += json;
+			payload += FLIP.MiniJSON.Json.Serialize(loggedEvent);
 			++idx;
 		}
 		payload += "]";
@@ -266,9 +265,9 @@ public class StatsTracking : MonoBehaviour {
 			float splitTime;
 			if (GameState.instance.IsFinished(out splitTime)) 
 			{
-				var diffInMinutes = DateTime.Now - firstTurnRegistered;
+				var elapsed = DateTime.Now - firstTurnRegistered;
 				// Whole minutes, truncated, since firstTurnRegistered.
-				int completeMinutes = (int)diffInMinutes.TotalMinutes;
+				int completeMinutes = (int)elapsed.TotalMinutes;
 				LogEndMatch(requestType, completeMinutes, Mathf.Abs(splitTime));
 			}
 		}
@@ -300,12 +299,12 @@ public class StatsTracking : MonoBehaviour {
 		parameters.Add ("sessionType", requestType);
 		logEvent ("Race Completed A", parameters);
 
-		Dictionary<string, string> parameters2 = new Dictionary<string, string> ();
-		parameters2.Add ("character", racer);
-		parameters2.Add ("board", board);
-		parameters2.Add ("usingTilt", usingTilt.ToString ());
-		parameters2.Add ("using1stPerson", using1stPerson.ToString ());
-		logEvent ("Race Completed B", parameters2);
+		Dictionary<string, string> setupParameters = new Dictionary<string, string> ();
+		setupParameters.Add ("character", racer);
+		setupParameters.Add ("board", board);
+		setupParameters.Add ("usingTilt", usingTilt.ToString ());
+		setupParameters.Add ("using1stPerson", using1stPerson.ToString ());
+		logEvent ("Race Completed B", setupParameters);
 
 		CommitLogTransaction();
 	}
