@@ -1,101 +1,20 @@
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
-
-/// <summary>
-/// Returned for unknown or too-short data, so readers get null instead of an exception.
-/// </summary>
-public class GameStateDeserializerInvalid : IGameStateDeserializer
-{
-	public GameStateDeserializerInvalid()
-	{
-	}
-
-	public GameState Deserialize(byte[] bytes)
-	{
-		return null;
-	}
-}
-
-public class GameStateDeserializerV1 : IGameStateDeserializer
-{
-	public GameStateDeserializerV1()
-	{
-	}
+public static class GameStateDeserializer {
 
 	/// <summary>
-	/// Field order must match GameStateSerializerV1.WriteGameState exactly.
+	/// Picks a reader from the two leading version bytes; major 1 with minor 1 to 3 is accepted.
 	/// </summary>
-	public GameState Deserialize(byte[] bytes)
-	{
-		using (MemoryStream stream = new MemoryStream(bytes))
-		{
-			using (BinaryReader reader = new BinaryReader(stream))
-			{
-				return ReadGameState(reader);
-			}
-		}
-	}
-
-	private GameState ReadGameState(BinaryReader reader) {
-		// version
-		byte v0 = reader.ReadByte();
-		byte v1 = reader.ReadByte();
-
-		// tile list
-		uint tileLength = reader.ReadUInt32();
-		int[] tileList = new int[tileLength];
-		for (int i = 0; i < tileLength; i++) {
-			tileList[i] = reader.ReadUInt16();
-			Debug.Log("Reading: " + i + " of " + tileLength);
+	public static IGameStateDeserializer GetDeserializer(byte[] file) {
+		if (file == null || file.Length < 2) {
+			return new GameStateDeserializerInvalid();
 		}
 
-		// player times
-		uint playerDataLength = reader.ReadUInt32();
-		float[] playerData = new float[playerDataLength];
-		for (int i = 0; i < playerDataLength; i++) {
-			playerData[i] = FloatPacker.UnpackTime(reader.ReadUInt16());
-		}
+		byte major = file[0];
+		byte minor = file[1];
 
-		// checkpoints
-		uint allCheckpointsLength = reader.ReadUInt32();
-		List<float> allCheckpoints = new List<float>();
-		for (int i = 0; i < allCheckpointsLength; i++) {
-			allCheckpoints.Add(FloatPacker.UnpackTime(reader.ReadUInt16()));
+		if (major == 1 && (minor >= 1 && minor <= 3)) {
+			return new GameStateDeserializerV1();
+		} else {
+			return new GameStateDeserializerInvalid();
 		}
-
-		// player stumble times
-		List<float> stumbleDataOne = new List<float>();
-		List<float> stumbleDataTwo = new List<float>();
-		// Minor version 2 added three fixed slots per player; a zero slot means empty and is
-		// skipped.
-		if (v1 >= 2) {
-			for (int i = 0; i < 3; i++) {
-				ushort t = reader.ReadUInt16();
-				if (t != 0) {
-					stumbleDataOne.Add(FloatPacker.UnpackTime(t));
-				}
-			}
-			for (int i = 0; i < 3; i++) {
-				ushort t = reader.ReadUInt16();
-				if (t != 0) {
-					stumbleDataTwo.Add(FloatPacker.UnpackTime(t));
-				}
-			}
-		}
-
-		// stumble list
-		float[] stumbleList = new float[0];
-		// Minor version 3 added a length-prefixed stumble list; older files get an empty array.
-		if (v1 >= 3) {
-			uint stumbleListLength = reader.ReadUInt32();
-			stumbleList = new float[stumbleListLength];
-			for (int i = 0; i < stumbleListLength; i++) {
-				stumbleList[i] = FloatPacker.UnpackTime(reader.ReadUInt16());
-			}
-		}
-	
-		// done
-		return new GameState(tileList, playerData, allCheckpoints, stumbleDataOne, stumbleDataTwo, stumbleList);
 	}
 }
